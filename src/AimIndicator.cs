@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class AimIndicator : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

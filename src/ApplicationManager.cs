@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ApplicationManager : MonoBehaviour 
+{
+	public void Quit() 
+	{
+		Application.Quit();
+	}
+}

@@ -1,0 +1,92 @@
+using UnityEngine;
+using System.Collections;
+using System;
+using UnityEngine.UI;
+
+public class BannerLoader : MonoBehaviour
+{
+    private BannerManager BM;
+    [SerializeField]
+    private GameObject closeButton;
+    public bool ShowBanner = false;
+    private String BannerURL;
+    public bool isShow; 
+
+    void eventHandler (System.Object sender, EventArgs e)
+    {
+        Debug.Log("eventHandler");
+        CloseBanner();
+
+    }
+
+	public void Start()
+	{
+ 		Init();
+	}
+	private void Init()
+	{
+        isShow = false;
+		GameObject Go = GameObject.Find("BannerManager");
+		if(Go)
+		{
+			BM = Go.GetComponent<BannerManager>();
+            BM.eventParseConfig += eventHandler;
+		}
+		if(closeButton)
+		{
+			closeButton.SetActive(false); 
+		}
+	}
+    public void UpdateBanner()
+	{
+        if (ShowBanner)
+        {
+            isShow = false;
+            StartCoroutine(Show()); 
+        }
+        else
+            CloseBanner(); 
+
+	}
+   
+    private IEnumerator Show()
+    {
+        if (BM)
+        {
+            while (!BM.isInit)
+                yield return null;
+            MyBanner Banner = BM.MyBannerGet();
+            while (!Banner.IsLoading)
+                yield return null;
+            
+            isShow = true;
+            BannerURL = Banner.bannerURL;
+            Image image = GetComponent<Image>();
+            image.sprite = Banner.appSprite;
+            image.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+            if (closeButton)
+            {
+                closeButton.SetActive(true);
+            }
+        }
+        
+
+    }
+	public void CloseBanner()
+	{
+        closeButton.SetActive(true);
+	}
+	public void BannerButton()
+	{
+        if (BannerURL != null)
+            Application.OpenURL(BannerURL); 
+	}
+    void OnDestroy()
+    {
+        if (BM)
+            BM.eventParseConfig -= eventHandler;
+    }
+
+
+
+}

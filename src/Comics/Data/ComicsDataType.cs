@@ -1,0 +1,7 @@
+namespace Comics.Data
+{
+    public enum ComicsDataType
+    {
+        NewGame
+    }
+}

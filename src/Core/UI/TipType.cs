@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Core.BackButton;
+using GALMEZA.Patterns;
+
+namespace Core.UI
+{
+    /// <summary>
+    /// Simple is 0, so an unassigned TipType field reads as Simple.
+    /// </summary>
+    public enum TipType
+    {
+        Simple,
+        Toast
+    }
+}

@@ -1,0 +1,9 @@
+public enum CurrencyType : byte
+{
+	Experience,
+	Charge,
+	Essence,
+	Coins,
+	RewardedVideo,
+	Real,
+}

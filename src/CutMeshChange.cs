@@ -1,0 +1,17 @@
+using UnityEngine;
+using VacuumShaders.MeshMaterializer;
+using VacuumShaders.TerrainToMesh;
+
+public class CutMeshChange : MonoBehaviour {
+
+    // Use this for initialization
+	void Start () {
+	   
+	}
+	
+	// Update is called once per frame
+	void Update () 
+    {
+
+	}
+}

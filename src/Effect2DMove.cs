@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Effect2DMove
+{
+    public Vector2 ViewportPosition;
+    public GameObject Icon;
+}

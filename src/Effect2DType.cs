@@ -1,0 +1,5 @@
+public enum Effect2DType
+{
+    MoveIcon,
+    PickupProgress,
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using GameItems;
+using UnityEngine.UI;
+
+[ExecuteInEditMode]
+public class EquipSlot : BaseSlot
+{
+    public EquipReference equip;
+
+    public override void InitializeSlot(int id, int count)
+    {
+        base.InitializeSlot(id, count);
+        SetActiveCountText(false);
+        image.color = Color.white;
+        image.sprite = DB_Core.GetItemSprite(id);
+    }
+
+}

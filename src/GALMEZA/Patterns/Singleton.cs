@@ -1,0 +1,76 @@
+using System;
+using UnityEngine;
+
+namespace GALMEZA.Patterns
+{
+	public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour {
+		protected Singleton()
+		{
+		}
+
+        [System.Obsolete("instance is deprectaed, plase use Instance instaed")]
+        public static T instance
+        {
+		    get
+            {
+				return Instance;
+			}
+		}
+
+        public static T Instance
+        {
+            get
+            {
+				if(_instance == null)
+                {
+                    _instance = FindObjectOfType(typeof(T)) as T;
+                    if(_instance == null)
+                    {
+                            _instance = new GameObject().AddComponent<T>();
+                            _instance.gameObject.name = _instance.GetType().Name;
+                    }
+                }
+
+                return _instance;
+            }
+        }
+
+        public static bool HasInstance
+        {
+            get
+            {
+                return !IsDestroyed;
+            }
+        }
+
+        public static bool IsDestroyed
+        {
+            get
+            {
+                return _instance == null;
+            }
+        }
+
+
+        public virtual void Awake()
+        {
+            _instance = this as T;
+        }
+        
+        protected virtual void OnDestroy()
+        {
+            _instance = null;
+            applicationIsQuitting = true;
+        }
+      
+        protected virtual void OnApplicationQuit()
+        {
+            _instance = null;
+            applicationIsQuitting = true;
+        }
+
+        private static T _instance;
+
+        private static bool applicationIsQuitting = false;
+    }
+}

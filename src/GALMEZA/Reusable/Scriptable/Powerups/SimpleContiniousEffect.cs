@@ -1,0 +1,36 @@
+using UnityEngine;
+using GALMEZA.Patterns;
+
+namespace GALMEZA.Reusable.Scriptable.Powerups
+{
+
+
+    public abstract class SimpleContiniousEffect : SimpleEndlessEffect
+    {
+        [SerializeField]
+        float _timer;
+        float _executionTime;
+
+        public override void ApplyTo(GameObject go)
+        {
+            _timer = _executionTime;
+            ContiniousEffectsController.Instance.AddEffect(this);
+        }
+        public override bool IsComplete { get { return _timer <= 0f ? true : false; } }
+        public float ExecutionTime
+        {
+            get { return _executionTime; }
+            private set { _executionTime = value; }
+        }
+
+        public override void Execute()
+        {
+            _timer -= Time.deltaTime;
+        }
+
+        public override void Exit()
+        {
+            Debug.Log("Effect Exit: " + this);
+        }
+    }
+}

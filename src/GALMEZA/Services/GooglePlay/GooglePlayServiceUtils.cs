@@ -1,0 +1,28 @@
+namespace GALMEZA.Services.GooglePlay
+{
+	using UnityEngine;
+
+
+
+	public static class GooglePlayServiceUtils
+	{
+		public static bool IsServicesAvailable ()
+		{
+			if(Application.platform == RuntimePlatform.Android)
+			{
+				var unityPlayer = new AndroidJavaClass ("com.unity3d.player.UnityPlayer"); 
+				var curActivity = unityPlayer.GetStatic<AndroidJavaObject> ("currentActivity"); 
+    			var apiInstanceClass = new AndroidJavaClass ("com.google.android.gms.common.GoogleApiAvailability");
+          		var apiInstanceObj = apiInstanceClass.CallStatic<AndroidJavaObject>("getInstance"); 
+          		var serviceState = apiInstanceObj.Call<int> ("isGooglePlayServicesAvailable", curActivity);
+          		var result = (GP_ConnectionResultCode)serviceState;
+ 
+          		Debug.Log ("PLAY_SERVICE_AVAILABLE_STATE::"+result.ToString());
+ 
+          		return result == GP_ConnectionResultCode.SUCCESS;
+			}
+
+			return false;
+		}
+	}
+}

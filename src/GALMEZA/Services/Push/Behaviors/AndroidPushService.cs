@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+
+namespace GALMEZA.Services.Push.Behaviors
+{
+    public sealed class AndroidPushService : ILocalPushService
+    {
+        public void CreatePush(string title, string message, DateTime fireTime)
+        {
+            if (fireTime.CompareTo(DateTime.UtcNow) <= 0)
+            {
+                // Trying to create push for current time or past.
+                return;
+            }
+
+            Services.Push.Additional.PushUtility.SetSilent(ref fireTime);
+
+            var delay = (int)(fireTime - DateTime.Now).TotalSeconds;
+        }
+
+        public void CancelAllNotifications()
+        {
+          
+        }
+
+        public void Dispose()
+        {
+           return;
+        }
+    }
+}

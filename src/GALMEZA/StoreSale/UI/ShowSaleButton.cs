@@ -1,0 +1,77 @@
+namespace GALMEZA.StoreSale.UI
+{
+    using GALMEZA.Analytic;
+    using GALMEZA.Commands.Ads;
+    using GALMEZA.Shop;
+    using GALMEZA.SystemStateMonitor;
+    using Stores.Core;
+    using UnityEngine;
+    using UnityEngine.UI;
+
+    public class ShowSaleButton : MonoBehaviour
+    {
+        [SerializeField] protected GameObject _view = null;
+        [SerializeField] protected RectTransform _contentRoot;
+        protected DiscountData _discountData;
+        protected ShopController _shopController;
+        [SerializeField] protected Text _timer;
+        [SerializeField] protected bool _enableIfConfigAvailable = false;
+        protected IShopStrategy _inAppShop;
+
+        private void Start()
+        {
+            if (InAppController.Instance.IsInitialized)
+            {
+                OnInAppControllerInitialized();
+            }
+            else
+            {
+                InAppController.Instance.OnInitialized += () =>
+                {
+                    InAppController.Instance.OnInitialized -= OnInAppControllerInitialized;
+                    this.OnInAppControllerInitialized();
+                };
+            }
+        }
+
+        private void OnDestroy()
+        {
+            InAppController.Instance.OnInitialized -= OnInAppControllerInitialized;
+        }
+
+        protected virtual void OnInAppControllerInitialized()
+        {
+            _shopController = InAppController.Instance.ShopManager;
+            _discountData = _shopController.GetActualDiscount();
+            if (_discountData == null)
+            {
+                gameObject.SetActive(false);
+                return;
+            }
+
+            InvokeRepeating("CheckTime", 0f, 1f);
+        }
+
+        private void CheckTime()
+        {
+            if (!_discountData.IsAvailable())
+            {
+                gameObject.SetActive(false);
+            }
+            else if (_enableIfConfigAvailable && !gameObject.activeSelf)
+            {
+                gameObject.SetActive(true);
+            }
+
+            var timeToEnd = _discountData.GetTimeToEnd();
+            var formattedTimer = DiscountData.GetFormattedTimer(timeToEnd);
+            _timer.text = formattedTimer;
+        }
+
+        public virtual void BtnShow()
+        {
+            _view.SetActive(true);
+            _contentRoot.localPosition = Vector2.zero;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace GameEvents
+{
+    public class IntValue : EventArgs
+    {
+        public int val { get; set; }
+    }
+}

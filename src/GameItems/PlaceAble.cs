@@ -1,0 +1,14 @@
+using UnityEngine;
+using GameItems.Craft;
+using GameItems.Craft.Constructions;
+
+namespace GameItems
+{
+    interface PlaceAble
+    {
+        /// <summary>
+        /// The parameter is optional, so a plain Place() call passes false.
+        /// </summary>
+        void Place(bool isFromSave = false);
+    }
+}

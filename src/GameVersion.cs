@@ -1,0 +1,7 @@
+public enum GameVersion
+{
+    Andriod,
+    AndroidPro,
+    IOS,
+    Chinese,
+}

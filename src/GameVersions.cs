@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public static class GameVersions  {
+	
+    public static GameVersion ActualGameVersion
+    {
+        
+        get
+        {
+            return GameVersion.Andriod;
+        }
+    }
+
+
+    
+}

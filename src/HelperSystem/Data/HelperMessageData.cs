@@ -1,0 +1,27 @@
+using GameUI.Gestures;
+using GameUI.Helper;
+using UnityEngine;
+
+namespace HelperSystem.Data
+{
+    [System.Serializable]
+    public class HelperMessageData : IHelperUnit
+    {
+        public HelperMessageType MessageID;
+        public HelperUIPositionType PositionID;
+        public float TypingSpeed;
+        public string LocalizationKey;
+        public string Hint;
+        public bool IsHighlightActive;
+        public Vector2 HighlightOffset;
+        public Vector2 HighlightScale;
+        public bool IsGestureActive;
+        public GestureManager.GestureType Gesture;
+        public Vector2 GestureOffset;
+
+        public HelperMessageType GetHelperMessageID()
+        {
+            return MessageID;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+public enum HumanoidParts
+{
+    Head,
+    Chest,
+    RightHand,
+    LeftHand,
+    RightLeg,
+    LeftLeg,
+}

@@ -1,0 +1,4 @@
+public interface IEffect2DArgs
+{
+    string Name { get; }
+}

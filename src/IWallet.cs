@@ -1,0 +1,4 @@
+public interface IWallet
+{
+    void AddGold(int count);
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Kursach
+{
+    [ExecuteInEditMode]
+    public class EnviromentGeneration : MonoBehaviour
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+using Survival.Player;
+using UnityEngine;
+using GameUI.Tutorial;
+
+
+namespace Shop
+{
+}
