@@ -1,6 +1,4 @@
 using UnityEngine;
-using VacuumShaders.MeshMaterializer;
-using VacuumShaders.TerrainToMesh;
 
 public class CutMeshChange : MonoBehaviour {
 

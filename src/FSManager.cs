@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GameItems;
-using GameItems.UI;
 using System.Linq;
 using System.Xml.Serialization;
 using GameEvents;

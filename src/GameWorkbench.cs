@@ -4,8 +4,6 @@ using System.Linq;
 using GameEvents;
 using UI;
 using JetBrains.Annotations;
-using IxtaVo.UI;
-using MyGame;
 
 [System.Serializable]
 public class WorkbenchState {

@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Advertise;
-using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Security;
 
 
 /// <summary>

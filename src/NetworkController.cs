@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 using System.Runtime.Serialization.Formatters.Binary;
 using Networking;
 using GALMEZA.Patterns;
-using VacuumShaders.MeshMaterializer;
 
 public class NetworkController : SingletonMonoBehaviour<NetworkController>
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using Calc;
 using UnityEngine;
 
 /// <summary>

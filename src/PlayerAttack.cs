@@ -1,7 +1,6 @@
 using System;
 using AI;
 using CnControls;
-using PG.Generic;
 using GALMEZA.Patterns;
 using UnityEngine;
 using GameItems;

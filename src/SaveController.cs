@@ -1,12 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Afterlife.Model;
-using Core.Data;
-using Core.Loading;
 using Core.UI;
 using GameItems;
-using GALMEZA.Analytics;
 using GALMEZA.Reusable;
 using UnityEngine;
 

@@ -1,10 +1,7 @@
 using System;
 
 using GameEvents;
-using OnePF;
-using OnePF.Store;
 using GALMEZA.Patterns;
-using GALMEZA.SL;
 using Shop;
 using UnityEngine;
 using UnityEngine.UI;

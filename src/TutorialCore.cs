@@ -8,7 +8,6 @@ using GameCook;
 using GameEvents;
 using GameItems;
 using RootMotion;
-using Smart;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,10 +3,8 @@ using UnityEngine;
 using GALMEZA.GameManagement;
 using GALMEZA.Patterns;
 using CnControls;
-using GameUI.Inventory;
 using UnityEngine.UI;
 using GALMEZA.StoreSale;
-using EasyMobile;
 
 public class UserControl : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GALMEZA.Localization;
 
 public class WaterManager : MonoBehaviour
 {

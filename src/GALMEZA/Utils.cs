@@ -36,7 +36,7 @@ namespace GALMEZA
         /// </summary>
         /// <param name="txt">The input string.</param>
         /// <returns>Returns input string without (BLAH).</returns>
-        public static string RemoveBracketsInText(string txt)
+        public static string RemoveBracketsInText(this string txt)
         {
             txt = Regex.Replace(txt, @"\(.*?\)", string.Empty).TrimEnd(' ');
             return txt;
@@ -56,7 +56,7 @@ namespace GALMEZA
         /// </summary>
         /// <param name="command">The clear command.</param>
         /// <returns>Returns the encrypted command, ending with '\n'.</returns>
-        public static byte[] EncryptCommand(byte[] command)
+        public static byte[] EncryptCommand(this byte[] command)
         {
             if (_aes != null)
             {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using GameItems.Craft;
-using GameItems.Craft.Constructions;
 
 namespace GameItems
 {

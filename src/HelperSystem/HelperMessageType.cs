@@ -1,4 +1,3 @@
-using Survival.Aspect;
 
 namespace HelperSystem
 {

@@ -1,6 +1,4 @@
-using Survival.Player;
 using UnityEngine;
-using GameUI.Tutorial;
 
 
 namespace Shop

@@ -1,11 +1,9 @@
 using Core;
-using Gpm.WebView;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using GALMEZA.Billing.Verification;
 using Shop.Data;
-using Survival.Save;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Core;
-using Survival.GameEvents;
 using Shop.Data;
 
 namespace Shop

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Core.BackButton;
 using GALMEZA.Patterns;
 
 namespace Core.UI

@@ -1,4 +1,3 @@
-using Survival.Player.Aspect;
 using UnityEngine;
 
 namespace GameUI.RateUs

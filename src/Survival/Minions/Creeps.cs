@@ -1,6 +1,4 @@
 using GALMEZA.Patterns;
-using Survival.Player;
-using Survival.Save;
 using UnityEngine;
 
 namespace Survival.Minions

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Xml.Serialization;
 using System.Linq;
-using Security;
 using System.Text;
 
 namespace GALMEZA.Billing.Verification

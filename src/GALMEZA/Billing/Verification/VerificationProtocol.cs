@@ -1,5 +1,4 @@
 using System;
-using UnityEngine.Purchasing;
 
 namespace GALMEZA.Billing.Verification
 {

@@ -1,4 +1,3 @@
-using GALMEZA.Services.FirebaseCrashLogger.Core;
 
 namespace GALMEZA.Services.FirebaseCrashLogger
 {

@@ -1,6 +1,4 @@
 using System;
-using EasyMobile;
-using GALMEZA.Shop;
 using GALMEZA.Patterns;
 using UnityEngine;
 

@@ -1,10 +1,5 @@
 namespace GALMEZA.StoreSale.UI
 {
-    using GALMEZA.Analytic;
-    using GALMEZA.Commands.Ads;
-    using GALMEZA.Shop;
-    using GALMEZA.SystemStateMonitor;
-    using Stores.Core;
     using UnityEngine;
     using UnityEngine.UI;
 

@@ -1,11 +1,6 @@
 namespace GALMEZA.StoreSale.UI
 {
     using System.Collections;
-    using GALMEZA.Analytic;
-    using GALMEZA.Commands.Ads;
-    using GALMEZA.Shop;
-    using GALMEZA.SystemStateMonitor;
-    using Stores.Core;
     using UnityEngine;
     using UnityEngine.UI;
 

@@ -1,0 +1,104 @@
+// The start: does the Unity player's part. Points the data folder at this machine, registers the scene table,
+// loads MainMenu, runs frames and reads typed commands standing in for the player's touches.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public static class GameHost
+{
+    const string Help = "commands: click Component.Method [arg] | axis Name value | button Name down|up | frames N | state | quit";
+
+    public static int Main(string[] args)
+    {
+        Boot();
+        Run(Console.In, Console.Out);
+        return 0;
+    }
+
+    public static void Boot()
+    {
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_PATH")))
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-data"));
+        SceneTable.Register();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+        EngineHost.Frame();
+    }
+
+    public static void Run(TextReader input, TextWriter output)
+    {
+        string line;
+        while (!EngineHost.QuitRequested && (line = input.ReadLine()) != null)
+        {
+            if (!Execute(line, output)) break;
+        }
+        EngineHost.Quit();
+    }
+
+    // One typed command; false when the player quits.
+    public static bool Execute(string line, TextWriter output)
+    {
+        string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) { output.WriteLine("empty command; " + Help); return true; }
+        try
+        {
+            switch (words[0])
+            {
+                case "quit": return false;
+                case "frames": EngineHost.Frames(words.Length > 1 ? int.Parse(words[1]) : 1); return true;
+                case "state": output.Write(State()); return true;
+                case "axis": Input.SetAxis(words[1], float.Parse(words[2])); break;
+                case "button": Input.SetButton(words[1], words[2] == "down"); break;
+                case "click": output.WriteLine(Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null)); break;
+                default: output.WriteLine("unknown command '" + words[0] + "'; " + Help); return true;
+            }
+        }
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+        {
+            output.WriteLine("bad arguments; " + Help);
+            return true;
+        }
+        EngineHost.Frame();
+        return true;
+    }
+
+    // Calls a public handler on the live component, as a UI button's persistent call does.
+    static string Click(string target, string arg)
+    {
+        int dot = target.LastIndexOf('.');
+        if (dot < 0) return "click takes Component.Method";
+        Type type = SceneTable.Find(target.Substring(0, dot));
+        var component = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
+        if (component == null) return "no live " + target.Substring(0, dot);
+        MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length <= 1 && (m.GetParameters().Length == 1) == (arg != null));
+        if (method == null) return "no handler " + target;
+        ParameterInfo p = method.GetParameters().FirstOrDefault();
+        object value = p == null ? null : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, arg) : Convert.ChangeType(arg, p.ParameterType);
+        method.Invoke(component, p == null ? null : new[] { value });
+        return "clicked " + target;
+    }
+
+    // What the game shows: the loaded scenes, the active objects with their components, and the texts on screen.
+    public static string State()
+    {
+        var s = new StringBuilder();
+        var scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
+        s.AppendLine("scene: " + scene.name);
+        foreach (GameObject go in EngineHost.Objects.Where(g => g.activeInHierarchy))
+        {
+            var names = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
+            s.AppendLine("  " + PathOf(go.transform) + " [" + string.Join(", ", names) + "]");
+            foreach (var text in go.GetComponents<UnityEngine.UI.Text>())
+                if (!string.IsNullOrEmpty(text.text)) s.AppendLine("    text: " + text.text);
+        }
+        return s.ToString();
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+}

@@ -1,0 +1,69 @@
+// Stand-in for Unity's engine: Application (paths, platform, quit, logMessageReceived, legacy level loading).
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                string p = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+                if (string.IsNullOrEmpty(p))
+                    p = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-data");
+                Directory.CreateDirectory(p);
+                return p;
+            }
+        }
+        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+
+        // the game is built for Android (UNITY_ANDROID)
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static string identifier { get { return "com.DefaultCompany.Game"; } }
+        public static string version { get { return "1.0"; } }
+        public static int targetFrameRate { get; set; } = -1;
+
+        public static SystemLanguage systemLanguage
+        {
+            get
+            {
+                string n = CultureInfo.CurrentUICulture.EnglishName;
+                if (string.IsNullOrEmpty(CultureInfo.CurrentUICulture.Name)) return SystemLanguage.English; // invariant culture
+                n = n.Split(' ', '(')[0];
+                if (n == "Norwegian" || n.StartsWith("Norwegian")) return SystemLanguage.Norwegian;
+                if (n == "Serbian" || n == "Croatian" || n == "Bosnian") return SystemLanguage.SerboCroatian;
+                SystemLanguage l;
+                return Enum.TryParse(n, out l) ? l : SystemLanguage.Unknown;
+            }
+        }
+
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+        public static void Quit() { EngineHost.QuitRequested = true; }
+        public static void CaptureScreenshot(string filename, int superSize)
+        {
+            Debug.Log("Application.CaptureScreenshot: " + filename + " (nothing is rendered in the stand-in)");
+        }
+
+        // legacy level API, handed on to SceneManager
+        public static string loadedLevelName { get { return SceneManager.GetActiveScene().name; } }
+        public static void LoadLevelAdditive(string name) { SceneManager.LoadScene(name, LoadSceneMode.Additive); }
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            if (s_InHandler) return;   // a handler that logs does not loop
+            s_InHandler = true;
+            try { EngineHost.Raise(logMessageReceived, condition, stackTrace, type); }
+            finally { s_InHandler = false; }
+        }
+        [ThreadStatic] static bool s_InHandler;
+        internal static void Reset() { logMessageReceived = null; targetFrameRate = -1; }
+    }
+}

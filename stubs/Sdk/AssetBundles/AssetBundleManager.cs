@@ -1,0 +1,150 @@
+// Stand-in for Unity's AssetBundle Manager (AssetBundles.AssetBundleManager, AssetBundleLoadOperation): bundles downloaded through WWW.LoadFromCacheOrDownload, levels loaded through SceneManager once their bundle is in.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+
+namespace AssetBundles
+{
+    public class AssetBundleManager : MonoBehaviour
+    {
+        static readonly Dictionary<string, AssetBundle> loaded = new Dictionary<string, AssetBundle>();
+        static readonly Dictionary<string, WWW> loading = new Dictionary<string, WWW>();
+        static readonly Dictionary<string, string> errors = new Dictionary<string, string>();
+        static AssetBundleManager driver;
+        static bool wasDownloading;
+
+        public static AssetBundleManifest AssetBundleManifestObject;
+        public static string BaseDownloadingURL = "";
+        public static bool atleastOne;
+
+        // Each frame while a bundle downloads: its name (no web request is exposed, so null and size 0); once when all are in: "".
+        public static event Action<string, UnityWebRequest, int> DownloadingAsset = delegate { };
+
+        static string Key(string bundleName) { return (bundleName ?? "").ToLowerInvariant(); }
+
+        public static void SetSourceAssetBundleURL(string absolutePath)
+        {
+            BaseDownloadingURL = absolutePath.EndsWith("/") ? absolutePath : absolutePath + "/";
+        }
+
+        // The bundle's version: its hash in the manifest ("manifest <name> <hash> ..." lines), folded to an int; 0 when not listed.
+        static int VersionOf(string key)
+        {
+            if (AssetBundleManifestObject == null) return 0;
+            foreach (string[] e in AssetBundleManifestObject.m_Bundles)
+            {
+                if (e.Length < 3 || Key(e[1]) != key) continue;
+                uint h = 2166136261;
+                foreach (char c in e[2]) h = (h ^ c) * 16777619;
+                return (int)(h & 0x7fffffff);
+            }
+            return 0;
+        }
+
+        public static void LoadAssetBundle(string assetBundleName, bool isLoadingAssetBundleManifest)
+        {
+            string key = Key(assetBundleName);
+            if (loaded.ContainsKey(key) || loading.ContainsKey(key)) return;
+            errors.Remove(key);
+            loading[key] = WWW.LoadFromCacheOrDownload(BaseDownloadingURL + key, VersionOf(key));
+            if (driver == null)
+            {
+                driver = new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+                DontDestroyOnLoad(driver.gameObject);
+            }
+        }
+
+        // Moves finished downloads to the loaded (or failed) bundles.
+        static void Poll()
+        {
+            foreach (KeyValuePair<string, WWW> p in new List<KeyValuePair<string, WWW>>(loading))
+            {
+                if (!p.Value.isDone) continue;
+                loading.Remove(p.Key);
+                AssetBundle bundle = p.Value.error == null ? p.Value.assetBundle : null;
+                if (bundle != null) { loaded[p.Key] = bundle; atleastOne = true; }
+                else
+                {
+                    errors[p.Key] = p.Value.error ?? "not an asset bundle";
+                    Debug.LogError("AssetBundleManager: failed downloading " + p.Key + " from " + p.Value.url + ": " + errors[p.Key]);
+                }
+            }
+        }
+
+        void Update()
+        {
+            Poll();
+            foreach (string name in loading.Keys) { wasDownloading = true; DownloadingAsset(name, null, 0); break; }
+            if (loading.Count == 0 && wasDownloading) { wasDownloading = false; DownloadingAsset(string.Empty, null, 0); }
+        }
+
+        public static bool IsBundleLoaded(string assetBundleName) { Poll(); return loaded.ContainsKey(Key(assetBundleName)); }
+
+        public static bool IsBundleLoading(string assetBundleName) { Poll(); return loading.ContainsKey(Key(assetBundleName)); }
+
+        internal static string ErrorOf(string key) { string e; return errors.TryGetValue(key, out e) ? e : null; }
+
+        // Loaded, or kept by an earlier WWW.LoadFromCacheOrDownload of the same url and version (Caching's folder, keyed as WWW keys it).
+        public static bool IsBundleCached(string assetBundleName)
+        {
+            string key = Key(assetBundleName);
+            if (IsBundleLoaded(key)) return true;
+            string hash;
+            using (SHA1 sha = SHA1.Create())
+                hash = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(BaseDownloadingURL + key))).Replace("-", "");
+            return File.Exists(Path.Combine(Caching.Folder, hash, VersionOf(key).ToString()));
+        }
+
+        public static AssetBundleLoadOperation LoadLevelAsync(string assetBundleName, string levelName, bool isAdditive)
+        {
+            LoadAssetBundle(assetBundleName, false);
+            return new AssetBundleLoadLevelOperation(Key(assetBundleName), levelName, isAdditive);
+        }
+    }
+
+    // Runs as a coroutine (StartCoroutine(operation)) until it is done.
+    public abstract class AssetBundleLoadOperation : IEnumerator
+    {
+        public object Current { get { return null; } }
+        public bool MoveNext() { return !IsDone(); }
+        public void Reset() { }
+        public abstract bool IsDone();
+    }
+
+    public class AssetBundleLoadLevelOperation : AssetBundleLoadOperation
+    {
+        readonly string bundleKey, levelName;
+        readonly bool isAdditive;
+        AsyncOperation request;
+        bool failed;
+
+        public AssetBundleLoadLevelOperation(string bundleKey, string levelName, bool isAdditive)
+        {
+            this.bundleKey = bundleKey; this.levelName = levelName; this.isAdditive = isAdditive;
+        }
+
+        public override bool IsDone()
+        {
+            if (failed) return true;
+            if (request == null)
+            {
+                if (AssetBundleManager.IsBundleLoading(bundleKey)) return false;
+                if (!AssetBundleManager.IsBundleLoaded(bundleKey))
+                {
+                    failed = true;
+                    Debug.LogError("AssetBundleManager: level " + levelName + " not loaded, bundle " + bundleKey + ": " + AssetBundleManager.ErrorOf(bundleKey));
+                    return true;
+                }
+                request = SceneManager.LoadSceneAsync(levelName, isAdditive ? LoadSceneMode.Additive : LoadSceneMode.Single);
+                if (request == null) { failed = true; return true; }
+            }
+            return request.isDone;
+        }
+    }
+}
