@@ -216,6 +216,9 @@ namespace UnityEngine.SceneManagement
                 EngineHost.EndDefer();
             }
             EngineHost.Raise(sceneLoaded, new Scene(d.handle), mode);
+            // the legacy message OnLevelWasLoaded(int level) goes to every active behaviour
+            foreach (GameObject g in EngineHost.Objects.Where(o => o.activeInHierarchy).ToList())
+                g.SendMessage("OnLevelWasLoaded", buildIndex, SendMessageOptions.DontRequireReceiver);
         }
 
         static bool Unload(Scene scene)
