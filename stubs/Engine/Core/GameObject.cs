@@ -62,11 +62,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (Component c in m_Components) if (c is T t) return t; return default(T); }
         public Component GetComponent(Type type) { foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c; return null; }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components) if (c.GetType().Name == type || c.GetType().FullName == type) return c;
-            return null;
-        }
         public T[] GetComponents<T>() { return m_Components.OfType<T>().ToArray(); }
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(m_Components.OfType<T>()); }
 

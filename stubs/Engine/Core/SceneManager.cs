@@ -16,8 +16,6 @@ namespace UnityEngine.SceneManagement
         SceneManager.SceneData Data { get { return SceneManager.Get(m_Handle); } }
         public int handle { get { return m_Handle; } }
         public string name { get { var d = Data; return d != null ? d.name : null; } }
-        public string path { get { var d = Data; return d != null ? d.name : ""; } }
-        public int buildIndex { get { var d = Data; return d != null ? d.buildIndex : -1; } }
         public bool isLoaded { get { var d = Data; return d != null && d.isLoaded; } }
         public bool IsValid() { return Data != null; }
         public GameObject[] GetRootGameObjects()
@@ -35,7 +33,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        internal sealed class SceneData { public int handle; public string name; public int buildIndex; public bool isLoaded; }
+        internal sealed class SceneData { public int handle; public string name; public bool isLoaded; }
 
         sealed class LoadRequest { public int buildIndex; public LoadSceneMode mode; public SceneLoadOperation op; public int frame; }
         sealed class SceneLoadOperation : AsyncOperation { internal void Done() { SetDone(); } }
@@ -52,9 +50,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount { get { return s_Scenes.Count(s => s.isLoaded); } }
-        public static int sceneCountInBuildSettings { get { return s_BuildNames.Count; } }
-
         // ---- host side ----
         internal static void Register(string name, Action build)
         {
@@ -70,7 +65,7 @@ namespace UnityEngine.SceneManagement
         {
             get
             {
-                if (s_DontDestroy == null) s_DontDestroy = new SceneData { handle = s_NextHandle++, name = "DontDestroyOnLoad", buildIndex = -1, isLoaded = true };
+                if (s_DontDestroy == null) s_DontDestroy = new SceneData { handle = s_NextHandle++, name = "DontDestroyOnLoad", isLoaded = true };
                 return s_DontDestroy.handle;
             }
         }
@@ -90,7 +85,7 @@ namespace UnityEngine.SceneManagement
             {
                 // Unity always has an active scene: before any load it is an empty, untitled one
                 SceneData d = s_Scenes.FirstOrDefault(s => s.isLoaded);
-                if (d == null) { d = new SceneData { handle = s_NextHandle++, name = "", buildIndex = -1, isLoaded = true }; s_Scenes.Add(d); }
+                if (d == null) { d = new SceneData { handle = s_NextHandle++, name = "", isLoaded = true }; s_Scenes.Add(d); }
                 s_Active = d.handle;
             }
             return new Scene(s_Active);
@@ -100,7 +95,6 @@ namespace UnityEngine.SceneManagement
             SceneData d = s_Scenes.FirstOrDefault(s => s.name == name) ?? s_Scenes.FirstOrDefault(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
             return new Scene(d != null ? d.handle : 0);
         }
-        public static Scene GetSceneAt(int index) { return new Scene(s_Scenes.Where(s => s.isLoaded).ElementAt(index).handle); }
         public static bool SetActiveScene(Scene scene)
         {
             SceneData d = Get(scene.handle);
@@ -119,32 +113,14 @@ namespace UnityEngine.SceneManagement
         // ---- loading ----
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Request(IndexOf(sceneName, sceneName), mode, null); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Request(CheckIndex(sceneBuildIndex), mode, null); }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             int i = IndexOf(sceneName, sceneName);
             return i < 0 ? null : Request(i, mode, new SceneLoadOperation());
         }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            int i = CheckIndex(sceneBuildIndex);
-            return i < 0 ? null : Request(i, mode, new SceneLoadOperation());
-        }
 
         [Obsolete] public static bool UnloadScene(string sceneName) { return Unload(GetSceneByName(sceneName)); }
-        [Obsolete] public static bool UnloadScene(int sceneBuildIndex) { return Unload(new Scene(s_Scenes.Where(s => s.buildIndex == sceneBuildIndex).Select(s => s.handle).FirstOrDefault())); }
-        [Obsolete] public static bool UnloadScene(Scene scene) { return Unload(scene); }
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            var op = new SceneLoadOperation();
-            if (!Unload(GetSceneByName(sceneName))) return null;
-            op.Done();
-            return op;
-        }
 
         static int IndexOf(string name, string shown)
         {
@@ -156,12 +132,6 @@ namespace UnityEngine.SceneManagement
             if (i < 0)
                 Debug.LogError("Scene '" + shown + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded. To add a scene to the build settings use the menu File->Build Settings...");
             return i;
-        }
-        static int CheckIndex(int i)
-        {
-            if (i >= 0 && i < s_BuildNames.Count) return i;
-            Debug.LogError("Scene with build index: " + i + " couldn't be loaded because it has not been added to the build settings.");
-            return -1;
         }
 
         static AsyncOperation Request(int buildIndex, LoadSceneMode mode, SceneLoadOperation op)
@@ -197,7 +167,7 @@ namespace UnityEngine.SceneManagement
             string name = s_BuildNames[buildIndex];
             if (mode == LoadSceneMode.Single)
                 foreach (SceneData old in s_Scenes.ToArray()) Unload(new Scene(old.handle));
-            var d = new SceneData { handle = s_NextHandle++, name = name, buildIndex = buildIndex };
+            var d = new SceneData { handle = s_NextHandle++, name = name };
             s_Scenes.Add(d);
             int prevLoading = s_Loading;
             s_Loading = d.handle;

@@ -49,16 +49,6 @@ namespace UnityEngine
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                t = t.m_Children.Find(c => c.name == part);
-                if (t == null) return null;
-            }
-            return t;
-        }
         public int GetSiblingIndex() { return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0; }
         public void SetSiblingIndex(int index)
         {

@@ -180,7 +180,6 @@ namespace UnityEngine
             return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
 
-        internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {

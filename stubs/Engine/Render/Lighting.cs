@@ -14,9 +14,7 @@ namespace UnityEngine
 
     public sealed class QualitySettings : Object
     {
-        static int s_Level = 5;
-        public static void SetQualityLevel(int index) { s_Level = index; }
-        public static int GetQualityLevel() { return s_Level; }
+        public static void SetQualityLevel(int index) { }
     }
 }
 

@@ -8,7 +8,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> m_Props = new Dictionary<string, object>();
 
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
             if (source == null) return;
@@ -22,9 +21,7 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { m_Props[name] = value; }
         public Color GetColor(string name) { return m_Props.TryGetValue(name, out object v) && v is Color c ? c : Color.white; }
         public void SetFloat(string name, float value) { m_Props[name] = value; }
-        public float GetFloat(string name) { return m_Props.TryGetValue(name, out object v) && v is float f ? f : 0f; }
         public void SetTexture(string name, Texture value) { m_Props[name] = value; }
-        public Texture GetTexture(string name) { return m_Props.TryGetValue(name, out object v) ? v as Texture : null; }
     }
 
     public class Shader : Object

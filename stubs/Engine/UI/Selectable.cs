@@ -53,7 +53,7 @@ namespace UnityEngine.UI
         [System.Serializable]
         public class SliderEvent : UnityEvent<float> { }
 
-        private float _minValue, _maxValue = 1f, _value;
+        private float _maxValue = 1f, _value;
         private SliderEvent _onValueChanged = new SliderEvent();
         private int _eventOwner;
         public Slider() { _eventOwner = GetInstanceID(); }
@@ -63,14 +63,13 @@ namespace UnityEngine.UI
             set { _onValueChanged = value; _eventOwner = GetInstanceID(); }
         }
 
-        public float minValue { get { return _minValue; } set { _minValue = value; Set(_value); } }
         public float maxValue { get { return _maxValue; } set { _maxValue = value; Set(_value); } }
-        // Clamped to [minValue, maxValue]; a change fires onValueChanged.
+        // Clamped to [0, maxValue]; a change fires onValueChanged.
         public float value { get { return _value; } set { Set(value); } }
 
         private void Set(float v)
         {
-            v = Mathf.Clamp(v, _minValue, _maxValue);
+            v = Mathf.Clamp(v, 0f, _maxValue);
             if (_value == v) return;
             _value = v;
             if (onValueChanged != null) onValueChanged.Invoke(v);

@@ -23,7 +23,6 @@ namespace UnityEngine.Events
         private List<UnityAction> _listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { if (call != null) _listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { _listeners.RemoveAll(l => l == call); }
         public void RemoveAllListeners() { _listeners.Clear(); }
         public void Invoke() { foreach (var l in _listeners.ToArray()) l(); }
 
@@ -41,8 +40,6 @@ namespace UnityEngine.Events
         private List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { if (call != null) _listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { _listeners.RemoveAll(l => l == call); }
-        public void RemoveAllListeners() { _listeners.Clear(); }
         public void Invoke(T0 arg0) { foreach (var l in _listeners.ToArray()) l(arg0); }
 
         internal override UnityEventBase CopyListeners()

@@ -30,7 +30,7 @@ namespace UnityEngine.Networking
         public AsyncOperation Send()
         {
             if (m_Fetch == null) m_Fetch = WebFetch.Start(url, method);
-            var op = new UnityWebRequestAsyncOperation(this);
+            var op = new UnityWebRequestAsyncOperation();
             m_Fetch.WhenDone(op.Finish);
             return op;
         }
@@ -57,15 +57,13 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; private set; }
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
+        internal UnityWebRequestAsyncOperation() { }
         internal void Finish() { SetDone(); }
     }
 
     public class DownloadHandler : IDisposable
     {
         public bool isDone { get; private set; }
-        public byte[] data { get { return GetData(); } }
         public string text { get { return GetText(); } }
 
         protected virtual byte[] GetData() { return null; }
@@ -79,7 +77,6 @@ namespace UnityEngine.Networking
         protected virtual bool ReceiveData(byte[] data, int dataLength) { return true; }
         protected virtual void ReceiveContentLength(int contentLength) { }
         protected virtual void CompleteContent() { }
-        protected virtual float GetProgress() { return isDone ? 1f : 0f; }
 
         internal virtual byte[] ChunkBuffer { get { return null; } }
 
