@@ -9,7 +9,7 @@ using UnityEngine;
 
 public static class GameHost
 {
-    const string Help = "commands: click Component.Method [arg] | axis Name value | button Name down|up | frames N | state | quit";
+    const string Help = "commands: click Component.Method [arg] | press Path | axis Name value | button Name down|up | frames N | state | quit";
 
     public static int Main(string[] args)
     {
@@ -52,6 +52,7 @@ public static class GameHost
                 case "axis": Input.SetAxis(words[1], float.Parse(words[2])); break;
                 case "button": Input.SetButton(words[1], words[2] == "down"); break;
                 case "click": output.WriteLine(Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null)); break;
+                case "press": output.WriteLine(Press(string.Join(" ", words.Skip(1)))); break;
                 default: output.WriteLine("unknown command '" + words[0] + "'; " + Help); return true;
             }
         }
@@ -64,7 +65,8 @@ public static class GameHost
         return true;
     }
 
-    // Calls a public handler on the live component, as a UI button's persistent call does.
+    // Calls a public handler on the live component, as a UI button's persistent call does; the handler's
+    // optional parameters after the given argument take their defaults.
     static string Click(string target, string arg)
     {
         int dot = target.LastIndexOf('.');
@@ -72,13 +74,32 @@ public static class GameHost
         Type type = SceneTable.Find(target.Substring(0, dot));
         var component = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
         if (component == null) return "no live " + target.Substring(0, dot);
+        int given = arg == null ? 0 : 1;
         MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
-            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length <= 1 && (m.GetParameters().Length == 1) == (arg != null));
+            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(q => q.IsOptional));
         if (method == null) return "no handler " + target;
-        ParameterInfo p = method.GetParameters().FirstOrDefault();
-        object value = p == null ? null : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, arg) : Convert.ChangeType(arg, p.ParameterType);
-        method.Invoke(component, p == null ? null : new[] { value });
+        ParameterInfo[] ps = method.GetParameters();
+        object[] values = ps.Select(q => Type.Missing).ToArray();    // Type.Missing: the parameter's default
+        if (given == 1) values[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg) : Convert.ChangeType(arg, ps[0].ParameterType);
+        method.Invoke(component, values);
         return "clicked " + target;
+    }
+
+    // Invokes the onClick of the Button on the object named by its path (as `state` prints it) or its name, as a
+    // touch on it does: only an active, enabled and interactable button answers. Listeners added in code are reached.
+    static string Press(string path)
+    {
+        if (path.Length == 0) return "press takes the path or name of an object";
+        GameObject[] live = EngineHost.Objects.ToArray();
+        GameObject go = live.FirstOrDefault(g => PathOf(g.transform) == path)
+            ?? live.FirstOrDefault(g => g.name == path && g.activeInHierarchy)
+            ?? live.FirstOrDefault(g => g.name == path);
+        if (go == null) return "no object " + path;
+        var button = go.GetComponent<UnityEngine.UI.Button>();
+        if (button == null) return "no Button on " + path;
+        if (!button.isActiveAndEnabled || !button.interactable) return path + " is not active or not interactable";
+        button.onClick.Invoke();
+        return "pressed " + path;
     }
 
     // What the game shows: the loaded scenes, the active objects with their components, and the texts on screen.

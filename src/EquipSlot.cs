@@ -15,4 +15,11 @@ public class EquipSlot : BaseSlot
         image.sprite = DB_Core.GetItemSprite(id);
     }
 
+    public override void SetActive()
+    {
+        if (isEmpty) return;
+        GameEvents.EventManager.Instance.OnUnequip(BalanceManager.GetItemData(items[0].id));
+        SetEmpty(true);
+    }
+
 }

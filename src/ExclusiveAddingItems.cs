@@ -38,7 +38,7 @@ public class ExclusiveAddingItems : MonoBehaviour
             yield return null;
         }
     }
-    public static IEnumerator AlphaFade(Graphic img, bool isPlus, float speedPerSecond)
+    public static IEnumerator AlphaFade(Graphic img, bool isPlus, float speedPerSecond = 1)
     {
         Instance.toNextStage = false;
         while (isPlus ? img.color.a < 0.99f : img.color.a > 0.01)

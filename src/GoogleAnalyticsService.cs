@@ -6,7 +6,7 @@ public class GoogleAnalyticsService
     {
     }
 
-    public static void SendEvent(string category, string action, string label)
+    public static void SendEvent(string category, string action, string label = "")
     {
     }
     

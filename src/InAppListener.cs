@@ -1,6 +1,5 @@
 using System;
 using GALMEZA.Billing.Verification;
-using GALMEZA.Services.InApp;
 using SA.Common.Pattern;
 using System.Linq;
 using UnityEngine;
@@ -44,7 +43,7 @@ public class InAppListener : SingletonMonoBehaviour<InAppListener>
         try
         {
             var product = UM_InAppPurchaseManager.GetProductById(data.ProductID);
-            var val = InAppHelper.GetValue(product);
+            var val = GetValue(product);
             Wallet.Instance.AddGold(val);
         }
         catch (Exception ex)
@@ -119,7 +118,7 @@ Debug.Log("OnJsonLoadedHandler");
         else
         {
             var product = result.product;
-            var val = InAppHelper.GetValue(product);
+            var val = GetValue(product);
             Wallet.Instance.AddGold(val);
         }
     }

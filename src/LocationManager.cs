@@ -2,19 +2,11 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using GALMEZA.Patterns.Base;
+using static GALMEZA.Patterns.Base;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 using AssetBundles;
-
-public struct SceneStruct
-{
-    public Vector3 coords;
-
-    public string sceneName;
-    public string bundleName;
-}
 
 public class LocationManager : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Advertise;
 using Debug = UnityEngine.Debug;
 
 public class MySingleton : MonoBehaviour

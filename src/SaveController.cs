@@ -182,7 +182,7 @@ public class SaveController : MonoBehaviour
         if (onSaveID != null) onSaveID(saveID);
         Debug.Log("Save Finished");
         
-        TipsController.Instance.SetTip(Localization.GetValueWithinCategory("Game.","Game Saved"),TipType.Toast);
+        Core.UI.TipsController.Instance.SetTip(Localization.GetValueWithinCategory("Game.","Game Saved"),TipType.Toast);
     }
 
     public void bSaveDataBase(int newSaveID)
@@ -338,7 +338,7 @@ public class SaveController : MonoBehaviour
             if (healthTmp != null && !string.IsNullOrEmpty(serialIO.getExtendedInfo()))
                 JsonUtility.FromJsonOverwrite(serialIO.getExtendedInfo(), healthTmp);
             var placeComp = tempGO.GetComponent<PlaceItem>();
-            placeComp.Place(loadMode:true);
+            placeComp.Place(isFromSave:true);
             objects.Add(tempGO);
 
         }

@@ -1,4 +1,4 @@
-using GALMEZA.Patterns.Base;
+using static GALMEZA.Patterns.Base;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;

@@ -277,9 +277,9 @@ public class TutorialCore : MonoBehaviour
 
     private void LisenItemOnEqiup(int id)
     {
-        if (id == (int)AllItems.Axe)
+        if (id == (int)AllItems.MakeshiftStoneAxe)
             axeHasBeenEquiped = true;
-        if (id == (int)AllItems.PrimitiveStick)
+        if (id == (int)AllItems.ProcessedStick)
             prStickHasBeenEquiped = true;
         if (id == (int)AllItems.Bucket)
             bucketEquiped = true;
@@ -295,7 +295,7 @@ public class TutorialCore : MonoBehaviour
 
     private void OnInvetoryItemChoose(int id)
     {
-        if (id == (int)AllItems.Axe)
+        if (id == (int)AllItems.MakeshiftStoneAxe)
             axeChoosedInventory = true;
         if (id == (int)AllItems.Banana)
             bananaChoosedInventory = true;
@@ -303,9 +303,9 @@ public class TutorialCore : MonoBehaviour
 
     private void CheckCraftItemChoose(int itemId)
     {
-        if (itemId == (int)AllItems.Axe)
+        if (itemId == (int)AllItems.MakeshiftStoneAxe)
             axeChoosed = true;
-        if (itemId == (int)AllItems.PrimitiveStick)
+        if (itemId == (int)AllItems.ProcessedStick)
             prStickChoosed = true;
     }
 
@@ -325,7 +325,7 @@ public class TutorialCore : MonoBehaviour
             case (int)AllItems.Meat:
                 meatPickuped = true;
                 break;
-            case (int)AllItems.Water:
+            case (int)AllItems.BadWater:
                 waterGathered = true;
                 break;
             case (int)AllItems.FreshWater:
@@ -343,13 +343,13 @@ public class TutorialCore : MonoBehaviour
                     case (int)AllItems.Tent:
                         tentPlaced = true;
                         break;
-                    case (int)AllItems.Axe:
+                    case (int)AllItems.MakeshiftStoneAxe:
                         axeCrafted = true;
                         break;
-                    case (int)AllItems.PrimitiveStick:
+                    case (int)AllItems.ProcessedStick:
                         prStickCrafted = true;
                         break;
-                    case (int)AllItems.Tree:
+                    case (int)AllItems.Log:
                         pickupTree = true;
                         break;
                 }
@@ -415,7 +415,7 @@ public class TutorialCore : MonoBehaviour
     IEnumerator TeachMeAttackLion()
     {
         InterfaceController.Instance._playerControls.touchPad.SetActive(false);
-        EquipSystem.Instance.EquipItemFromSave((int)AllItems.Axe);
+        EquipSystem.Instance.EquipItemFromSave((int)AllItems.MakeshiftStoneAxe);
         Camera.main.transform.parent.LookAt(lionScr.transform);
         GameCanvas.SetActive(false);
         if (targetsForCam_0.Length > 0)

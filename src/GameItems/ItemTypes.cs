@@ -54,6 +54,7 @@ namespace GameItems
         /// SpawnSpot is 7 while Construction is 4, so 5 and 6 name no member.
         /// </summary>
         SpawnSpot = 7,
+        NotAction = 8,
     }
 
     public enum SourceType

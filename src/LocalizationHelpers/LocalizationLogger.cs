@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GALMEZA.Patterns.Base;
+using static GALMEZA.Patterns.Base;
 using System.IO;
 
 namespace LocalizationHelpers{

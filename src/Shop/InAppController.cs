@@ -68,13 +68,13 @@ namespace Shop
                 case ResultType.Success:
                     Debug.Log(("You have successfully purchased " + result.model.ID));
 
-                    TipsController.Instance.SetTip(Localization.GetTip("Success! Coins bought"), TipType.Simple);
+                    Core.UI.TipsController.Instance.SetTip(Localization.GetTip("Success! Coins bought"), TipType.Simple);
 
                     break;
                 case ResultType.Error:
                     Debug.Log(("You could not purchase " + result.model.ID));
 
-                    TipsController.Instance.SetTip(Localization.GetTip("Something is wrong. Payment canceled."), TipType.Simple);
+                    Core.UI.TipsController.Instance.SetTip(Localization.GetTip("Something is wrong. Payment canceled."), TipType.Simple);
 
                     break;
             }

@@ -188,7 +188,7 @@ namespace Survival.Minions
 
             switch (creep)
             {
-                case Creeps.Fox:
+                case Creeps.FoxCompanion:
                     buyThisPanel.SetActive(false);
                     break;
             }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: Application (paths, platform, quit, logMessageReceived, legacy level loading).
+// Stand-in for Unity's engine: Application (paths, platform, network reachability, quit, logMessageReceived, legacy level loading).
 using System;
 using System.Globalization;
 using System.IO;
@@ -6,6 +6,8 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
+
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -30,6 +32,16 @@ namespace UnityEngine
         public static string identifier { get { return "com.DefaultCompany.Game"; } }
         public static string version { get { return "1.0"; } }
         public static int targetFrameRate { get; set; } = -1;
+
+        // The network is what GAME_HOST_MAP maps: with no host mapped every request fails, as on a device that is offline.
+        public static NetworkReachability internetReachability
+        {
+            get
+            {
+                return string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HOST_MAP"))
+                    ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+        }
 
         public static SystemLanguage systemLanguage
         {

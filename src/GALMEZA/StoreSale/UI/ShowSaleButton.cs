@@ -2,6 +2,7 @@ namespace GALMEZA.StoreSale.UI
 {
     using UnityEngine;
     using UnityEngine.UI;
+    using Shop;
 
     public class ShowSaleButton : MonoBehaviour
     {

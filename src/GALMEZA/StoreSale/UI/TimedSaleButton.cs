@@ -3,6 +3,7 @@ namespace GALMEZA.StoreSale.UI
     using System.Collections;
     using UnityEngine;
     using UnityEngine.UI;
+    using Shop;
 
     public class TimedSaleButton : ShowSaleButton
     {

@@ -13,7 +13,7 @@ namespace GALMEZA.Services.Push.Behaviors
                 return;
             }
 
-            Services.Push.Additional.PushUtility.SetSilent(ref fireTime);
+            PushUtility.SetSilent(ref fireTime);
 
             var delay = (int)(fireTime - DateTime.Now).TotalSeconds;
         }

@@ -1,0 +1,11 @@
+namespace Advertise
+{
+    /// <summary>
+    /// Kinds of ads MyAdsManager shows.
+    /// </summary>
+    public enum eMyAdsTypes
+    {
+        eInterstitial,
+        RewardedVideo,
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Craft tabs of InterfaceController.SetActiveTab, by their index.
+/// </summary>
+public enum panelCraftType
+{
+    craftItems
+}
