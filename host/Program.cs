@@ -24,6 +24,7 @@ public static class GameHost
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-data"));
         SceneTable.Register();
         UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("ContentManager", UnityEngine.SceneManagement.LoadSceneMode.Additive);
         EngineHost.Frame();
     }
 
@@ -60,6 +61,10 @@ public static class GameHost
         {
             output.WriteLine("bad arguments; " + Help);
             return true;
+        }
+        catch (TargetInvocationException e)
+        {
+            Debug.LogException(e.InnerException ?? e);   // as the player's event system logs a handler's exception
         }
         EngineHost.Frame();
         return true;
@@ -98,7 +103,8 @@ public static class GameHost
         var button = go.GetComponent<UnityEngine.UI.Button>();
         if (button == null) return "no Button on " + path;
         if (!button.isActiveAndEnabled || !button.interactable) return path + " is not active or not interactable";
-        button.onClick.Invoke();
+        try { button.onClick.Invoke(); }
+        catch (Exception e) { Debug.LogException(e); }
         return "pressed " + path;
     }
 

@@ -80,6 +80,7 @@ public static class BalanceManager
     }
 
     private static List<Resource> _shopBalance;
+    private static bool _shopBalanceLoading;
     public static List<Resource> ShopBalance
     {
         get
@@ -92,8 +93,9 @@ public static class BalanceManager
             {
                 _shopBalance = shops;
             }
-            else
+            else if (!_shopBalanceLoading)
             {
+                _shopBalanceLoading = true;   // the StreamingAssets copy loads once; the getter answers null until then
                 ContentManager.Instance.StartCoroutine(GALMEZA.Patterns.Base.GetFileInStreamingAssets(Application.streamingAssetsPath + "/_shop.xml", (data) =>
                 {
                     _shopBalance = GALMEZA.Patterns.Base.XmlSerial.GetObjectFromXML<List<Resource>>(data);
@@ -103,6 +105,8 @@ public static class BalanceManager
                     Debug.LogWarning("ShopBalance not found");
                 }
             }
+            if (_shopBalance == null)
+                return null;
             for (int i = 0; i < _shopBalance.Count; i++)
             {
                 Debug.Log("###:S:" + _shopBalance[i].Name);

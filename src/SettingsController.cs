@@ -88,7 +88,7 @@ public class SettingsController : MonoBehaviour {
 	}
 
 	void OnDisable(){
-
+		if (InterfaceController.Instance)
 		InterfaceController.Instance.onSetActiveInterfacePanel -=ActivateCamera;
 	}
 

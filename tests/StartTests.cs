@@ -1,17 +1,31 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+// The engine stand-in is one static player loop: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class StartTests
 {
-    [Fact]
-    public void BootsTheMainMenuThroughTheSceneTableAndRunsFrames()
+    // A fresh data folder and engine, the host's boot (MainMenu), and the exceptions logged from then on.
+    public static List<string> Boot()
     {
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", Directory.CreateTempSubdirectory("game-data").FullName);
         EngineHost.Reset();
+        PlayerPrefs.DeleteAll();
+        var exceptions = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
         GameHost.Boot();
+        return exceptions;
+    }
+
+    [Fact]
+    public void BootsTheMainMenuThroughTheSceneTableAndRunsFrames()
+    {
+        var exceptions = Boot();
         var output = new StringWriter();
 
         GameHost.Run(new StringReader("frames 100\n\nstate\nquit\n"), output);
@@ -19,6 +33,24 @@ public class StartTests
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.True(Time.frameCount >= 101);
         Assert.Contains("UIMenuEventManager [UIMenuEventManager]", output.ToString());
+        Assert.Contains("ContentManager [ContentManager]", output.ToString());
         Assert.Contains("empty command", output.ToString());
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void NewGameFromTheMainMenuGoesThroughTheLoadingSceneIntoTheGameScene()
+    {
+        var exceptions = Boot();
+        var output = new StringWriter();
+
+        GameHost.Run(new StringReader("frames 20\nclick LevelLoader.NewGame GameScene\nframes 100\nstate\nquit\n"), output);
+
+        Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
+        Assert.False(SceneManager.GetSceneByName("loadingScene").isLoaded);
+        Assert.True(MySingleton.isNewGame);
+        Assert.Contains("Player(Clone) [PlayerStats", output.ToString());
+        Assert.NotNull(PlayerStats.instance);
+        Assert.Empty(exceptions);
     }
 }

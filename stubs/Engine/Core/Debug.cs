@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine: Debug logging (one line each on Console.Out) and LogType.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -12,7 +13,9 @@ namespace UnityEngine
         public static void LogError(object message) { Write(LogType.Error, message, null); }
         public static void LogException(Exception exception)
         {
-            Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace);
+            // the message and, as Unity's console shows, where it was thrown (the first frames)
+            string at = string.Join(" ", (exception.StackTrace ?? "").Split('\n').Select(l => l.Trim()).Where(l => !l.StartsWith("at System.Reflection")).Take(3));
+            Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message + (at.Length > 0 ? " " + at : ""), exception.StackTrace);
         }
         public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
         public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }

@@ -21,6 +21,15 @@ namespace UnityEngine
         /// <summary>Scene table: `build` creates the scene's GameObjects; scenes get build indices in registration order.</summary>
         public static void RegisterScene(string name, Action build) { SceneManager.Register(name, build); }
 
+        /// <summary>Builds a prefab template, as Resources does from a .prefab file: what `build` creates is never run by the loop and is copied by Instantiate.</summary>
+        public static GameObject Template(Func<GameObject> build)
+        {
+            bool was = s_CreatingTemplate;
+            s_CreatingTemplate = true;
+            try { return build(); }
+            finally { s_CreatingTemplate = was; }
+        }
+
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
         /// <summary>One player-loop frame.</summary>
