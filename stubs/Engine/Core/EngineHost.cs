@@ -41,6 +41,7 @@ namespace UnityEngine
                 Time.Advance(FrameStep);
                 RunStarts();
                 RunPass("FixedUpdate");
+                Physics.SendTriggerMessages();
                 RunPass("Update");
                 RunInvokes();
                 RunCoroutines(false);

@@ -18,7 +18,7 @@ namespace UnityEngine
         public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
     }
 
-    public static class Physics
+    public static partial class Physics
     {
         public const int AllLayers = ~0;
         const int DefaultRaycastLayers = ~(1 << 2); // every layer but "Ignore Raycast"
