@@ -82,6 +82,17 @@ public static class GameHost
         int given = arg == null ? 0 : 1;
         MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(q => q.IsOptional));
+        // the inspector's part, for the editor tools: a [ContextMenu] item of the component whatever its access, or a
+        // serialized bool ticked as its checkbox is (the component acts on it in its next Update)
+        string member = target.Substring(dot + 1);
+        method = method ?? type.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
+            .FirstOrDefault(m => m.Name == member && m.IsDefined(typeof(ContextMenuAttribute)) && m.GetParameters().Length == 0);
+        FieldInfo toggle = type.GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (method == null && toggle != null && toggle.FieldType == typeof(bool) && (toggle.IsPublic || toggle.IsDefined(typeof(SerializeField))))
+        {
+            toggle.SetValue(component, true);
+            return "ticked " + target;
+        }
         if (method == null) return "no handler " + target;
         ParameterInfo[] ps = method.GetParameters();
         object[] values = ps.Select(q => Type.Missing).ToArray();    // Type.Missing: the parameter's default

@@ -40,7 +40,7 @@ public class SpawnForID : MonoBehaviour {
 		List<SpawnRecord> list = new List<SpawnRecord>();
 		SpawnRecord record= new SpawnRecord();
 
-		list.Add(new SpawnRecord());
+		list.AddRange(SpawnRecords);
 
 
 		XmlSerial.WriteXml<List<SpawnRecord>>(fullPath, list, false);

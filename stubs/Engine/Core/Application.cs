@@ -61,7 +61,10 @@ namespace UnityEngine
         public static void Quit() { EngineHost.QuitRequested = true; }
         public static void CaptureScreenshot(string filename, int superSize)
         {
-            Debug.Log("Application.CaptureScreenshot: " + filename + " (nothing is rendered in the stand-in)");
+            // nothing is rendered in the stand-in: the shot is a blank image of the screen's size times superSize
+            int k = Math.Max(1, superSize);
+            File.WriteAllBytes(filename, new Texture2D(Screen.width * k, Screen.height * k).EncodeToPNG());
+            Debug.Log("Application.CaptureScreenshot: " + filename + " (blank: nothing is rendered in the stand-in)");
         }
 
         // legacy level API, handed on to SceneManager

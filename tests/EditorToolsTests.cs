@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The editor tools are in no scene a player reaches: each test builds the tool's object, as it stands in the editor's
+// scene, and runs its action through the host's click (the inspector's checkbox or context-menu item).
+public class EditorToolsTests
+{
+    static string Click(string command)
+    {
+        var output = new StringWriter();
+        GameHost.Execute(command, output);
+        return output.ToString();
+    }
+
+    static void SetField(object owner, string name, object value)
+    {
+        owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(owner, value);
+    }
+
+    [Fact]
+    public void ScreenShoterWritesAShotAndAFrontAndASideShotOfEachObjectShownAlone()
+    {
+        var exceptions = StartTests.Boot();
+        var shoter = new GameObject("ScreenShoter").AddComponent<ScreenShoter>();
+        GameObject a = new GameObject("Axe"), b = new GameObject("Bow");
+        shoter.objts = new[] { a, b };
+        Camera front = new GameObject("Front").AddComponent<Camera>(), side = new GameObject("Side").AddComponent<Camera>();
+        SetField(shoter, "frontCamera", front);
+        SetField(shoter, "sideCamera", side);
+
+        Assert.Equal("ticked ScreenShoter.ShotThis\n", Click("click ScreenShoter.ShotThis").Replace("\r", ""));
+        Click("click ScreenShoter.Capture");
+        EngineHost.Frames(250);   // a second before each of the four shots
+
+        string dir = Application.persistentDataPath;
+        foreach (string shot in new[] { "ShotThis0", "Axefront", "Axeside", "Bowfront", "Bowside" })
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(Path.Combine(dir, shot + ".PNG")).Take(4));
+        Assert.False(a.activeSelf);
+        Assert.True(b.activeSelf);
+        Assert.True(side.enabled && !front.enabled);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void TextureResizerResizesEachTextureToTheMultipleOfFourOfItsOwnSides()
+    {
+        var exceptions = StartTests.Boot();
+        var resizer = new GameObject("TextureResizer").AddComponent<TextureResizer>();
+        resizer.textures = new[] { new Texture2D(10, 6), new Texture2D(8, 14) };
+
+        Click("click TextureResizer.resize");
+
+        Assert.Equal(new[] { 12, 8, 8, 16 }, resizer.textures.SelectMany(t => new[] { t.width, t.height }));
+        Assert.All(resizer.textures, t => Assert.Equal(TextureFormat.ETC2_RGBA8, t.format));
+        Assert.False(resizer.resize);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void SpawnForIdSavesItsSpawnPointsAndLoadsThemBack()
+    {
+        var exceptions = StartTests.Boot();
+        var spawns = new GameObject("SpawnForID").AddComponent<SpawnForID>();
+        spawns.SpawnRecords = new List<SpawnRecord> { new SpawnRecord { Id = 3, X = 1f, Y = 2f, Z = 3f } };
+        EngineHost.Frame();   // Start: no file yet, so it saves the records
+        spawns.SpawnRecords.Add(new SpawnRecord { Id = 7, X = -4f, Y = 0.5f, Z = 9f });
+        Click("click SpawnForID.Save");
+
+        var other = new GameObject("Other").AddComponent<SpawnForID>();
+        other.SpawnRecords = new List<SpawnRecord>();
+        EngineHost.Frame();   // Start: the file exists, so the empty table does not replace it
+        spawns.SpawnRecords = null;
+        Click("click SpawnForID.LoadSpawnTable");
+
+        Assert.Equal(new[] { 3, 7 }, spawns.SpawnRecords.Select(r => r.Id));
+        Assert.Equal(new Vector3(-4f, 0.5f, 9f), spawns.SpawnRecords[1].spawnPoint);
+        Assert.Empty(exceptions);
+    }
+}
