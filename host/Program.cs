@@ -78,10 +78,17 @@ public static class GameHost
         if (dot < 0) return "click takes Component.Method";
         Type type = SceneTable.Find(target.Substring(0, dot));
         var component = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
+        if (type == null)   // an active object of that name: its component that has the handler
+        {
+            GameObject go = EngineHost.Objects.FirstOrDefault(g => g.name == target.Substring(0, dot) && g.activeInHierarchy);
+            component = go == null ? null : go.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().GetMethods().Any(m => m.Name == target.Substring(dot + 1)));
+            type = component == null ? null : component.GetType();
+        }
         if (component == null) return "no live " + target.Substring(0, dot);
         int given = arg == null ? 0 : 1;
         MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
-            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(q => q.IsOptional));
+            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(q => q.IsOptional)
+                && (given == 0 || m.GetParameters()[0].ParameterType.IsPrimitive || m.GetParameters()[0].ParameterType.IsEnum || m.GetParameters()[0].ParameterType == typeof(string)));
         if (method == null) return "no handler " + target;
         ParameterInfo[] ps = method.GetParameters();
         object[] values = ps.Select(q => Type.Missing).ToArray();    // Type.Missing: the parameter's default
@@ -118,8 +125,11 @@ public static class GameHost
         {
             var names = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
             s.AppendLine("  " + PathOf(go.transform) + " [" + string.Join(", ", names) + "]");
+            if (go.CompareTag("Player")) s.AppendLine("    position: " + go.transform.position);
             foreach (var text in go.GetComponents<UnityEngine.UI.Text>())
                 if (!string.IsNullOrEmpty(text.text)) s.AppendLine("    text: " + text.text);
+            foreach (var toggle in go.GetComponents<UnityEngine.UI.Toggle>()) s.AppendLine("    toggle: " + (toggle.isOn ? "on" : "off"));
+            foreach (var slider in go.GetComponents<UnityEngine.UI.Slider>()) s.AppendLine("    slider: " + slider.value);
         }
         return s.ToString();
     }

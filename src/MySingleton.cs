@@ -56,8 +56,6 @@ public class MySingleton : MonoBehaviour
 
     void Awake()
     {
-        PlayerPrefs.SetInt("ShowRateUs", 1);
-
         MyAdsManager manager = MyAdsManager.Instance;
         Debug.Log("TTT:"+manager.name);
 

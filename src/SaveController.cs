@@ -138,12 +138,6 @@ public class SaveController : MonoBehaviour
         PlayerStats.instance.Eat.CurrentValue    = (int)GetKey<float>("Eat", GlobalSaveId);
         PlayerStats.instance.Warm.CurrentValue   = (int)GetKey<float>("Warm", GlobalSaveId);
         PlayerStats.instance.LoadWaterValue((int)GetKey<float>("Water", GlobalSaveId));
-        if (PlayerStats.instance.Health.CurrentValue == 0)
-        {
-            PlayerStats.instance.SetDefaultPosition();
-            PlayerStats.instance.SetDefaultStats();
-        }
-
         if (HasKey("DAY_TIME", GlobalSaveId))
         {
             SunController.Instance.SetDayTime(GetKey<float>("DAY_TIME", GlobalSaveId));
@@ -155,6 +149,11 @@ public class SaveController : MonoBehaviour
             PlayerStats.instance.spawnPlace = spawnSpot;
         else
             Debug.LogError("Spawn Spot Lost");
+        if (PlayerStats.instance.Health.CurrentValue == 0)
+        {
+            PlayerStats.instance.SetDefaultPosition();
+            PlayerStats.instance.SetDefaultStats();
+        }
 
         LoadLocation();
 

@@ -133,16 +133,16 @@ public class SettingsController : MonoBehaviour {
 	}
 
 	public  void  SetFog(Toggle togle){
-		SetFog(togle.isOn, GameWater.IsUnderWater);
+		SetFog(togle.isOn);
 	}
 
 	public void SetFog(bool state){
+		ss.Fog=state;
 		SetFog(state, GameWater.IsUnderWater);
 	}
 
 	public  void  SetFog(bool state, bool isUnderWater){
-		ss.Fog=state;
-		RenderSettings.fog=state;
+		RenderSettings.fog=isUnderWater || (state && ss.Fog);
 	}
 
 	public void SetCamerasEnable(bool state){

@@ -110,11 +110,21 @@ namespace UnityEngine
                 {
                     Type t = FindType(line);
                     if (t == null) Debug.LogWarning("Prefab '" + name + "': component type '" + line + "' not found");
-                    else go.AddComponent(t);
+                    else EmptyArrays(go.AddComponent(t));
                 }
                 return go;
             }
             finally { EngineHost.s_CreatingTemplate = was; }
+        }
+
+        // as Unity deserializes a prefab: its components' serialized arrays and lists are empty, never null
+        static void EmptyArrays(Component c)
+        {
+            for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && f.GetValue(c) == null
+                        && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                        f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
         }
 
         internal static Type FindType(string name)
