@@ -115,7 +115,7 @@ public class LocationManager : MonoBehaviour
     }
     void UnloadScenes()
     {
-        for (int i = 0; i < scenesToRemove.Count; i++)
+        for (int i = scenesToRemove.Count - 1; i >= 0; i--)
         {
             if (SceneManager.GetSceneByName(scenesToRemove[i]).isLoaded)
                 SceneManager.UnloadScene(scenesToRemove[i]);

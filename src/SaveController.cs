@@ -65,6 +65,7 @@ public class SaveController : MonoBehaviour
             foreach (GameObject item in activate) item.SetActive(true);
         }
         else LoadAll();
+        if (levelLoaded != null) levelLoaded();
 
         StartCoroutine(SaveEnumerator(saveRate));
     }

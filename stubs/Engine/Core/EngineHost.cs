@@ -86,7 +86,7 @@ namespace UnityEngine
             // a non-public `static void Reset()`, found here once by reflection (the game's own classes are left alone)
             if (s_StandInResets == null)
                 s_StandInResets = typeof(EngineHost).Assembly.GetTypes()
-                    .Where(t => t.Namespace != null && t.Namespace.StartsWith("UnityEngine") && t != typeof(EngineHost) && t != typeof(Time) && t != typeof(SceneManager) && t != typeof(Resources) && t != typeof(Application) && !t.ContainsGenericParameters)
+                    .Where(t => t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "AssetBundles") && t != typeof(EngineHost) && t != typeof(Time) && t != typeof(SceneManager) && t != typeof(Resources) && t != typeof(Application) && !t.ContainsGenericParameters)
                     .Select(t => t.GetMethod("Reset", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null))
                     .Where(m => m != null && m.ReturnType == typeof(void)).ToArray();
             foreach (MethodInfo m in s_StandInResets) Invoke(null, m, null);

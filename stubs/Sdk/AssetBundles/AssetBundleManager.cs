@@ -26,6 +26,15 @@ namespace AssetBundles
         // Each frame while a bundle downloads: its name (no web request is exposed, so null and size 0); once when all are in: "".
         public static event Action<string, UnityWebRequest, int> DownloadingAsset = delegate { };
 
+        // A new run of the app (EngineHost.Reset): nothing downloaded, no manifest, no listeners.
+        static void Reset()
+        {
+            loaded.Clear(); loading.Clear(); errors.Clear();
+            driver = null; wasDownloading = false; atleastOne = false;
+            AssetBundleManifestObject = null; BaseDownloadingURL = "";
+            DownloadingAsset = delegate { };
+        }
+
         static string Key(string bundleName) { return (bundleName ?? "").ToLowerInvariant(); }
 
         public static void SetSourceAssetBundleURL(string absolutePath)
