@@ -182,8 +182,6 @@ public static class BalanceManager
                 _shopBalance[i].Name = _shopBalance[i].Name.Replace("Clean Bone", "干净的骨头");
                 _shopBalance[i].Name = _shopBalance[i].Name.Replace("Roof Tile", "屋瓦");
                 _shopBalance[i].Name = _shopBalance[i].Name.Replace("Omni-Purpose Workbench", "万能工作台");
-                _shopBalance[i].Name = _shopBalance[i].Name.Replace("LionCompanion", "狮子座");
-                _shopBalance[i].Name = _shopBalance[i].Name.Replace("JumboCompanion", "大型公司");
                 _shopBalance[i].Name = _shopBalance[i].Name.Replace("Meat", "肉");
                 _shopBalance[i].Name = _shopBalance[i].Name.Replace("Apple", "苹果");
                 _shopBalance[i].Name = _shopBalance[i].Name.Replace("Mushroom", "蘑菇");

@@ -142,7 +142,7 @@ public partial class ShopManager : MonoBehaviour
     RectTransform FindTransform(int index)
     {
         var rTransforms = new List<RectTransform>(_transorms);        
-        if (rTransforms.Count != _shops.Count)
+        if (index >= rTransforms.Count)
         {
             if (_popupTransform == null)
             {
@@ -157,7 +157,7 @@ public partial class ShopManager : MonoBehaviour
                 _popupTransform.position = Vector3.zero;
                 _popupTransform.rotation = Quaternion.identity;
             }
-            rTransforms.Insert(index, _popupTransform);
+            return _popupTransform;
         }
         return rTransforms[index];
     }
@@ -360,6 +360,7 @@ public partial class ShopManager : MonoBehaviour {
 			t.localScale = Vector3.one;
 			t.rotation = Quaternion.identity;
 			t.GetComponent<ShopItem>().Init(model);
+			_products.Add(t.GetComponent<ShopItem>());
 		}
 	}
 

@@ -39,19 +39,21 @@ public class MyAdsManager : SingletonMonoBehaviour<MyAdsManager>
     /// </summary>
     public void ShowAds(eMyAdsTypes type, string placementID)
     {
-        bool isShown = false;
-
-        if (IsAdsAvailable(type, placementID))
-        {
-            Advertisement.Show(placementID);
-            ShowResult result = Advertisement.NextResult;
-            isShown = type == eMyAdsTypes.RewardedVideo ? result == ShowResult.Finished : result != ShowResult.Failed;
-        }
-        else
+        if (!IsAdsAvailable(type, placementID))
         {
             Debug.Log("MyAdsManager: no ad ready for " + placementID);
+            Report(type, false);
+            return;
         }
 
+        Advertisement.Show(placementID, new ShowOptions
+        {
+            resultCallback = result => Report(type, type == eMyAdsTypes.RewardedVideo ? result == ShowResult.Finished : result != ShowResult.Failed)
+        });
+    }
+
+    private void Report(eMyAdsTypes type, bool isShown)
+    {
         if (_callback != null)
             _callback(type, isShown);
     }

@@ -149,7 +149,7 @@ namespace Survival.Minions
             reset = null;
         }
 
-        void BuyThis()
+        public void BuyThis()
         {
             // Free pet case.
             if (cost == 0)
@@ -190,6 +190,7 @@ namespace Survival.Minions
             {
                 case Creeps.FoxCompanion:
                     buyThisPanel.SetActive(false);
+                    GALMEZA.Patterns.Singleton<MinionsManager>.Instance.AddCreep(creep);
                     break;
             }
         }

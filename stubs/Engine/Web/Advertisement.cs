@@ -8,6 +8,8 @@ namespace UnityEngine.Advertisements
         /// <summary>Host-facing (not Unity API): the result every shown ad reports. Default Finished.</summary>
         public static ShowResult NextResult = ShowResult.Finished;
 
+        static void Reset() { NextResult = ShowResult.Finished; }
+
         public static bool isSupported { get { return true; } }
         public static bool isInitialized { get; private set; }
         public static string gameId { get; private set; }
@@ -20,10 +22,22 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady(string placementId) { return isInitialized; }
 
-        // The game calls Show without a callback: the ad is shown at once and its result is only logged.
+        // The ad is shown at once; its result is logged and handed to the options' callback.
         public static void Show(string placementId)
         {
-            Debug.Log("Advertisement.Show(" + placementId + "): " + NextResult);
+            Show(placementId, null);
         }
+
+        public static void Show(string placementId, ShowOptions showOptions)
+        {
+            Debug.Log("Advertisement.Show(" + placementId + "): " + NextResult);
+            if (showOptions != null && showOptions.resultCallback != null)
+                showOptions.resultCallback(NextResult);
+        }
+    }
+
+    public class ShowOptions
+    {
+        public System.Action<ShowResult> resultCallback { get; set; }
     }
 }

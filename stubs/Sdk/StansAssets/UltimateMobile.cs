@@ -1,4 +1,4 @@
-// Stand-in for Stan's Assets Ultimate Mobile in-app purchases (UM_*) and Google Play billing templates: the store answers unpaid, a purchase fails and nothing is owned.
+// Stand-in for Stan's Assets Ultimate Mobile in-app purchases (UM_*) and Google Play billing templates: the store answers unpaid, a purchase fails and nothing is owned (only a payment set by test code pays).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -39,8 +39,12 @@ public class GoogleProductTemplate
 
 public class UM_InAppClient
 {
-    // Owned products: only a successful purchase would add one, and the stand-in's purchases fail.
+    // Owned products: only a paid purchase of a product that is not consumed adds one.
     readonly HashSet<string> owned = new HashSet<string>();
+
+    // Host-facing (not the plugin's API): the payment a purchase goes through, product id -> paid. None is set, so every
+    // purchase is unpaid; only test code sets one.
+    public Func<string, bool> Payment;
 
     public event Action<UM_PurchaseResult> OnPurchaseFinished = delegate { };
 
@@ -49,9 +53,11 @@ public class UM_InAppClient
 
     public void Purchase(string productId)
     {
-        Debug.Log("[UM_InApp] purchase of " + productId + " failed: store answers unpaid");
         UM_InAppProduct product = UM_InAppPurchaseManager.GetProductById(productId) ?? new UM_InAppProduct { id = productId };
-        OnPurchaseFinished(new UM_PurchaseResult { product = product, isSuccess = false });
+        bool paid = Payment != null && Payment(productId);
+        Debug.Log("[UM_InApp] purchase of " + productId + (paid ? " paid" : " failed: store answers unpaid"));
+        if (paid && !product.IsConsumable) owned.Add(productId);
+        OnPurchaseFinished(new UM_PurchaseResult { product = product, isSuccess = paid });
     }
 }
 
@@ -59,8 +65,21 @@ public static class UM_InAppPurchaseManager
 {
     static readonly UM_InAppClient s_client = new UM_InAppClient();
 
-    // Host-facing (stands in for the products listed in the plugin's settings asset): the catalogue GetProductById reads.
-    public static readonly List<UM_InAppProduct> InAppProducts = new List<UM_InAppProduct>();
+    static List<UM_InAppProduct> s_products;
+
+    // The products listed in the plugin's settings asset, here the JSON list Resources/InAppProducts.txt.
+    public static List<UM_InAppProduct> InAppProducts
+    {
+        get
+        {
+            if (s_products == null)
+            {
+                TextAsset settings = Resources.Load<TextAsset>("InAppProducts");
+                s_products = settings == null ? new List<UM_InAppProduct>() : Newtonsoft.Json.JsonConvert.DeserializeObject<List<UM_InAppProduct>>(settings.text);
+            }
+            return s_products;
+        }
+    }
 
     public static UM_InAppClient Client { get { return s_client; } }
 
