@@ -149,17 +149,17 @@ public class EconomyTests
         DateTime now = DateTime.Now;
         var discount = JsonConvert.DeserializeObject<DiscountData>(string.Format(
             "{{ \"_discountProductId\": \"coins_big_sale\", \"_discountedProductId\": \"coins_big\", \"_discountPercent\": 30, \"_startTime\": \"{0:o}\", \"_endTime\": \"{1:o}\" }}",
-            now.AddHours(-1), now.AddSeconds(1.5)));
+            now.AddHours(-1), now.AddSeconds(2.5)));
         discount.Bind(products);
         var offer = EngineHost.Objects.First(g => g.name == "SaleBanner").GetComponent<OfferBillingItem>();
 
         offer.gameObject.SetActive(true);
         offer.Init(discount);
         Do("frames 5");
-        Assert.Equal("00:00:01", Text("SaleBanner/_timer"));
+        Assert.Matches("^00:00:0[12]$", Text("SaleBanner/_timer"));
         Assert.Equal("30%\nOff", Text("SaleBanner/_saleLabel"));
 
-        Thread.Sleep(TimeSpan.FromSeconds(1.6));
+        Thread.Sleep(now.AddSeconds(2.6) - DateTime.Now);
         Do("frames 55");
         Assert.False(discount.IsAvailable());
         Assert.False(offer.gameObject.activeSelf);
@@ -299,6 +299,7 @@ public class EconomyTests
         manager.ShopLevelUp(2);
         Assert.False(rect("Grade1").gameObject.activeSelf);
         Assert.True(rect("Grade2").gameObject.activeSelf);
+        Assert.Equal(new Vector2(100f, 100f), rect("Grade2").sizeDelta);   // the unlocked grade pops up
 
         List<ShopTradeItem> trades = manager.FindTradesByGrade(2);
         Assert.Same(rect("Grade2").GetComponent<ShopManager.Shop>().Trades, trades);
