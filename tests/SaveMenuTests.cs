@@ -46,6 +46,7 @@ public class SaveMenuTests
     static void Restart()
     {
         EngineHost.Reset();
+        StartTests.DropDeadHandlers();
         GameHost.Boot();
     }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -15,11 +17,22 @@ public class StartTests
     {
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", Directory.CreateTempSubdirectory("game-data").FullName);
         EngineHost.Reset();
+        DropDeadHandlers();
         PlayerPrefs.DeleteAll();
         var exceptions = new List<string>();
         Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
         GameHost.Boot();
         return exceptions;
+    }
+
+    // A restart of the game is a new process: the handlers that the game's static events held for the objects that
+    // EngineHost.Reset destroyed go with them (handlers of live objects and plain delegates stay).
+    public static void DropDeadHandlers()
+    {
+        foreach (Type t in typeof(GameVersion).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && f.GetValue(null) is Delegate d)
+                    f.SetValue(null, Delegate.Combine(d.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
     }
 
     [Fact]
