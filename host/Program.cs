@@ -9,7 +9,7 @@ using UnityEngine;
 
 public static class GameHost
 {
-    const string Help = "commands: click Component.Method [arg] | press Path | axis Name value | button Name down|up | frames N | state | quit";
+    const string Help = "commands: click Component.Method [arg] | press Path | axis Name value | button Name down|up | mouse down|move|up X Y | frames N | state | quit";
 
     public static int Main(string[] args)
     {
@@ -52,6 +52,7 @@ public static class GameHost
                 case "state": output.Write(State()); return true;
                 case "axis": Input.SetAxis(words[1], float.Parse(words[2])); break;
                 case "button": Input.SetButton(words[1], words[2] == "down"); break;
+                case "mouse": Mouse(words[1], float.Parse(words[2]), float.Parse(words[3])); break;
                 case "click": output.WriteLine(Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null)); break;
                 case "press": output.WriteLine(Press(string.Join(" ", words.Skip(1)))); break;
                 default: output.WriteLine("unknown command '" + words[0] + "'; " + Help); return true;
@@ -68,6 +69,13 @@ public static class GameHost
         }
         EngineHost.Frame();
         return true;
+    }
+
+    // The pointer (a touch on the screen): moves to the pixel, then presses or lifts the first button there.
+    static void Mouse(string action, float x, float y)
+    {
+        Input.mousePosition = new Vector3(x, y, 0f);
+        if (action != "move") Input.SetMouseButton(0, action == "down");
     }
 
     // Calls a public handler on the live component, as a UI button's persistent call does; the handler's

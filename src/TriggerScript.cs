@@ -34,6 +34,7 @@ public class TriggerScript : MonoBehaviour {
             { TriggerType.TutorialCrouch, crouch},
             { TriggerType.TutorialBucket, bucket},
             { TriggerType.TutorialRockFall, rockFall},
+            { TriggerType.CubeEnter, cubeEnter},
             { TriggerType.LionAgression, lionAgression},
         };
 

@@ -60,7 +60,7 @@ public class TutorialSystem : MonoBehaviour {
 
     public void NextStep(int i) {
 
-        if (step >= panels.Length - 1) return;
+        if (step >= panels.Length) return;
         else step += i;
 
         foreach (GameObject go in panels) {

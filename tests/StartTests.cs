@@ -49,7 +49,7 @@ public class StartTests
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.False(SceneManager.GetSceneByName("loadingScene").isLoaded);
         Assert.True(MySingleton.isNewGame);
-        Assert.Contains("Player(Clone) [PlayerStats", output.ToString());
+        Assert.Contains("PlayerRig(Clone)/Player [PlayerStats", output.ToString());
         Assert.NotNull(PlayerStats.instance);
         Assert.Empty(exceptions);
     }

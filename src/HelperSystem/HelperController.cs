@@ -21,6 +21,7 @@ namespace HelperSystem
         private const string GAME_SCENE_NAME = "GameScene";
         private const string COMPLETED_KEY = "HelperCompletedMessages";
         private const float CHECK_INTERVAL = 0.5f;
+        private const string CONFIGURATION_PATH = "Helper/HelperConfiguration";
 
         private static readonly HelperMessageType[] TutorialMessages =
         {
@@ -86,6 +87,8 @@ namespace HelperSystem
 
         protected override void OnAwake()
         {
+            // the controller makes itself on first use, so its serialized configuration ships as a text asset
+            JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>(CONFIGURATION_PATH).text, this);
             EventListener = new HelperEventListener();
             AnalyticListener = new HelperAnalyticListener();
             LoadCompleted();

@@ -31,8 +31,8 @@ namespace HelperSystem.Actions {
 			HelperUtils.GetCanEquipItemsID(this._itemsToEquipIDCache);
 			var slots = GameObject.FindObjectsOfType<InventorySlot>();
 			for(int i = 0; i < slots.Length; i++) {
-				_inventorySlot = slots[i];
-				if(_inventorySlot.items != null && _inventorySlot.items[0] != null && this._itemsToEquipIDCache.Contains(_inventorySlot.items[0].id)) {
+				if(slots[i].items != null && slots[i].items[0] != null && this._itemsToEquipIDCache.Contains(slots[i].items[0].id)) {
+					_inventorySlot = slots[i];
 					if(_inventorySlot.transform.position.y >= 100f) {
 						break;
 					}

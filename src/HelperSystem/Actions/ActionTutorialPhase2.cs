@@ -44,7 +44,7 @@ namespace HelperSystem.Actions {
 
 			while (waitTimer > 0) {
 				waitTimer -= Time.deltaTime;
-				if (!Input.GetMouseButton (0) || Input.touchCount < 0) {
+				if (!Input.GetMouseButton (0) && Input.touchCount == 0) {
 					if (waitTimer > WAIT_TIME) {
 						waitTimer = WAIT_TIME;
 					}
