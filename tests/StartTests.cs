@@ -49,7 +49,7 @@ public class StartTests
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.False(SceneManager.GetSceneByName("loadingScene").isLoaded);
         Assert.True(MySingleton.isNewGame);
-        Assert.Contains("PlayerRig(Clone)/Player [PlayerStats", output.ToString());
+        Assert.Contains("NewGameCutscene [NewGameCutscene]", output.ToString());   // a new game starts with its cutscene (the player hidden)
         Assert.NotNull(PlayerStats.instance);
         Assert.Empty(exceptions);
     }

@@ -1,0 +1,223 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameUI.Comics;
+using GameUI.Helper;
+using HelperSystem;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// Tutorials, helper hints, the new-game cutscene and the comics, played through the host's commands.
+public class TutorialTests
+{
+    const string PlayerWhoFinishedTheTutorial = "TutorialPhase1,TutorialPhase2,TutorialPhase3,TutorialPhase4";
+
+    // The host's boot; the helper's self-made singletons start afresh, as in a new process.
+    static List<string> Boot()
+    {
+        var exceptions = StartTests.Boot();
+        foreach (var t in new[] { typeof(SingletonMonoBehaviour<HelperController>), typeof(SingletonMonoBehaviour<Core.ScenesHelper>) })
+            t.GetField("_isDestroyed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        return exceptions;
+    }
+
+    static string Play(params string[] commands)
+    {
+        var output = new StringWriter();
+        foreach (string c in commands) GameHost.Execute(c, output);
+        return output.ToString();
+    }
+
+    // The text of the helper's message on screen, or null.
+    static string Hint()
+    {
+        var view = Object.FindObjectOfType<HelperUIView>();
+        return view == null ? null : view.GetComponentInChildren<Text>().text;
+    }
+
+    static string Tip()
+    {
+        return TipsController.instance.GetComponentInChildren<Text>().text;
+    }
+
+    static string Report(HelperEventType e)
+    {
+        return "click GameUI.Helper.HelperUIReporter.ReportEvent " + (int)e;
+    }
+
+    [Fact]
+    public void ANewGameRunsTheCutsceneWhoseHintsATapADragAndTheUseButtonComplete()
+    {
+        var exceptions = Boot();
+
+        Play("frames 20", "click LevelLoader.NewGame GameScene", "frames 700");
+        Assert.True(SceneManager.GetSceneByName("NewGameCutscene").isLoaded);
+        Assert.False(PlayerStats.instance.gameObject.activeInHierarchy);
+        Assert.Equal("Slide the joystick to move.", Hint());
+
+        Play("mouse down 200 200", "mouse up 200 200", "frames 400");
+        Assert.True(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase1));
+        Play("frames 400");
+        Assert.Equal("Slide on the right side of the screen to look around.", Hint());
+
+        Play("mouse down 900 300", "frames 50", "mouse up 900 300", "frames 300");
+        Assert.Equal("Tap the action button to open the chest.", Hint());
+
+        Play("click UserControl.Use", "frames 300");
+        Assert.Equal("Well done! Now survive on the island.", Hint());
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(PlayerStats.instance.gameObject.activeInHierarchy);
+
+        Play("click GameUI.Helper.HelperUIView.Btn_close", "frames 5");
+        Assert.Null(Hint());
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(HelperController.Instance.IsTutorialCompleted);
+        Assert.Contains("TutorialPhase4", PlayerPrefs.GetString("HelperCompletedMessages"));
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void TheMovementHintWaitsForSevenMetresAndTheLookHintForTheFingerToLift()
+    {
+        var exceptions = Boot();
+        Play("frames 20", "click LevelLoader.NewGame GameScene", "frames 700", "mouse down 200 200", "mouse up 200 200");
+        Transform cutscenePlayer = Object.FindObjectOfType<Player_Scr>().transform;
+
+        cutscenePlayer.position += new Vector3(3f, 0f, 0f);
+        Play("frames 50");
+        Assert.False(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase1));
+        cutscenePlayer.position += new Vector3(5f, 0f, 0f);
+        Play("frames 5");
+        Assert.True(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase1));
+
+        Play("frames 500");
+        Assert.Equal("Slide on the right side of the screen to look around.", Hint());
+        Input.touchCount = 1;   // a finger on the screen, no mouse
+        Play("frames 200");
+        Assert.False(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase2));
+        Play("frames 60");
+        Assert.True(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase2));
+        Input.touchCount = 0;
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void AHintShowsWhenItsEventComesAndNeverAgainOnceCompleted()
+    {
+        var exceptions = Boot();
+        PlayerPrefs.SetString("HelperCompletedMessages", PlayerWhoFinishedTheTutorial);
+
+        Play("frames 20", "click LevelLoader.LoadLevelUnstatic GameScene", "frames 100", Report(HelperEventType.OpenInventory), "frames 80");
+        Assert.Equal("Tap an item to see what you can do with it.", Hint());
+        Assert.True(HelperController.Instance.IsComplete(HelperMessageType.OpenInventory));
+
+        Play("click GameUI.Helper.HelperUIView.Btn_close", Report(HelperEventType.OpenInventory), "frames 60");
+        Assert.Null(Hint());
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void AHintThatCompletesLinkedOnesShowsFirstAndTheLinkedOnesNever()
+    {
+        var exceptions = Boot();
+        PlayerPrefs.SetString("HelperCompletedMessages", PlayerWhoFinishedTheTutorial);
+
+        Play("frames 20", "click LevelLoader.LoadLevelUnstatic GameScene", "frames 100",
+            Report(HelperEventType.InventoryOpenWeapons), Report(HelperEventType.InventoryOpenEat), Report(HelperEventType.WorkbenchEatPlaced), "frames 80");
+        Assert.Equal("Cook food at the kitchen table.", Hint());
+
+        Play("click GameUI.Helper.HelperUIView.Btn_close", "frames 100");
+        Assert.Equal("Here are your weapons: tap one to equip it.", Hint());
+        Play("click GameUI.Helper.HelperUIView.Btn_close", "frames 60");
+        Assert.Null(Hint());
+        Assert.True(HelperController.Instance.IsComplete(HelperMessageType.InventoryOpenEat));
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void WithTheHelperDisabledNoHintShowsAfterTheTutorial()
+    {
+        var exceptions = Boot();
+        PlayerPrefs.SetString("HelperCompletedMessages", PlayerWhoFinishedTheTutorial);
+        Play("frames 20", "click LevelLoader.LoadLevelUnstatic GameScene", "frames 100");
+
+        JsonUtility.FromJsonOverwrite("{ \"_isHelperEnabled\": false }", HelperController.Instance);   // as the configuration would say
+        Play(Report(HelperEventType.OpenInventory), "frames 60");
+        Assert.Null(Hint());
+        Assert.False(HelperController.Instance.IsComplete(HelperMessageType.OpenInventory));
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void ComicSwipesTurnThePagesAndTheDotsFollowWhileShortOnesAreIgnored()
+    {
+        var exceptions = Boot();
+        Play("frames 20", "click LevelLoader.NewGame GameScene", "frames 50");
+        var comics = Object.FindObjectOfType<ComicsUIView>();
+        Toggle[] dots = Object.FindObjectOfType<ComicsPageUIController>().GetComponentsInChildren<Toggle>();
+        Assert.Equal(3, dots.Length);
+        Assert.True(dots[0].isOn);
+
+        Play("mouse down 700 300", "mouse move 300 300", "mouse up 300 300");
+        Assert.Equal(1, comics.CurrentSlideID);
+        Assert.True(dots[1].isOn);
+        Assert.Contains("Comics/Slide2 []", GameHost.State());
+        Assert.DoesNotContain("Comics/Slide1 []", GameHost.State());
+
+        Play("mouse down 300 300", "mouse move 350 300", "mouse up 350 300");
+        Assert.Equal(1, comics.CurrentSlideID);
+
+        Play("mouse down 300 300", "mouse move 700 300", "mouse up 700 300");
+        Assert.Equal(0, comics.CurrentSlideID);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void TheIslandTutorialAdvancesOnThePlayersActionsToTheGameScene()
+    {
+        var exceptions = Boot();
+        int cubeEntered = 0;
+        System.Action onCube = () => cubeEntered++;
+        TriggerScript.cubeEnter += onCube;
+
+        Play("frames 20", "click LevelLoader.NewGame TutorialEvolve", "frames 300");
+        Assert.Equal("Tap the action button to interact with environment.", Tip());
+        Play("click UserControl.Use", "frames 100");
+        Assert.Equal("Slide to move.", Tip());
+        Assert.True(cubeEntered > 0);
+        Play("axis Horizontal 1", "axis Vertical 1", "frames 60", "axis Horizontal 0", "axis Vertical 0");
+        Assert.Equal("Slide to Rotate.", Tip());
+        Play("axis MouseTouchX 1", "axis MouseTouchY 1", "frames 40", "axis MouseTouchX 0", "axis MouseTouchY 0", "frames 200");
+        Assert.Equal("Tap the enemy to attack.", Tip());
+        Assert.Equal(0.05f, Time.timeScale);
+        Play("click TutorialCreep_Scr.GetDamage 200", "frames 250");   // the lion, close by, takes the player's blows
+        Assert.Equal("It seems there is a cave forward!", Tip());
+        Play("click UserControl.SetCrouch true", "click UserControl.SetCrouch false", "frames 50");
+        Assert.Equal("Take the cube.", Tip());
+        Play("click ItemDescription.CloseDescription", "frames 100");
+        Assert.Equal("Leave the cave and come to boat.", Tip());
+
+        Play("click UserControl.Use", "frames 200");
+        TriggerScript.cubeEnter -= onCube;
+        Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(1f, PlayerPrefs.GetFloat("Tutorial", 0f));
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void TheFirstSessionPagesTurnAndTheLastOneHides()
+    {
+        var exceptions = Boot();
+        Play("frames 5", "click TutorialSystem.NextStep 1", "click TutorialSystem.NextStep 1");
+        Assert.Contains("TutorialSystem/Panel3 []", GameHost.State());
+        Assert.DoesNotContain("TutorialSystem/Panel1 []", GameHost.State());
+
+        Play("click TutorialSystem.NextStep 1");
+        Assert.DoesNotContain("TutorialSystem/Panel", GameHost.State());
+        Assert.Empty(exceptions);
+    }
+}
