@@ -188,7 +188,7 @@ public class ContentTests : IDisposable
             int levelLoaded = 0;
             Action raised = () => levelLoaded++;
             SaveController.levelLoaded += raised;
-            GameHost.Execute("click LevelLoader.NewGame GameScene", _output);
+            GameHost.Execute("click LevelLoader.LoadLevelUnstatic GameScene", _output);   // continue: no new-game cutscene
             GameHost.Execute("frames 100", _output);
             SaveController.levelLoaded -= raised;
 

@@ -62,7 +62,7 @@ public class StartTests
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.False(SceneManager.GetSceneByName("loadingScene").isLoaded);
         Assert.True(MySingleton.isNewGame);
-        Assert.Contains("Player(Clone) [PlayerStats", output.ToString());
+        Assert.Contains("NewGameCutscene [NewGameCutscene]", output.ToString());   // a new game starts with its cutscene (the player hidden)
         Assert.NotNull(PlayerStats.instance);
         Assert.Empty(exceptions);
     }
