@@ -28,6 +28,11 @@ public class InAppListener : SingletonMonoBehaviour<InAppListener>
 
     private void OnEnable()
     {
+        if (_verificator == null)   // a second listener (back in the menu), destroyed by the singleton before its setup
+        {
+            return;
+        }
+
         UM_InAppPurchaseManager.Client.OnPurchaseFinished += OnPurchaseFinishedHandler;
         Verify.OnJsonLoaded += OnJsonLoadedHandler;
         _verificator.OnVerificationResult += OnVerificationResult;
@@ -55,6 +60,11 @@ public class InAppListener : SingletonMonoBehaviour<InAppListener>
 
     private void OnDisable()
     {
+        if (_verificator == null)
+        {
+            return;
+        }
+
         UM_InAppPurchaseManager.Client.OnPurchaseFinished -= OnPurchaseFinishedHandler;
         Verify.OnJsonLoaded -= OnJsonLoadedHandler;
         _verificator.OnVerificationResult -= OnVerificationResult;
@@ -107,9 +117,9 @@ Debug.Log("OnJsonLoadedHandler");
                 var isSubscription = product.id.Contains("subscription");
                 var vData = new VerificationData(product.id,
                     result.Google_PurchaseInfo.Token,
-                    GooglePlayManager.Instance.currentAccount,
+                    GooglePlayManager.Instance.currentAccount ?? string.Empty,
                     result.isSuccess,
-                    result.product.IsConsumable ? PurchaseType.Consumable : PurchaseType.NonConsumable);
+                    isSubscription ? PurchaseType.Subscription : result.product.IsConsumable ? PurchaseType.Consumable : PurchaseType.NonConsumable);
 
                 OnJsonLoadedHandler(Verify.Instance.JsonLoaded);
                 _verificator.WritePurchaseData(vData);
@@ -139,7 +149,9 @@ Debug.Log("OnJsonLoadedHandler");
                 str = str.Substring(0, str.Length - 2);
             }
 
-            int.TryParse(new string((from c in str where char.IsDigit(c) select c).ToArray()), out num);
+            int titleNum;
+            if (int.TryParse(new string((from c in str where char.IsDigit(c) select c).ToArray()), out titleNum))
+                num = titleNum;
         }
 
         return num;

@@ -20,6 +20,7 @@ public sealed class Servers : IDisposable
     public readonly Dictionary<string, int> Ports = new Dictionary<string, int>();
     public readonly string ContentFolder;
     public Action<string> Log = delegate { };
+    public volatile byte BillingStatus;   // the billing verifier's answer: 0 Error (not paid); only test code switches it
     readonly List<IDisposable> _listeners = new List<IDisposable>();
 
     Servers(bool anyFreePort)
@@ -38,6 +39,7 @@ public sealed class Servers : IDisposable
     {
         var servers = new Servers(anyFreePort);
         new HttpServer(servers);
+        new BillingServer(servers);
         return servers;
     }
 

@@ -57,7 +57,9 @@ public class UM_InAppClient
         bool paid = Payment != null && Payment(productId);
         Debug.Log("[UM_InApp] purchase of " + productId + (paid ? " paid" : " failed: store answers unpaid"));
         if (paid && !product.IsConsumable) owned.Add(productId);
-        OnPurchaseFinished(new UM_PurchaseResult { product = product, isSuccess = paid });
+        // a paid purchase comes with its Google Play purchase token, one a purchase
+        OnPurchaseFinished(new UM_PurchaseResult { product = product, isSuccess = paid,
+            Google_PurchaseInfo = paid ? new GooglePurchaseTemplate { Token = Guid.NewGuid().ToString("N") } : null });
     }
 }
 

@@ -130,7 +130,14 @@ namespace GALMEZA.Billing.Verification
         {
             _isSocketCompleteConnect = true;
 
-            _billingSocket.EndConnect(result);
+            try
+            {
+                _billingSocket.EndConnect(result);
+            }
+            catch (Exception ex)
+            {
+                Debug.LogError("Socket connection error:" + ex.Message);
+            }
         }
 
         private void OnReadComplete(IAsyncResult result)

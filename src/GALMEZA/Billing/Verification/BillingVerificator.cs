@@ -83,7 +83,7 @@ namespace GALMEZA.Billing.Verification
             {
                 _writeQueue.Enqueue(data);
 
-                IPurchaseData cmdData = _writeQueue.Peek();
+                IPurchaseData cmdData = data;
 
                 byte[] byteData = cmdData.ToBytes(_applicationID);
 
@@ -106,6 +106,15 @@ namespace GALMEZA.Billing.Verification
             _connectionInfo = info;
             _applicationID = applicationID;
             _socketWrapper.Setup(info);
+
+            // purchases queued before the setup (restored, or bought before the config came) were packed with the default id
+            Queue<PaymentNetData> queued = _messageDataQueue;
+            _messageDataQueue = new Queue<PaymentNetData>();
+            foreach (PaymentNetData netData in queued)
+            {
+                IPurchaseData purchase = _writeQueue.FirstOrDefault(d => d.Token == netData.ID);
+                AddCommand(purchase != null ? new PaymentNetData(netData.ID, purchase.ToBytes(_applicationID)) : netData);
+            }
 
             SetupTimers();
 
@@ -179,10 +188,10 @@ namespace GALMEZA.Billing.Verification
         {
             _reconnectionTimer.Stop();
 
-            _messageDataQueue.Dequeue();
-
             if (answerDataBytes != null)
             {
+                _messageDataQueue.Dequeue();
+
                 byte commandCode = answerDataBytes[0];
 
                 Debug.Log("###### [BillingManager] -> SendPaymentRequest commandCode : " + commandCode);
@@ -212,7 +221,7 @@ namespace GALMEZA.Billing.Verification
         {
             foreach (var paymentId in _purchaseResultsDictionary.Keys)
             {
-                VerifyProduct(paymentId, false);
+                VerifyProduct(paymentId, IsSubscription(paymentId));
             }
         }
 
@@ -367,7 +376,8 @@ namespace GALMEZA.Billing.Verification
         {
             if (_writeQueue != null && _writeQueue.Count > 0)
             {
-                WritePurchaseData(_writeQueue.Dequeue());
+                IPurchaseData head = _writeQueue.Peek();
+                AddCommand(new PaymentNetData(head.Token, head.ToBytes(_applicationID)));
             }
 
             RequestVerification();
@@ -387,8 +397,14 @@ namespace GALMEZA.Billing.Verification
         {
             foreach (long paymentId in _delayedPaymentIdList)
             {
-                VerifyProduct(paymentId, false);
+                VerifyProduct(paymentId, IsSubscription(paymentId));
             }
+        }
+
+        private bool IsSubscription(long paymentId)
+        {
+            IPurchaseData data;
+            return _purchaseResultsDictionary.TryGetValue(paymentId, out data) && data.Type == PurchaseType.Subscription;
         }
 
         public void RaiseOnVerificationResult(VerificationResult result, IPurchaseData data)

@@ -26,31 +26,31 @@ namespace GALMEZA.Billing.Verification
 		public string Email
 		{
 			get;
-			private set;
+			set;
 		}
 
 		public string ProductID
 		{
 			get;
-			private set;
+			set;
 		}
 
 		public string Token
 		{
 			get;
-			private set;
+			set;
 		}
 
 		public bool IsPurchasedByStore
 		{
 			get;
-			private set;
+			set;
 		}
 
 		public PurchaseType Type
 		{
 			get;
-			private set;
+			set;
 		}
 
 		public long PaymentID
@@ -89,7 +89,7 @@ namespace GALMEZA.Billing.Verification
 		    byte[] token_len_b = token.Length <= byte.MaxValue
 		                         	? new byte[] {0, (byte) token.Length}
 		                         	: BitConverter.GetBytes(token.Length);
-		    email_len += 2;
+		    email_len += token_len_b.Length;
 			byte[] token_b = enc.GetBytes(token);
 		    email_len += token_b.Length;
 			byte[] pr_len_b = { (byte)productid.Length };
@@ -111,7 +111,7 @@ namespace GALMEZA.Billing.Verification
 				ms.WriteByte(applicationID);
 				ms.WriteByte(consumable);
 
-				return Utils.EncryptCommand(ms.GetBuffer());
+				return Utils.EncryptCommand(ms.ToArray());
 			
 			}
 		}
