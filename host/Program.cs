@@ -22,6 +22,7 @@ public static class GameHost
     {
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_PATH")))
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-data"));
+        MySingleton.isMultiplayerEnabled = Environment.GetEnvironmentVariable("GAME_MULTIPLAYER") == "1";   // the game's multiplayer gate
         SceneTable.Register();
         UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
         UnityEngine.SceneManagement.SceneManager.LoadScene("ContentManager", UnityEngine.SceneManagement.LoadSceneMode.Additive);

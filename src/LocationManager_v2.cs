@@ -58,6 +58,7 @@ public class LocationManager_v2 : MonoBehaviour  {
     public void SceneLoaded(Scene scene, LoadSceneMode mode) {
         bool firstTime = ToLoadScenes.Count == 0;
         Debug.Log(scene.name);
+        LoadObjectsToNetworkController(scene);
         var rm = ToLoadScenes.Where(obj => obj.sceneName == scene.name).ToList();
         foreach (var t in rm) ToLoadScenes.Remove(t);
 

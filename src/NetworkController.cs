@@ -313,9 +313,6 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
             return false;
         }
 
-        while (!cmd.locked) {
-        }
-
         return true;
     }
 
@@ -584,7 +581,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     {
         if (MySingleton.isMultiplayer)
         {
-            GetLocationList(_accountToken);
+            GetLocationList(PersonToken);
 
         }
     }
@@ -674,6 +671,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
             FinishCraftItem();
             PopulateShopList();
             PopulateSourceList();
+            GetRatingExample();
         }
     }
 
@@ -781,7 +779,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
             AccountTokenReady = false;
             string personName = "Dragon";
             byte skinColor = 1, face = 0, gender = 0;
-            CreateNewPerson(personName, skinColor, gender, face, AccountId);
+            CreateNewPerson(personName, gender, skinColor, face, AccountId);
         }
     }
 

@@ -5,6 +5,8 @@ public class PlayerSpawn : MonoBehaviour
 {
     [SerializeField]
     private GameObject menPrefab;
+    [SerializeField]
+    private GameObject opponentPrefab;
     private bool isMen;
     [ContextMenu("SpawnPlayer")]
     void Start()
@@ -14,6 +16,7 @@ public class PlayerSpawn : MonoBehaviour
         if (MySingleton.isMultiplayerEnabled)
         {
             NetworkController network = NetworkController.Instance;
+            network.SetOpponentPrefab(opponentPrefab);
             network.Connect();
             if (network.TcpServer != null)
             {

@@ -66,6 +66,7 @@ namespace Networking
 
                 _clientSocket.Connect(new IPEndPoint(IPAddress.Parse(_ip), _port));
                 _isPrimaryServer = true;
+                BeginReceive();
             }
             catch (SocketException ex)
             {
@@ -73,7 +74,6 @@ namespace Networking
                 Debug.Log("###### connect exeption : ip : " + _ip + " port : " + _port + " message : " + ex.Message);
                 TryToConnectToSecondaryServer();
             }
-            BeginReceive();
         }
 
         private void BeginReceive()
@@ -207,7 +207,7 @@ namespace Networking
             if (!_socketLocked)
             {
                 _commands.Add(command);
-                byte[] commandBytes = EncryptCommand(stream.GetBuffer()); 
+                byte[] commandBytes = EncryptCommand(stream.ToArray());
                 SocketAsyncEventArgs sendEventArgs = new SocketAsyncEventArgs();
                 if (_clientSocket.Connected)
                 {
@@ -312,6 +312,11 @@ namespace Networking
 
         private void ProcessCommand(byte[] commandBytes)
         {
+            if (commandBytes.Length > 0 && commandBytes[0] == '{')
+            {
+                ProcessCommands(Encoding.UTF8.GetString(commandBytes));
+                return;
+            }
             byte cmdByte = GetCommandNum(commandBytes);
             string commandName = string.Empty;
             switch (cmdByte)

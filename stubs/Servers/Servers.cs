@@ -38,6 +38,8 @@ public sealed class Servers : IDisposable
     {
         var servers = new Servers(anyFreePort);
         new HttpServer(servers);
+        new GameServer(servers);
+        new RatingServer(servers);
         return servers;
     }
 

@@ -116,12 +116,22 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(go, type);
             AddRequiredComponents(go, type);
             Component c;
-            try { c = (Component)Activator.CreateInstance(type, true); }
+            try { c = NewComponent(type); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
             c.m_GameObject = go;
             go.m_Components.Add(c);
             if (!go.m_IsTemplate) { s_Components.Add(c); Activate(c); }
             return c;
+        }
+
+        // A component class whose only constructor takes `params` (DB_Core) is made through it with no arguments
+        static Component NewComponent(Type type)
+        {
+            ConstructorInfo[] all = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            ConstructorInfo ctor = all.Any(k => k.GetParameters().Length == 0) ? null
+                : all.FirstOrDefault(k => k.GetParameters().Length == 1 && k.GetParameters()[0].IsDefined(typeof(ParamArrayAttribute)));
+            if (ctor == null) return (Component)Activator.CreateInstance(type, true);
+            return (Component)ctor.Invoke(new object[] { Array.CreateInstance(ctor.GetParameters()[0].ParameterType.GetElementType(), 0) });
         }
 
         // [RequireComponent(typeof(X))]: X is added first when missing, as in Unity
@@ -284,7 +294,7 @@ namespace UnityEngine
             {
                 if (c is Transform || !Object.IsAlive(c)) continue;
                 Component nc;
-                try { nc = (Component)Activator.CreateInstance(c.GetType(), true); }
+                try { nc = NewComponent(c.GetType()); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); continue; }
                 nc.m_GameObject = go;
                 go.m_Components.Add(nc);

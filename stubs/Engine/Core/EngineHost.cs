@@ -18,6 +18,9 @@ namespace UnityEngine
 
         internal static bool s_InFrame;
 
+        // As Unity's player does, an exception left unhandled on another thread (a socket callback) is logged and the game goes on.
+        static EngineHost() { System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e => { Debug.LogException(e); return true; }); }
+
         /// <summary>Scene table: `build` creates the scene's GameObjects; scenes get build indices in registration order.</summary>
         public static void RegisterScene(string name, Action build) { SceneManager.Register(name, build); }
 
