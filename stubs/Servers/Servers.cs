@@ -40,6 +40,8 @@ public sealed class Servers : IDisposable
         var servers = new Servers(anyFreePort);
         new HttpServer(servers);
         new BillingServer(servers);
+        new GameServer(servers);
+        new RatingServer(servers);
         return servers;
     }
 
