@@ -9,7 +9,7 @@ using UnityEngine;
 
 public static class GameHost
 {
-    const string Help = "commands: click Component.Method [arg] | press Path | axis Name value | button Name down|up | frames N | state | quit";
+    const string Help = "commands: click Component.Method [arg] | press Path | push key=value,... | axis Name value | button Name down|up | frames N | state | quit";
 
     public static int Main(string[] args)
     {
@@ -54,6 +54,7 @@ public static class GameHost
                 case "button": Input.SetButton(words[1], words[2] == "down"); break;
                 case "click": output.WriteLine(Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null)); break;
                 case "press": output.WriteLine(Press(string.Join(" ", words.Skip(1)))); break;
+                case "push": GoogleCloudMessageService.EnqueueMessage(string.Join(" ", words.Skip(1))); output.WriteLine("queued push " + string.Join(" ", words.Skip(1))); break;
                 default: output.WriteLine("unknown command '" + words[0] + "'; " + Help); return true;
             }
         }

@@ -74,7 +74,7 @@ public class BannerLoader : MonoBehaviour
     }
 	public void CloseBanner()
 	{
-        closeButton.SetActive(true);
+        gameObject.SetActive(false);
 	}
 	public void BannerButton()
 	{

@@ -65,7 +65,7 @@ public class BannerManager : MonoBehaviour
                 for (int i = 0; i < Count; i++)
                 {
                     MyBanner mb = new MyBanner();
-                    JSONNode app = resultNode[MarketID.ToString()][UnityEngine.Random.Range(0, Count)];
+                    JSONNode app = resultNode[MarketID.ToString()][i];
                     string AppName = (string)app["AppName"];
                     string AppURL = (string)app["AppURl"];
                     mb.imageURL = "http://banners.example/banners/" + MarketID + "/" + AppName + ".png";

@@ -43,7 +43,6 @@ public class Localization : MonoBehaviour
 		if (SmartLocalization.LanguageManager.Instance.IsCultureSupported (DEFAULT_LANGUAGE_CODE)) {
 			SmartLocalization.LanguageManager.Instance.ChangeLanguage (DEFAULT_LANGUAGE_CODE);
 		}
-		PlayerPrefs.SetString ("Language", "zh-CN");
 		if (PlayerPrefs.HasKey ("Language")) {
 			SetLocale (PlayerPrefs.GetString ("Language"));
 		}
@@ -105,8 +104,8 @@ public class Localization : MonoBehaviour
 	{
 		try {
 			int dotIndex = fullKey.IndexOf ('.', 0);
-			string key = fullKey.Substring (dotIndex);
-			string category = fullKey.Remove (dotIndex);
+			string key = fullKey.Substring (dotIndex + 1);
+			string category = fullKey.Remove (dotIndex + 1);
 			return GetValueWithinCategory (category, key);
 		} catch {
 			string value = SmartLocalization.LanguageManager.Instance.GetTextValue (fullKey);
@@ -131,6 +130,9 @@ public class Localization : MonoBehaviour
 			string value = SmartLocalization.LanguageManager.Instance.GetTextValue (keys [i]);
 			if (string.IsNullOrEmpty (value)) {
 				string languageCode = SmartLocalization.LanguageManager.Instance.CurrentlyLoadedCulture.languageCode;
+				if (OnGetKeyEmpty != null) {
+					OnGetKeyEmpty (languageCode, fullKey, SceneManager.GetActiveScene ().name);
+				}
 				string defaultValue = string.Empty;
 				if (languageCode != DEFAULT_LANGUAGE_CODE) {
 					LocalizationInitializer.GetValue (fullKey, out defaultValue);
@@ -138,6 +140,9 @@ public class Localization : MonoBehaviour
 				value = string.IsNullOrEmpty (defaultValue) ? key : defaultValue;
 			}
 			return value;
+		}
+		if (OnGetKeyFailed != null) {
+			OnGetKeyFailed (SmartLocalization.LanguageManager.Instance.CurrentlyLoadedCulture.languageCode, fullKey, SceneManager.GetActiveScene ().name);
 		}
 		return key;
 	}

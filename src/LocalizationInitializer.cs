@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class LocalizationInitializer : MonoBehaviour
 {
-    static readonly string DEFAULT_LANGUAGE = "zh-CN";
+    static readonly string DEFAULT_LANGUAGE = "en-GB";
     protected void Awake()
     {
         if (SmartLocalization.LanguageManager.Instance.IsCultureSupported( DEFAULT_LANGUAGE))

@@ -24,7 +24,7 @@ namespace LocalizationHelpers{
         }
 
 		private void LoadFile(List<LocalizationLogUnit> keysList, string fileName){
-			if (File.Exists (Application.dataPath + fileName)) {
+			if (File.Exists (Application.persistentDataPath + fileName)) {
 				var loadedKeys = XmlSerial.ReadXml<List<LocalizationLogUnit>> (Application.persistentDataPath + fileName);
 				if (loadedKeys != null && loadedKeys.Count > 0) {
 					keysList.Clear ();

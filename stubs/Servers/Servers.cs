@@ -38,6 +38,7 @@ public sealed class Servers : IDisposable
     {
         var servers = new Servers(anyFreePort);
         new HttpServer(servers);
+        new CrossPromoStats(servers);
         return servers;
     }
 

@@ -56,6 +56,8 @@ namespace GALMEZA.Banners
 
         private void OnSuccessGetJsonHandler(bool isJsonLoaded)
         {
+            if (isJsonLoaded)
+                StartCoroutine(Init());
         }
         private IEnumerator Init()
         {
@@ -176,9 +178,7 @@ namespace GALMEZA.Banners
 
             if (null != www.texture)
             {
-                _banners[url].sprite = Sprite.Create(www.texture, new Rect(0, 0, 1280, 720), Vector2.zero);
-                _banners[url].IsLoaded = true;
-                _banners[url].IsLoading = false;
+                callback(Sprite.Create(www.texture, new Rect(0, 0, 1280, 720), Vector2.zero));
             }
         }
 

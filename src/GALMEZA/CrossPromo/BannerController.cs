@@ -48,6 +48,23 @@ namespace GALMEZA.CrossPromo
 
         private void LoadAndShowBanner(bool isJsonLoaded)
         {
+            if (!isJsonLoaded || _promoDirector != null)
+            {
+                return;
+            }
+            Init();
+            _promoDirector.SubscribeOnLoad(OnLoadHandler);
+            _promoDirector.SubscribeOnShow(OnShowHandler);
+            _promoDirector.SubscribeOnClose(OnCloseHandler);
+            _promoDirector.LoadPromo();
+            if (_privacyPolicyController.IsAgreementConfirmed)
+            {
+                StartCoroutine(WaitForShow());
+            }
+            else
+            {
+                _privacyPolicyController.OnAgreement += PrivacyPolicyAgreementHandler;
+            }
         }
 
         private void PrivacyPolicyAgreementHandler(bool isSuccess)

@@ -73,6 +73,8 @@ namespace GALMEZA.CrossPromo
             {
                 if (!BannersCache.IsImageCached(banner.Banner_ID))
                     yield return Load(banner);
+                else
+                    AddToResultStorage(banner, true);
             }
         }
 
@@ -116,7 +118,7 @@ namespace GALMEZA.CrossPromo
 
         void AddToResultStorage(BannerInfo bannerData, bool isLoaded)
         {
-            _loadResults.Add(bannerData.Banner_ID, isLoaded);
+            _loadResults[bannerData.Banner_ID] = isLoaded;
         }
     }
 }

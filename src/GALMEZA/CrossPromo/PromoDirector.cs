@@ -71,8 +71,9 @@ namespace GALMEZA.CrossPromo
         {                     
             var banner = _display.GetRandomBanner();
             
-            URL = banner.Banner_Link;
             bool success = _display.Show(banner, ViewClickHandler, ViewCloseHandler);
+            if (success)
+                URL = banner.Banner_Link;
             SendShowCallback(success);
 
             if (success)

@@ -58,7 +58,7 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
     internal static void SignInLocalPlayer()
     {
         s_account = LocalAccount;
-        s_player = new GooglePlayerTemplate { playerId = "local:" + LocalAccount, name = Environment.UserName };
+        s_player = new GooglePlayerTemplate { playerId = "local:" + LocalAccount, name = Environment.UserName, icon = new Texture2D(96, 96) };   // a blank avatar
     }
 
     public GooglePlayerTemplate player { get { return s_player; } }

@@ -10,7 +10,7 @@ namespace GALMEZA.CrossPromo.Statistic
         private Socket _socket;
         private IPEndPoint _serverEndPoint;
 
-        bool HasInternetConnection{ get { return false; } }
+        bool HasInternetConnection{ get { return Application.internetReachability != NetworkReachability.NotReachable; } }
 
         public PromoStatistic(string IPAdress, int port)
         {
@@ -20,6 +20,17 @@ namespace GALMEZA.CrossPromo.Statistic
 
         public void Connect(string IPAdress, int port)
         {
+            _socket.BeginConnect(_serverEndPoint, new System.AsyncCallback((IAsyncResult a) =>
+            {
+                try
+                {
+                    _socket.EndConnect(a);
+                }
+                catch (Exception e)
+                {
+                    Debug.Log("<color=#800000ff>Connection fail : </color> " + e.Message);
+                }
+            }), null);
         }
 
         public void CreateConnection(string IPAdress, int port)
@@ -36,7 +47,7 @@ namespace GALMEZA.CrossPromo.Statistic
                     {
                         _socket.Shutdown(SocketShutdown.Both);
                     }
-                    catch (SocketException e)
+                    catch (Exception e)
                     {
                         Debug.Log(e.Message);
                     }

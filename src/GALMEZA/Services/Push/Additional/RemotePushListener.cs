@@ -31,7 +31,7 @@ namespace GALMEZA.Services.Push.Additional
                 Debug.Log("LISTENER::RECIEVED DATA");
                 if (data == null || data.recievedData == null)
                 {
-                    return;
+                    continue;
                 }
                 foreach (INotificationHandler handler in _handlers)
                 {
