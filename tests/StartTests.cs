@@ -33,6 +33,10 @@ public class StartTests
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && f.GetValue(null) is Delegate d)
                     f.SetValue(null, Delegate.Combine(d.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
+        // and a SingletonMonoBehaviour that went with them is made again on its next use, as in a new process
+        foreach (Type t in typeof(GameVersion).Assembly.GetTypes().Where(t => t.BaseType != null && t.BaseType.IsGenericType
+            && t.BaseType.GetGenericTypeDefinition() == typeof(SingletonMonoBehaviour<>)))
+            t.BaseType.GetField("_isDestroyed", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
     }
 
     [Fact]

@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using GALMEZA.CrossPromo;
+using GALMEZA.Services.DailyBonus;
+using GALMEZA.Services.FirebaseCrashLogger;
+using LocalizationHelpers;
+using SA.Common.Pattern;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Localization, cross-promo banners, push and daily bonus, analytics, crash logging and Google Play in the menu the scene
+// table builds; the cross-promo against the servers stand-in started in-process on free ports.
+public class ServicesTests : IDisposable
+{
+    readonly StringWriter _output = new StringWriter();
+    readonly List<string> _log = new List<string>();
+    readonly ConcurrentQueue<string> _served = new ConcurrentQueue<string>();
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);   // the other tests run offline
+    }
+
+    List<string> Boot()
+    {
+        List<string> exceptions = StartTests.Boot();
+        Application.logMessageReceived += (text, stack, type) => _log.Add(text);
+        return exceptions;
+    }
+
+    // Restarts the host on the same data folder.
+    void Restart()
+    {
+        EngineHost.Reset();
+        StartTests.DropDeadHandlers();
+        Application.logMessageReceived += (text, stack, type) => _log.Add(text);
+        GameHost.Boot();
+    }
+
+    string Do(params string[] commands)
+    {
+        var output = new StringWriter();
+        foreach (string c in commands) GameHost.Execute(c, output);
+        return output.ToString();
+    }
+
+    void RunUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 1000 && !done(); i++)
+        {
+            GameHost.Execute("frames 5", _output);
+            Thread.Sleep(5);
+        }
+        Assert.True(done());
+    }
+
+    // The servers stand-in on a copy of its content folder, its log kept, and the host map pointing the game at it.
+    Servers StartServers(string bannersConfig = null)
+    {
+        string content = Path.Combine(AppContext.BaseDirectory, "content");
+        string folder = Directory.CreateTempSubdirectory("content").FullName;
+        foreach (string file in Directory.GetFiles(content, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(folder, Path.GetRelativePath(content, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        if (bannersConfig != null) File.WriteAllText(Path.Combine(folder, "CrossPromo", "BannersConfig"), bannersConfig);
+        Environment.SetEnvironmentVariable("SERVERS_CONTENT", folder);
+        Servers servers = Servers.Start(true);
+        Environment.SetEnvironmentVariable("SERVERS_CONTENT", null);
+        Environment.SetEnvironmentVariable("GAME_HOST_MAP", servers.HostMap);
+        servers.Log = _served.Enqueue;
+        return servers;
+    }
+
+    static string Config(int version, int percent)
+    {
+        return "{\"Version\":" + version + ",\"Application_ID\":1,\"Banners\":[{\"Active\":true,\"Banner_ID\":\"1\",\"Banner_File\":\"CrossPromo/banner_1.png\","
+            + "\"Banner_Link\":\"https://play.google.com/store/apps/details?id=com.example.other\",\"Percent\":" + percent + "}]}";
+    }
+
+    int ImageFetches { get { return _served.Count(l => l.Contains("CrossPromo/banner_1.png")); } }
+
+    // Waits for the server config, agrees to the privacy policy if asked and waits until the cross-promo has loaded its banners.
+    PromoDirector AgreeAndLoadPromo()
+    {
+        RunUntil(() => Verify.Instance.JsonLoaded);
+        Do("frames 2", "press PrivacyPolicyController/_agreeButton");
+        var controller = UnityEngine.Object.FindObjectOfType<BannerController>();
+        var director = (PromoDirector)typeof(BannerController).GetField("_promoDirector", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
+        RunUntil(() => director.BannersLoaded);
+        Do("frames 2");
+        return director;
+    }
+
+    [Fact]
+    public void ALanguageSwitchChangesTheMenuTextsAndSurvivesARestart()
+    {
+        var exceptions = Boot();
+        Assert.Contains("text: New Game", Do("frames 2", "state"));
+
+        string switched = Do("click Localization.SetLocale ru", "state");
+        Restart();
+        string restarted = Do("frames 2", "state");
+
+        Assert.Contains("text: Новая игра", switched);
+        Assert.Contains("text: Версия 1.0", switched);
+        Assert.Contains("text: Новая игра", restarted);
+        Assert.Equal("ru", Localization.CurrentLocale);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void AnEmptyTextFallsBackToTheDefaultLanguageAnUnknownKeyToTheKeyAndBothAreLogged()
+    {
+        Boot();
+        string state = Do("click Localization.SetLocale ru", "state");
+
+        Assert.Contains("text: Settings", state);                                   // empty in ru: en-GB's text
+        Assert.Equal("Загрузить", Localization.GetValueWithinCategory("Menu.Load"));
+        Assert.Equal("No such tip", Localization.GetTip("No such tip"));
+        Restart();   // the logger reads back what it wrote
+        Do("frames 2");
+        Assert.Contains(LocalizationLogger.Instance._emptyKeys, u => u.LanguageKey == "Menu.Settings" && u.LanguageCode == "ru");
+        Assert.Contains(LocalizationLogger.Instance._missedKeys, u => u.LanguageKey == "Tips.No such tip");
+    }
+
+    [Fact]
+    public void ACrossPromoBannerIsLoadedShownCachedClickedAndCountedAndShowsAgainAtTheFirstDeath()
+    {
+        using (StartServers())
+        {
+            var exceptions = Boot();
+            AgreeAndLoadPromo();
+            Assert.Contains("CrossPromo/BannerView/_bannerCanvas", GameHost.State());
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Promo", "banners", "1.png")));
+
+            Do("click BannerView.Click", "click BannerView.Close");
+            RunUntil(() => _served.Any(l => l.StartsWith("crosspromo click")));
+            Assert.Contains("crosspromo show version 1 application 1 banner 1", _served);
+            Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=com.example.other", _log);
+            Assert.DoesNotContain("CrossPromo/BannerView/_bannerCanvas", GameHost.State());
+
+            RunUntil(() => AssetBundles.AssetBundleManager.IsBundleLoaded("island_east"));   // the content download is done
+            Do("click LevelLoader.NewGame GameScene", "frames 100", "click PlayerStats.GetDamage 1000");
+            Assert.Contains("BannerControllerRuntime/_root", GameHost.State());
+            Do("press BannerControllerRuntime/_clickButton");
+            Assert.DoesNotContain("BannerControllerRuntime/_root", GameHost.State());
+            Assert.Equal(2, PlayerPrefs.GetInt("Shows"));
+            Assert.Empty(exceptions);
+        }
+    }
+
+    [Fact]
+    public void ABannerWithPercentZeroIsNeverShown()
+    {
+        using (StartServers(Config(1, 0)))
+        {
+            Boot();
+            AgreeAndLoadPromo();
+
+            Assert.DoesNotContain("CrossPromo/BannerView/_bannerCanvas", GameHost.State());
+            Assert.Null(BannerControllerRuntime.Instance);
+            Assert.DoesNotContain(_served, l => l.StartsWith("crosspromo show"));
+        }
+    }
+
+    [Fact]
+    public void CachedBannersShowWithoutRefetchingUntilTheConfigVersionChanges()
+    {
+        using (Servers servers = StartServers())
+        {
+            Boot();
+            AgreeAndLoadPromo();
+            Assert.Equal(1, ImageFetches);
+
+            Restart();
+            AgreeAndLoadPromo();
+            Assert.Equal(1, ImageFetches);
+            Assert.Contains("CrossPromo/BannerView/_bannerCanvas", GameHost.State());   // a cached banner counts as loaded
+
+            File.WriteAllText(Path.Combine(servers.ContentFolder, "CrossPromo", "BannersConfig"), Config(2, 100));
+            Restart();
+            AgreeAndLoadPromo();
+            Assert.Equal(2, ImageFetches);
+            Assert.Equal(2, PlayerPrefs.GetInt("BannerConfigurationVersion1"));
+        }
+    }
+
+    [Fact]
+    public void AGoldPushGrantsTheDaysBonusAndShowsTheDailyBonusAndAClearPushResetsTheDay()
+    {
+        var exceptions = Boot();
+
+        Do("push gold=1");
+        RunUntil(() => Wallet.Instance.Gold > 0);
+        Do("frames 2");
+        Assert.Equal(DailyBonusData.GetBalance(0), Wallet.Instance.Gold);
+        Assert.Equal(1, DailyBonusData.CurrentDay);
+        Assert.True(SceneManager.GetSceneByName("Daily Bonus").isLoaded);
+
+        Do("push clr=1");
+        RunUntil(() => DailyBonusData.CurrentDay == 0);
+        Assert.Equal(DailyBonusData.GetBalance(0), Wallet.Instance.Gold);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void AOneTimeDevToDevEventIsSentOnceEvenAfterARestart()
+    {
+        Boot();
+        var go = new GameObject("FirstCraft");
+        var analytics = go.AddComponent<DevToDevAnalyticsEvent>();
+        analytics.category = "first_craft";
+        analytics.OneTimeEvent = true;
+
+        analytics.BtnSend();
+        analytics.BtnSend();
+        Restart();
+        analytics = new GameObject("FirstCraft").AddComponent<DevToDevAnalyticsEvent>();
+        analytics.category = "first_craft";
+        analytics.OneTimeEvent = true;
+        analytics.BtnSend();
+
+        Assert.Single(_log, "[DevToDev] CustomEvent first_craft");
+    }
+
+    [Fact]
+    public void AnErrorLogReachesTheCrashLoggerOfThePlatform()
+    {
+        Boot();
+        FieldInfo behavior = typeof(FirebaseCrashLogger).GetField("_behavior", BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.Null(behavior.GetValue(FirebaseCrashLogger.Instance));
+
+        Debug.LogError("something broke");
+
+        Assert.IsType<GALMEZA.Services.FirebaseCrashLogger.Platforms.FBaseAndroidCrashLogger>(behavior.GetValue(FirebaseCrashLogger.Instance));
+    }
+
+    [Fact]
+    public void TheConnectionIndicatorShowsThePlayersIconOnceSignedIn()
+    {
+        var exceptions = Boot();
+
+        Singleton<GooglePlayConnection>.Instance.Connect();
+        string state = Do("frames 2", "state");
+
+        Assert.Contains("GPConnectionIndicator/iconPanel", state);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<GPConnectionIndicator>().icon.sprite);
+        Assert.Empty(exceptions);
+    }
+}
