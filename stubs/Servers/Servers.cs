@@ -42,6 +42,7 @@ public sealed class Servers : IDisposable
         new BillingServer(servers);
         new GameServer(servers);
         new RatingServer(servers);
+        new CrossPromoStats(servers);
         return servers;
     }
 
