@@ -71,17 +71,25 @@ public static class GameHost
     }
 
     // Calls a public handler on the live component, as a UI button's persistent call does; the handler's
-    // optional parameters after the given argument take their defaults.
+    // optional parameters after the given argument take their defaults. "Path:Component.Method" calls it on the
+    // component of the object at that path (as `state` prints it), e.g. one slot of a list.
     static string Click(string target, string arg)
     {
+        int colon = target.LastIndexOf(':');
+        string path = colon < 0 ? null : target.Substring(0, colon);
+        target = target.Substring(colon + 1);
         int dot = target.LastIndexOf('.');
         if (dot < 0) return "click takes Component.Method";
         Type type = SceneTable.Find(target.Substring(0, dot));
-        var component = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
+        GameObject at = path == null ? null : EngineHost.Objects.FirstOrDefault(g => g.activeInHierarchy && PathOf(g.transform) == path);
+        if (path != null && at == null) return "no object " + path;
+        var component = type == null ? null : at != null ? at.GetComponent(type) : UnityEngine.Object.FindObjectOfType(type);
         if (component == null) return "no live " + target.Substring(0, dot);
         int given = arg == null ? 0 : 1;
         MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
-            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(q => q.IsOptional));
+            .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(q => q.IsOptional))
+            .OrderBy(m => given == 1 && m.GetParameters()[0].ParameterType.IsEnum && Enum.GetNames(m.GetParameters()[0].ParameterType).Contains(arg) ? 0 : 1)
+            .FirstOrDefault();   // an enum overload first when the argument names one of its members
         if (method == null) return "no handler " + target;
         ParameterInfo[] ps = method.GetParameters();
         object[] values = ps.Select(q => Type.Missing).ToArray();    // Type.Missing: the parameter's default
@@ -119,7 +127,7 @@ public static class GameHost
             var names = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
             s.AppendLine("  " + PathOf(go.transform) + " [" + string.Join(", ", names) + "]");
             foreach (var text in go.GetComponents<UnityEngine.UI.Text>())
-                if (!string.IsNullOrEmpty(text.text)) s.AppendLine("    text: " + text.text);
+                if (!string.IsNullOrEmpty(text.text) && text.enabled && text.color.a * text.canvasRenderer.GetAlpha() > 0.01f) s.AppendLine("    text: " + text.text);   // faded out: not on screen
         }
         return s.ToString();
     }

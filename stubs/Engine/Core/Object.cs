@@ -24,10 +24,16 @@ namespace UnityEngine
 
         // Unity null rules: a destroyed object compares equal to null and is false as a bool.
         // a new instance of an object type, also for types that have no parameterless constructor
+        // (one whose parameters all have defaults, e.g. `params int[]`, is called with them, so field initializers run)
         internal static Object Create(Type type)
         {
             bool hasDefault = type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
-            return (Object)(hasDefault ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
+            if (hasDefault) return (Object)Activator.CreateInstance(type, true);
+            var ctor = type.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                .FirstOrDefault(c => c.GetParameters().All(p => p.IsOptional || p.IsDefined(typeof(ParamArrayAttribute), false)));
+            if (ctor != null)
+                return (Object)ctor.Invoke(ctor.GetParameters().Select(p => p.IsOptional ? p.DefaultValue : Array.CreateInstance(p.ParameterType.GetElementType(), 0)).ToArray());
+            return (Object)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
 
         internal static bool IsAlive(Object o) { return !ReferenceEquals(o, null) && !o.m_Destroyed; }

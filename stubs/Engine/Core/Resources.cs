@@ -98,7 +98,8 @@ namespace UnityEngine
                 && !f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase));
         }
 
-        // a prefab is a text file listing its component types, one per line; loaded as an inactive template
+        // a prefab is a text file listing its component types, one per line, each optionally followed by a JSON object of
+        // that component's serialized fields (as JsonUtility reads them); loaded as an inactive template
         static GameObject LoadPrefab(string file, string name)
         {
             bool was = EngineHost.s_CreatingTemplate;
@@ -108,13 +109,30 @@ namespace UnityEngine
                 var go = new GameObject(name);
                 foreach (string line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
                 {
-                    Type t = FindType(line);
-                    if (t == null) Debug.LogWarning("Prefab '" + name + "': component type '" + line + "' not found");
-                    else go.AddComponent(t);
+                    int brace = line.IndexOf('{');
+                    string typeName = brace < 0 ? line : line.Substring(0, brace).Trim();
+                    Type t = FindType(typeName);
+                    if (t == null) Debug.LogWarning("Prefab '" + name + "': component type '" + typeName + "' not found");
+                    else
+                    {
+                        Component c = go.AddComponent(t);
+                        if (brace >= 0) JsonUtility.FromJsonOverwrite(line.Substring(brace), c);
+                        EmptyLists(c);
+                    }
                 }
                 return go;
             }
             finally { EngineHost.s_CreatingTemplate = was; }
+        }
+
+        // a serialized array or list of a loaded prefab is never null: empty unless the prefab fills it
+        static void EmptyLists(Component c)
+        {
+            for (Type t = c.GetType(); t != null && !(t.Namespace ?? "").StartsWith("UnityEngine"); t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && f.GetValue(c) == null
+                        && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                        f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
         }
 
         internal static Type FindType(string name)
