@@ -155,11 +155,7 @@ public class DataService
     /// </summary>
     public bool AddItem(InventoryDB_Record record)
     {
-        var sum = GetTableLocal<InventoryDB_Record>().FirstOrDefault(x => x.id == record.id);
-
-        sum += record;
-
-        AddItems<InventoryDB_Record>(new InventoryDB_Record[] { sum });
+        AddItems<InventoryDB_Record>(new InventoryDB_Record[] { record });
 
         GameEvents.EventManager.Instance.OnItemAdded(record.id);
         return false;
@@ -222,7 +218,7 @@ public class DataService
         }
 
         
-        ChestDB_Record tempRecord = GetRecordChest(id);
+        ChestDB_Record tempRecord = GetRecordChest(id, handlerId);
         if (tempRecord == null) tempRecord = SetRecordChest(id); // if record not found, create new
 
         tempRecord.count += count; // add count
@@ -236,9 +232,9 @@ public class DataService
             Debug.Log("item name = " + item.name +  "   table item count = " + item.count);
         }
 
-        if (testTable1.Exists(record => record.id == tempRecord.id)) // One and the same items
+        if (testTable1.Exists(record => record.keyString == tempRecord.keyString)) // One and the same items
         {
-            testTable1.FirstOrDefault(record => record.id == tempRecord.id).count = tempRecord.count; // Replace current item count
+            testTable1.FirstOrDefault(record => record.keyString == tempRecord.keyString).count = tempRecord.count; // Replace current item count
         }
         else
         {
@@ -380,9 +376,9 @@ public class DataService
         return GetTableLocal<InventoryDB_Record>().FirstOrDefault(rec => rec.id == ID);
     }
 
-    public ChestDB_Record GetRecordChest(int ID)
+    public ChestDB_Record GetRecordChest(int ID, int handlerId)
     {
-        return GetTableLocal<ChestDB_Record>().FirstOrDefault(record => record.id == ID);
+        return GetTableLocal<ChestDB_Record>().FirstOrDefault(record => record.keyString == ID + "_" + handlerId);
     }
 
     public ChestDB_Record SetRecordChest(int ID)

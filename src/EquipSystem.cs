@@ -113,13 +113,13 @@ public class EquipSystem : MonoBehaviour
         var hand = item.hand == EquipHand.Right ? rightHand : leftHand;
         PlayerAttack.instance.anim.SetBool("Right", item.hand == EquipHand.Right);
         _weaponEquiped = SmartPool.Instance.Spawn(Resources.Load("Items/" + DB_Core.IdToName(id)) as GameObject, hand.transform.position, hand.transform.rotation);
-        _weaponEquiped.transform.SetParent(hand.transform);
 
         if (!_weaponEquiped)
         {
             equipedItems.Remove(item.equip);
             return;
         }
+        _weaponEquiped.transform.SetParent(hand.transform);
 
         _weaponEquiped.layer = 12; // Equipment layer
 

@@ -70,18 +70,20 @@ public class ErrorDialog : MonoBehaviour
             {
                 instance = FindObjectOfType<ErrorDialog>();
             }
-            if (instance == null)
+            if (instance == null && !_sceneRequested)
             {
                 Debug.Log("Error Dialog Not Found Loading Scene");
-                SceneManager.LoadScene("ErrorScene", LoadSceneMode.Additive);
-                instance = FindObjectOfType<ErrorDialog>();
+                SceneManager.LoadScene("ErrorScene", LoadSceneMode.Additive);   // in next frame: its Awake sets instance
+                _sceneRequested = true;
             }
             return instance;
         }
     }
+    private static bool _sceneRequested;
     private void Awake()
     {
         instance = this;
+        _sceneRequested = false;
     }
     public void SetError(string message, UnityAction action = null, UnityAction canselAction = null)
     {

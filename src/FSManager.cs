@@ -56,7 +56,7 @@ public class FSManager : MonoBehaviour
 			if(item.isEmpty)
 				continue;
 			if(InventoryDB.inventoryDB.GetRecord(item.items[0].id).count < 1)
-				item.SetInteractive(true);
+				item.SetInteractive(false);
 		}
 
 	}

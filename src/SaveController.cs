@@ -305,7 +305,8 @@ public class SaveController : MonoBehaviour
                 RangedFloatValue healthTmp = null;
                 if (envObj)
                     healthTmp = envObj.Health;
-                var json = healthTmp == null ? string.Empty : JsonUtility.ToJson(healthTmp);
+                DB_Chest chest = obj.GetComponent<DB_Chest>();
+                var json = healthTmp == null ? (chest ? chest.chestId.ToString() : string.Empty) : JsonUtility.ToJson(healthTmp);
                 objectsTable.Add(obj.name, new SerialObject(obj, DB_Core.IdToName(id.items[0].id), json));
             }
         }
@@ -338,6 +339,8 @@ public class SaveController : MonoBehaviour
             if (healthTmp != null && !string.IsNullOrEmpty(serialIO.getExtendedInfo()))
                 JsonUtility.FromJsonOverwrite(serialIO.getExtendedInfo(), healthTmp);
             var placeComp = tempGO.GetComponent<PlaceItem>();
+            DB_Chest chestComp = tempGO.GetComponent<DB_Chest>();
+            if (chestComp) chestComp.PlaceChest(serialIO.getExtendedInfo());   // the chest keeps its id, and so its contents
             placeComp.Place(isFromSave:true);
             objects.Add(tempGO);
 

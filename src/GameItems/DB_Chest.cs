@@ -101,7 +101,7 @@ namespace GameItems
 
         private bool CheckChestIdExist(int chestId)
         {
-            foreach (var t in InventoryDB.inventoryDB.GetTableDataChest(chestInfoTableName))
+            foreach (var t in InventoryDB.inventoryDB.GetTable<ChestInfo_Record>())
             {
                 if (chestId == t.id) return true;
             }
@@ -110,7 +110,7 @@ namespace GameItems
 
         public void Place(bool isFromSave = false)
         {
-            PlaceChest();
+            if (!isFromSave) PlaceChest();
         }
     }
 }

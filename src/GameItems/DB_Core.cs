@@ -263,7 +263,7 @@ namespace GameItems
 
         public static int ItemToId( AllItems item )
         {
-            for( int i = -3; i < 125; i++ )
+            for( int i = -10; i < 125; i++ )
             {
                 if( (int)item == i ) return i;
             }

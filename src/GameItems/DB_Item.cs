@@ -146,6 +146,7 @@ namespace GameItems
                         damageType = (int)damageType,
 
                         attackType = (int)attackType,
+                        attackRange = attackRange,
 
                         eatScores = eatScores,
                         healthScores = healthScores,
@@ -155,6 +156,9 @@ namespace GameItems
 
                         equip = (int)equip,
                         stackCount = stackCount,
+
+                        targetLock = targetLock,
+                        durability = durability,
                     } ) );
             }
             else
@@ -168,6 +172,7 @@ namespace GameItems
                     damageType = (int)damageType,
 
                     attackType = (int)attackType,
+                    attackRange = attackRange,
 
                     eatScores = eatScores,
                     healthScores = healthScores,

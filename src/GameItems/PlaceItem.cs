@@ -27,7 +27,7 @@ namespace GameItems
             {
                 if( p == this ) continue;
                 Debug.LogWarning( "Place()" );
-                p.Place();
+                p.Place( isFromSave );
             }
             AddWorkBench();
             if( enableTriggers ) EnableTriggers();
