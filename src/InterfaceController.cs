@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The game scene's interface: one panel (and one craft tab) shown at a time, the HUD controls and indicators.
-/// Instance stays null outside the game scene, so callers may test it.
+/// Outside the game scene Instance is null or a destroyed interface (== null), so callers may test it.
 /// </summary>
 public class InterfaceController : MonoBehaviour
 {
@@ -59,12 +59,6 @@ public class InterfaceController : MonoBehaviour
     private void Awake()
     {
         Instance = this;
-    }
-
-    private void OnDestroy()
-    {
-        if (Instance == this)
-            Instance = null;
     }
 
     public static void SetActive(GameObject go, bool state)

@@ -264,6 +264,12 @@ public class ItemsTests
         ui.SetActivePanel((GameObject)null);
         Assert.False(active("PlayerCanvas"));
         Assert.Equal(new[] { "CraftPanel", "CraftItemsTab", "PlayerCanvas", "none" }, shown);
+
+        ItemDescription.SetDescriptionm((int)AllItems.BadWater);
+        Assert.Contains("ItemDescription/panel/name [CanvasRenderer, Text]\n    text: BadWater", Run("state"));
+        ItemDescription.Instance.CloseDescription();
+        ItemDescription.SetDescriptionm((int)AllItems.Stick);   // no description: stays closed
+        Assert.Null(GameObject.Find("ItemDescription/panel"));
     }
 
     [Fact]
