@@ -66,7 +66,7 @@ public class EconomyTests
         var slot = UnityEngine.Object.FindObjectOfType<ShopSlot>();
         int cost = int.Parse(slot.costText.text), item = slot.items[0].id, before = Count(item);
 
-        Do("click ShopSlot.BuyThis", "press ErrorDialog/ActionButton");
+        Do("click ShopSlot.BuyThis", "press ErrorDialog/panel/ActionButton");
 
         Assert.Equal(100 - cost, Wallet.Instance.Gold);
         Assert.Equal(before + slot.items[0].count, Count(item));
@@ -83,8 +83,8 @@ public class EconomyTests
 
         Do("click ShopSlot.BuyThis");
         Assert.Contains("text: Not enough money!", GameHost.State());
-        Assert.Contains("ErrorDialog/StoreButton [Button]", GameHost.State());
-        Do("press ErrorDialog/CloseButton", "click MinionsManager.UpdateSlots");
+        Assert.Contains("ErrorDialog/panel/StoreButton [Button]", GameHost.State());
+        Do("press ErrorDialog/panel/CloseButton", "click MinionsManager.UpdateSlots");
         Assert.DoesNotContain("ErrorDialog/panel", GameHost.State());
 
         UnityEngine.Object.FindObjectsOfType<CreepSlot>().First(s => s.saveKey == "LionCompanion").BuyThis();
@@ -249,7 +249,7 @@ public class EconomyTests
         Assert.Equal("150", lion.costText.text);
 
         lion.BuyThis();
-        Do("press ErrorDialog/ActionButton");
+        Do("press ErrorDialog/panel/ActionButton");
         lion = UnityEngine.Object.FindObjectsOfType<CreepSlot>().First(s => s.saveKey == "LionCompanion");
         Assert.Equal(50, Wallet.Instance.Gold);
         Assert.False(lion.buyThisPanel.activeSelf);

@@ -98,7 +98,8 @@ namespace UnityEngine
                 && !f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase));
         }
 
-        // a prefab is a text file listing its component types, one per line; loaded as an inactive template
+        // a prefab is a text file listing its component types, one per line, each optionally followed by a JSON object of
+        // that component's serialized fields (as JsonUtility reads them); loaded as an inactive template
         static GameObject LoadPrefab(string file, string name)
         {
             bool was = EngineHost.s_CreatingTemplate;
@@ -108,9 +109,16 @@ namespace UnityEngine
                 var go = new GameObject(name);
                 foreach (string line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
                 {
-                    Type t = FindType(line);
-                    if (t == null) Debug.LogWarning("Prefab '" + name + "': component type '" + line + "' not found");
-                    else EmptyArrays(go.AddComponent(t));
+                    int brace = line.IndexOf('{');
+                    string typeName = brace < 0 ? line : line.Substring(0, brace).Trim();
+                    Type t = FindType(typeName);
+                    if (t == null) Debug.LogWarning("Prefab '" + name + "': component type '" + typeName + "' not found");
+                    else
+                    {
+                        Component c = go.AddComponent(t);
+                        if (brace >= 0) JsonUtility.FromJsonOverwrite(line.Substring(brace), c);
+                        EmptyArrays(c);
+                    }
                 }
                 return go;
             }
