@@ -85,7 +85,9 @@ public static class GameHost
         if (method == null) return "no handler " + target;
         ParameterInfo[] ps = method.GetParameters();
         object[] values = ps.Select(q => Type.Missing).ToArray();    // Type.Missing: the parameter's default
-        if (given == 1) values[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg) : Convert.ChangeType(arg, ps[0].ParameterType);
+        if (given == 1) values[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg)
+            : typeof(Component).IsAssignableFrom(ps[0].ParameterType) ? LiveObject(arg)?.GetComponent(ps[0].ParameterType)   // an object argument
+            : Convert.ChangeType(arg, ps[0].ParameterType);
         method.Invoke(component, values);
         return "clicked " + target;
     }
@@ -95,10 +97,7 @@ public static class GameHost
     static string Press(string path)
     {
         if (path.Length == 0) return "press takes the path or name of an object";
-        GameObject[] live = EngineHost.Objects.ToArray();
-        GameObject go = live.FirstOrDefault(g => PathOf(g.transform) == path)
-            ?? live.FirstOrDefault(g => g.name == path && g.activeInHierarchy)
-            ?? live.FirstOrDefault(g => g.name == path);
+        GameObject go = LiveObject(path);
         if (go == null) return "no object " + path;
         var button = go.GetComponent<UnityEngine.UI.Button>();
         if (button == null) return "no Button on " + path;
@@ -106,6 +105,15 @@ public static class GameHost
         try { button.onClick.Invoke(); }
         catch (Exception e) { Debug.LogException(e); }
         return "pressed " + path;
+    }
+
+    // The live object at that path (as `state` prints it) or of that name.
+    static GameObject LiveObject(string path)
+    {
+        GameObject[] live = EngineHost.Objects.ToArray();
+        return live.FirstOrDefault(g => PathOf(g.transform) == path)
+            ?? live.FirstOrDefault(g => g.name == path && g.activeInHierarchy)
+            ?? live.FirstOrDefault(g => g.name == path);
     }
 
     // What the game shows: the loaded scenes, the active objects with their components, and the texts on screen.

@@ -112,7 +112,9 @@ public class GameFire : GameItems.InteractableBase, GameItems.PlaceAble
             yield return _radiateRate; 
             for (int i = 0; i < WarmableObjects.Count; i++)
             {
-                WarmableObjects[i].Warm.CurrentValue += RADIATE_VALUE;
+                if (WarmableObjects[i] is GameCook.CookingPot) ((GameCook.CookingPot)WarmableObjects[i]).SetWarming(IsFire);
+                if (IsFire)
+                    WarmableObjects[i].Warm.CurrentValue += RADIATE_VALUE;
             }
           
         }
@@ -162,6 +164,7 @@ public class GameFire : GameItems.InteractableBase, GameItems.PlaceAble
         if (warm != null)
         {
             WarmableObjects.Remove(warm);
+            if (warm is GameCook.CookingPot) ((GameCook.CookingPot)warm).SetWarming(false);
             UpdateWarmable();
         }
     }

@@ -35,6 +35,7 @@ public class Matrix : Object
         {
             for (int j = 0; j < sm.PlaceItemsMatrix[i].Length; j++)
             {
+                if (sm.PlaceItemsMatrix[i][j] == Vector3.zero) continue;   // an empty cell is saved as zero
                 GameObject item = Instantiate(Resources.Load("Items/"+sm.path)) as GameObject;
                
                 item.transform.position = sm.PlaceItemsMatrix[i][j];
@@ -42,7 +43,7 @@ public class Matrix : Object
                 PlaceItem placeItem = item.GetComponent<PlaceItem>();
                 placeItemMatrix[i][j] = placeItem;
                 placeItem.matrixId = sm.matrixID;
-                placeItem.Place(false);
+                placeItem.Place(true);
             }
         }
     }
@@ -93,10 +94,10 @@ public class Matrix : Object
             PlaceItem[][] newMatrix = CreateMatrix(newI, newJ);
 
             int additionalI = 0;
-            if (iDelta < 0) additionalI = 1;
+            if (iDelta < 0) additionalI = -iDelta;
 
             int additionalJ = 0;
-            if (jDelta < 0) additionalJ = 1;
+            if (jDelta < 0) additionalJ = -jDelta;
 
             for (int i = 0; i < placeItemMatrix.Length; i++)
             {

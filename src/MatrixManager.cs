@@ -275,12 +275,11 @@ internal static class SaveLoadMatrix
     private static readonly string filename = "matrix.xml";
 
     /// <summary>
-    /// The path is relative to the process working directory, so it resolves to
-    /// Assets/StreamingAssets/matrix.xml under it.
+    /// In the persistent data folder, beside the other saves.
     /// </summary>
     private static string fullPath
     {
-        get { return "Assets/StreamingAssets/" + filename; }
+        get { return Application.persistentDataPath + "/" + filename; }
     }
 
     public static void Save(List<SerializableMatrix> serialMatrix)

@@ -80,9 +80,6 @@ public class PlacingItemSystem : MonoBehaviour {
 		// hits with the same buildingType count.
 		Ray r = new Ray( placingItem.transform.position + 1.2f * Vector3.up * (_placeData.ItemPosition.y + objectSize.y / 2), Vector3.down);
 		Debug.DrawRay( r.origin, r.direction, Color.red, 5f );
-		
-		var dummy = new GameObject("tmp");
-		dummy.transform.position = placingItem.transform.position + 1.2f * Vector3.up * (_placeData.ItemPosition.y + objectSize.y / 2);
 
 		return Physics.RaycastAll( placingItem.transform.position + 1.2f * Vector3.up * (_placeData.ItemPosition.y + objectSize.y / 2), Vector3.down, objectSize.y )
 			.Where( rhit => rhit.transform != placingItem.transform )
@@ -252,6 +249,8 @@ public class PlacingItemSystem : MonoBehaviour {
 			}
 		}
 
+		if( _placing != null )
+			StopCoroutine( _placing );
 		_placing = Placing(_placeData);
 		StartCoroutine( _placing );
 	}

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.AI;
 using GameItems;
+using GALMEZA.Reusable;
 
 public class SleepingPlace : InteractableBase
 {
@@ -28,7 +29,7 @@ public class SleepingPlace : InteractableBase
     {
         get
         {
-            return (SunController.IsNight);
+            return gameObject.activeInHierarchy;
         }
     }
 
@@ -43,6 +44,10 @@ public class SleepingPlace : InteractableBase
         {
             StartCoroutine(Sleeping());
         }
+        else
+        {
+            ErrorDialog.Instance.SetError(ErrorDialog.ErrorType.CantSleep);
+        }
 
         DespawnIcon();
     }
@@ -53,7 +58,8 @@ public class SleepingPlace : InteractableBase
 
         yield return new WaitForSecondsRealtime(1.5f);
 
-        GALMEZA.Patterns.Singleton<DayTime>.Instance.DayCycle.CurrentValue += 800;
+        RangedFloatValue dayCycle = GALMEZA.Patterns.Singleton<DayTime>.Instance.DayCycle;
+        dayCycle.CurrentValue = (dayCycle.CurrentValue + 800) % dayCycle.MaxValue;
 
         PickupTrigger.instance.RemoveExtras();
 

@@ -13,10 +13,12 @@ namespace GameCook
     {
         private IEnumerator _warming;
 
+        private RangedFloatValue _warm;
+
         public RangedFloatValue Warm
         {
-            get;
-            set;
+            get { return _warm ?? (_warm = new RangedFloatValue(0f, maxTemperature, 0f)); }
+            set { _warm = value; }
         }
 
         private readonly List<GameFire> fire = new List<GameFire>();

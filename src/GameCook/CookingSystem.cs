@@ -1,4 +1,6 @@
+using System.Linq;
 using GALMEZA.Patterns;
+using GameItems;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,6 +33,9 @@ namespace GameCook {
 
         public GameObject prefab;
 
+        /// <summary>Temperature the pot must reach to cook.</summary>
+        public float cookTemperature = 100f;
+
 
         void Awake() {
             instance = this;
@@ -39,10 +44,35 @@ namespace GameCook {
      
         void OnEnable() {
                 CookingPot.onCookingTriggerEnter += SetCookingPotInfo;
+                GameEvents.EventManager.Instance.onCookButton += Cook;
         }
 
         void OnDisable() {
             CookingPot.onCookingTriggerEnter -= SetCookingPotInfo;
+            GameEvents.EventManager.Instance.onCookButton -= Cook;
+        }
+
+        /// <summary>
+        /// Cook button: at the pot the player stands at, once it is warm enough, crafts the item on the
+        /// pot's workbench (its recipe's ingredients, its craft time).
+        /// </summary>
+        void Cook(int id)
+        {
+            CookingPot pot = CraftManager.nearestPot;
+            if (pot == null)
+            {
+                TipsController.instance.LocalizeAndSet("Come to the cooking pot.");
+                return;
+            }
+            SetCookingPotInfo(pot);
+            if (pot.Warm.CurrentValue < cookTemperature)
+            {
+                TipsController.instance.LocalizeAndSet("The pot is not warm enough.");
+                return;
+            }
+            CraftManager.instance.CreatSlots(0, pot.GetComponent<GameWorkbench>().WbStates.ToList(), true);
+            CraftManager.instance.SetInfo(id);
+            CraftManager.instance.Craft();
         }
 
         void SetCookingPotInfo(CookingPot e) {

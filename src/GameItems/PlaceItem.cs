@@ -14,7 +14,6 @@ namespace GameItems
         public bool convex;
 
         private Collider _collider;
-        MeshCollider mc;
 
         public static event Action itemPlaced;
 
@@ -27,7 +26,7 @@ namespace GameItems
             {
                 if( p == this ) continue;
                 Debug.LogWarning( "Place()" );
-                p.Place();
+                p.Place( isFromSave );
             }
             AddWorkBench();
             if( enableTriggers ) EnableTriggers();
@@ -60,14 +59,14 @@ namespace GameItems
             if( addMeshColider.Length == 0 ) return;
             foreach( var go in addMeshColider )
             {
-                if( mc )
+                if( go.GetComponent<MeshCollider>() )
                 {
-                    mc.enabled = state;
+                    go.GetComponent<MeshCollider>().enabled = state;
                 }
                 else if( state )
                 {
                     Destroy( go.GetComponent<Collider>() );
-                    mc = go.AddComponent<MeshCollider>();
+                    go.AddComponent<MeshCollider>();
                 }
             }
         }

@@ -98,7 +98,11 @@ namespace UnityEngine
                 && !f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase));
         }
 
-        // a prefab is a text file listing its component types, one per line; loaded as an inactive template
+        // a prefab is a text file listing its component types, one per line; loaded as an inactive template. A line may
+        // name a child path first ("Walls/North: BoxCollider", created on demand) and end with the component's serialized
+        // values as a JSON object (engine components: their settings). In it a reference to an object of the prefab is
+        // its path ("." the root; the component of the field's type, added if absent); an asset (clip, material, ...)
+        // is its Resources path. Serialized arrays and lists left out are empty, never null, as in a loaded prefab.
         static GameObject LoadPrefab(string file, string name)
         {
             bool was = EngineHost.s_CreatingTemplate;
@@ -108,13 +112,65 @@ namespace UnityEngine
                 var go = new GameObject(name);
                 foreach (string line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
                 {
-                    Type t = FindType(line);
-                    if (t == null) Debug.LogWarning("Prefab '" + name + "': component type '" + line + "' not found");
-                    else go.AddComponent(t);
+                    int brace = line.IndexOf('{'), colon = line.IndexOf(':');
+                    string head = brace < 0 ? line : line.Substring(0, brace).Trim();
+                    if (brace >= 0 && colon > brace) colon = -1;
+                    GameObject owner = colon < 0 ? go : PrefabChild(go, head.Substring(0, colon).Trim());
+                    head = colon < 0 ? head : head.Substring(colon + 1).Trim();
+                    Type t = FindType(head);
+                    if (t == null) { Debug.LogWarning("Prefab '" + name + "': component type '" + head + "' not found"); continue; }
+                    Component c = owner.GetComponent(t) ?? owner.AddComponent(t);
+                    if (brace >= 0) PrefabValues(go, c, Newtonsoft.Json.Linq.JObject.Parse(line.Substring(brace)));
                 }
+                foreach (Component c in go.GetComponentsInChildren<Component>(true))
+                    for (Type t = c.GetType(); t != null && !(t.Namespace ?? "").StartsWith("UnityEngine"); t = t.BaseType)
+                        foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                            if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && f.GetValue(c) == null
+                                && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                                f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
                 return go;
             }
             finally { EngineHost.s_CreatingTemplate = was; }
+        }
+
+        static GameObject PrefabChild(GameObject root, string path)
+        {
+            Transform t = root.transform;
+            foreach (string part in path.Split('/').Where(p => p.Length > 0 && p != "."))
+            {
+                Transform next = t.Cast<Transform>().FirstOrDefault(c => c.name == part);
+                if (next == null) { next = new GameObject(part).transform; next.SetParent(t, false); }
+                t = next;
+            }
+            return t.gameObject;
+        }
+
+        static void PrefabValues(GameObject root, Component c, Newtonsoft.Json.Linq.JObject values)
+        {
+            foreach (var p in values.Properties().ToArray())
+            {
+                var f = c.GetType().GetField(p.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                Type ft = f == null ? null : f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+                if (ft == null || !typeof(Object).IsAssignableFrom(ft)) continue;
+                Func<string, object> resolve = s => ft == typeof(GameObject) ? PrefabChild(root, s)
+                    : typeof(Component).IsAssignableFrom(ft) ? (object)(PrefabChild(root, s).GetComponent(ft) ?? PrefabChild(root, s).AddComponent(ft)) : Load(s, ft);
+                if (p.Value.Type != Newtonsoft.Json.Linq.JTokenType.Array) f.SetValue(c, resolve((string)p.Value));
+                else
+                {
+                    object[] refs = p.Value.Select(v => resolve((string)v)).ToArray();
+                    var list = (System.Collections.IList)(f.FieldType.IsArray ? Array.CreateInstance(ft, refs.Length) : Activator.CreateInstance(f.FieldType));
+                    for (int i = 0; i < refs.Length; i++) if (f.FieldType.IsArray) list[i] = refs[i]; else list.Add(refs[i]);
+                    f.SetValue(c, list);
+                }
+                p.Remove();
+            }
+            if (!(c.GetType().Namespace ?? "").StartsWith("UnityEngine")) { JsonUtility.FromJsonOverwrite(values.ToString(), c); return; }
+            foreach (var p in values.Properties())
+            {
+                var prop = c.GetType().GetProperty(p.Name);
+                if (prop == null || !prop.CanWrite) Debug.LogWarning("Prefab: " + c.GetType().Name + " has no setting '" + p.Name + "'");
+                else prop.SetValue(c, p.Value.ToObject(prop.PropertyType));
+            }
         }
 
         internal static Type FindType(string name)
