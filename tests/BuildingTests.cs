@@ -214,4 +214,22 @@ public class BuildingTests
         Assert.Same(next, grid.placeItemMatrix[0][0]);
         Assert.Same(first, grid.placeItemMatrix[0][2]);
     }
+
+    [Fact]
+    public void TheDoorSwapsOnUseAndTheBoatSeatsThePlayerWhoSteersItAndLeavesIt()
+    {
+        var exceptions = NewGame();
+        GameDoor door = Object.FindObjectOfType<GameDoor>();
+        GameBoat boat = Object.FindObjectOfType<GameBoat>();
+        bool passable = door.GetComponent<BoxCollider>().isTrigger;
+        Run("click GameDoor.Use");
+        Assert.NotEqual(passable, door.GetComponent<BoxCollider>().isTrigger);
+
+        Run("click GameBoat.Use\naxis Horizontal 1\naxis Vertical 1\nframes 50");
+        Assert.Same(boat.transform, PlayerStats.instance.transform.parent.parent);      // on its seat
+        Assert.NotEqual(0f, boat.transform.eulerAngles.y);     // steered
+        Run("axis Horizontal 0\naxis Vertical 0\nclick GameBoat.Use");
+        Assert.Null(PlayerStats.instance.transform.parent);
+        Assert.Empty(exceptions);
+    }
 }
