@@ -101,11 +101,12 @@ public static class GameHost
         }
         if (component == null) return "no live " + target.Substring(0, dot);
         int given = arg == null ? 0 : 1;
+        Func<MethodInfo, Type> first = m => given == 0 ? null : m.GetParameters()[0].ParameterType;
         MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(q => q.IsOptional)
-                && (given == 0 || m.GetParameters()[0].ParameterType.IsPrimitive || m.GetParameters()[0].ParameterType.IsEnum || m.GetParameters()[0].ParameterType == typeof(string)))
-            .OrderBy(m => given == 1 && m.GetParameters()[0].ParameterType.IsEnum && Enum.GetNames(m.GetParameters()[0].ParameterType).Contains(arg) ? 0 : 1)
-            .FirstOrDefault();   // an enum overload first when the argument names one of its members
+                && (given == 0 || first(m).IsPrimitive || first(m).IsEnum || first(m) == typeof(string) || typeof(Component).IsAssignableFrom(first(m))))
+            .OrderBy(m => given == 1 && first(m).IsEnum && Enum.GetNames(first(m)).Contains(arg) ? 0 : given == 1 && typeof(Component).IsAssignableFrom(first(m)) ? 2 : 1)
+            .FirstOrDefault();   // an enum overload first when the argument names one of its members, one taking an object last
         // the inspector's part, for the editor tools: a [ContextMenu] item of the component whatever its access, or a
         // serialized bool ticked as its checkbox is (the component acts on it in its next Update)
         string member = target.Substring(dot + 1);
@@ -120,7 +121,9 @@ public static class GameHost
         if (method == null) return "no handler " + target;
         ParameterInfo[] ps = method.GetParameters();
         object[] values = ps.Select(q => Type.Missing).ToArray();    // Type.Missing: the parameter's default
-        if (given == 1) values[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg) : Convert.ChangeType(arg, ps[0].ParameterType);
+        if (given == 1) values[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg)
+            : typeof(Component).IsAssignableFrom(ps[0].ParameterType) ? LiveObject(arg)?.GetComponent(ps[0].ParameterType)   // an object argument
+            : Convert.ChangeType(arg, ps[0].ParameterType);
         method.Invoke(component, values);
         return "clicked " + target;
     }
@@ -130,10 +133,7 @@ public static class GameHost
     static string Press(string path)
     {
         if (path.Length == 0) return "press takes the path or name of an object";
-        GameObject[] live = EngineHost.Objects.ToArray();
-        GameObject go = live.FirstOrDefault(g => PathOf(g.transform) == path)
-            ?? live.FirstOrDefault(g => g.name == path && g.activeInHierarchy)
-            ?? live.FirstOrDefault(g => g.name == path);
+        GameObject go = LiveObject(path);
         if (go == null) return "no object " + path;
         var button = go.GetComponent<UnityEngine.UI.Button>();
         if (button == null) return "no Button on " + path;
@@ -141,6 +141,15 @@ public static class GameHost
         try { button.onClick.Invoke(); }
         catch (Exception e) { Debug.LogException(e); }
         return "pressed " + path;
+    }
+
+    // The live object at that path (as `state` prints it) or of that name.
+    static GameObject LiveObject(string path)
+    {
+        GameObject[] live = EngineHost.Objects.ToArray();
+        return live.FirstOrDefault(g => PathOf(g.transform) == path)
+            ?? live.FirstOrDefault(g => g.name == path && g.activeInHierarchy)
+            ?? live.FirstOrDefault(g => g.name == path);
     }
 
     // What the game shows: the loaded scenes, the active objects with their components, and the texts on screen.

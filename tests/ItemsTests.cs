@@ -16,7 +16,6 @@ public class ItemsTests
     // stick (5), an axe and a chest kit lie within reach.
     static List<string> NewGame(string then = "", bool play = true)
     {
-        Directory.CreateDirectory("Assets/StreamingAssets");   // where MatrixManager keeps matrix.xml on a save
         var exceptions = StartTests.Boot();
         Run("frames 20\nclick LevelLoader.NewGame GameScene\nframes 100\n" + (play ? "click LevelLoader.LoadLevelUnstatic GameScene\nframes 100\n" : "") + then);
         return exceptions;
@@ -35,6 +34,15 @@ public class ItemsTests
     static string Move(string slot, int count)
     {
         return "click " + slot + ":ChestSlot.Use\nclick InterfaceController/ChestPanel/countSlider:Slider.set_value " + count + "\nclick ChestController.sliderAcceptButton\n";
+    }
+
+    // The player steps away from the items lying around and looks at the ground before him, where an item he places goes.
+    static void LookAtFeet()
+    {
+        Transform cam = Camera.main.transform, player = PlayerStats.instance.transform;
+        player.position = new Vector3(0f, 0f, 4f);
+        cam.position = player.position + new Vector3(0f, 1.6f, 0f);
+        cam.LookAt(player.position + new Vector3(0f, 0f, 1.5f));
     }
 
     static int Count(int id) { return InventoryDB.inventoryDB.GetRecord(id).count; }
@@ -118,6 +126,7 @@ public class ItemsTests
         var exceptions = NewGame();
         InventoryDB.inventoryDB.AddItem((int)AllItems.Stall, 1);
         InventoryDB.inventoryDB.AddItem(14, 5);
+        LookAtFeet();
         string state = Run("click PlacingItemSystem.Place 68\nframes 5\nclick PlacingItemSystem.AcceptPlaceItem\nframes 5\n" + Pickup
             + Move(InvSlot, 3) + "state\n" + Move(ChestSlot, 1) + Pickup);
         int chestId = UnityEngine.Object.FindObjectOfType<DB_Chest>().chestId;
@@ -139,6 +148,7 @@ public class ItemsTests
     {
         NewGame();
         foreach (int id in new[] { 68, 14, 15, 17, 21, 43 }) InventoryDB.inventoryDB.AddItem(id, 1);
+        LookAtFeet();
         string state = Run("click PlacingItemSystem.Place 68\nframes 5\nclick PlacingItemSystem.AcceptPlaceItem\nframes 5\n" + Pickup
             + string.Concat(Enumerable.Repeat(Move(InvSlot, 1), 5)) + "frames 1\nstate");   // each slot moved leaves; the next is first
 

@@ -18,10 +18,8 @@ public class SaveMenuTests
 
     static string SaveFile(string name) { return Path.Combine(Application.persistentDataPath, name); }
 
-    // MatrixManager (issue F) writes matrix.xml under the working directory's Assets/StreamingAssets, as in the Unity project.
     static void NewGame()
     {
-        Directory.CreateDirectory("Assets/StreamingAssets");
         Do("frames 20", "click LevelLoader.NewGame GameScene", "frames 5");
     }
 
