@@ -9,7 +9,7 @@ using UnityEngine;
 
 public static class GameHost
 {
-    const string Help = "commands: click Component.Method [arg] | press Path | axis Name value | button Name down|up | frames N | state | quit";
+    const string Help = "commands: click Component.Method [arg] | press Path | axis Name value | button Name down|up | pointer x y | anim Path Parameter value | anim Path Layer State | frames N | state | quit";
 
     public static int Main(string[] args)
     {
@@ -52,6 +52,8 @@ public static class GameHost
                 case "state": output.Write(State()); return true;
                 case "axis": Input.SetAxis(words[1], float.Parse(words[2])); break;
                 case "button": Input.SetButton(words[1], words[2] == "down"); break;
+                case "pointer": Input.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f); break;
+                case "anim": output.WriteLine(Anim(words[1], words[2], words[3])); break;
                 case "click": output.WriteLine(Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null)); break;
                 case "press": output.WriteLine(Press(string.Join(" ", words.Skip(1)))); break;
                 default: output.WriteLine("unknown command '" + words[0] + "'; " + Help); return true;
@@ -90,6 +92,19 @@ public static class GameHost
         return "clicked " + target;
     }
 
+    // What the animation clips would bring (no art here): a float parameter (a clip's curve, e.g. AttackMarker) or, for a
+    // number, the state a layer of the object's Animator is in (e.g. `anim Player(Clone) 1 FishingIdle`).
+    static string Anim(string path, string what, string value)
+    {
+        GameObject go = EngineHost.Objects.FirstOrDefault(g => PathOf(g.transform) == path || g.name == path);
+        Animator animator = go == null ? null : go.GetComponent<Animator>();
+        if (animator == null) return "no Animator on " + path;
+        int layer;
+        if (int.TryParse(what, out layer)) animator.SetState(layer, value, 0f);
+        else animator.SetFloat(what, float.Parse(value));
+        return "animator " + path + ": " + what + " " + value;
+    }
+
     // Invokes the onClick of the Button on the object named by its path (as `state` prints it) or its name, as a
     // touch on it does: only an active, enabled and interactable button answers. Listeners added in code are reached.
     static string Press(string path)
@@ -108,7 +123,8 @@ public static class GameHost
         return "pressed " + path;
     }
 
-    // What the game shows: the loaded scenes, the active objects with their components, and the texts on screen.
+    // What the game shows: the loaded scenes, the active objects with their components (and where the things of the world
+    // are), and the texts on screen.
     public static string State()
     {
         var s = new StringBuilder();
@@ -117,7 +133,8 @@ public static class GameHost
         foreach (GameObject go in EngineHost.Objects.Where(g => g.activeInHierarchy))
         {
             var names = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
-            s.AppendLine("  " + PathOf(go.transform) + " [" + string.Join(", ", names) + "]");
+            s.AppendLine("  " + PathOf(go.transform) + " [" + string.Join(", ", names) + "]"
+                + (go.GetComponent<Collider>() != null ? " at " + go.transform.position : ""));   // things of the world: where they are
             foreach (var text in go.GetComponents<UnityEngine.UI.Text>())
                 if (!string.IsNullOrEmpty(text.text)) s.AppendLine("    text: " + text.text);
         }

@@ -89,7 +89,7 @@ public class ArrowScript : MonoBehaviour {
         {
             newPos = selfTrans.position + (selfTrans.up * launchForce + Vector3.down * gravForce) * Time.deltaTime;
             speed = Vector3.Distance(newPos, selfTrans.position);
-            ray = new Ray(selfTrans.position, selfTrans.forward);
+            ray = new Ray(selfTrans.position, selfTrans.up);
             if (Physics.Raycast(ray, out hit, speed, -1, QueryTriggerInteraction.Ignore)
                 && hit.transform.root != GameObject.FindGameObjectWithTag("Player").transform.root)
             {

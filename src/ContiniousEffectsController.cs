@@ -56,6 +56,16 @@ public class ContiniousEffectsController : ScriptableSingleton<ContiniousEffects
         return _effects.Exists(eff => eff.GetInstanceID() == instanceID);
     }
 
+    void OnEnable()
+    {
+        PlayerStats.playerUpdate += Update;
+    }
+
+    void OnDisable()
+    {
+        PlayerStats.playerUpdate -= Update;
+    }
+
     protected void Update()
     {
         UpdateEffects();

@@ -319,7 +319,6 @@ public class EnvironmentItemSource : EnvironmentObject
     public override bool Destroy()
     {
         base.Destroy();
-        Destroy(this.gameObject);
         return true;
     }
 

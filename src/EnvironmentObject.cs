@@ -17,7 +17,7 @@ public class EnvironmentObject : MonoBehaviour, IEnviromentObject, IHealth
     protected RangedFloatValue _health = new RangedFloatValue();
     public event Action<float> onGetDamage = (a) => { };
 
-    public bool IsHitable
+    public virtual bool IsHitable
     {
         get { return Health.CurrentValue > 0; }
         private set { }

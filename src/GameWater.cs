@@ -115,6 +115,7 @@ public class GameWater : MonoBehaviour {
 		        oxygenPanel.SetActive(false);
 		        death = null;
 		    }
+		    _camera.SendMessage("StartDrying", SendMessageOptions.DontRequireReceiver);
 		}
         
         underwater.SetActive(IsUnderWater);

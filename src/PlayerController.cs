@@ -233,14 +233,14 @@ public class PlayerController : MonoBehaviour
             _moveDir += Physics.gravity * _gravityMultiplier;
         }
 
-        if (_previouslyGrounded != my_isGrounded)
-        {
-            _previouslyGrounded = my_isGrounded;
-        }
         if (!_previouslyGrounded && my_isGrounded)
         {
             PlayLandingSound();
             _moveDir.y = 0f;
+        }
+        if (_previouslyGrounded != my_isGrounded)
+        {
+            _previouslyGrounded = my_isGrounded;
         }
         if (m_Animator != null)
         {

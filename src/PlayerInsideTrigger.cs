@@ -10,13 +10,13 @@ public class PlayerInsideTrigger : MonoBehaviour
     {
         PlayerStats stats = _collider.GetComponent<PlayerStats>();
         if (stats != null)
-            stats.IsInside = false;
+            stats.IsInside = true;
     }
 
     void OnTriggerExit(Collider _collider)
     {
         PlayerStats stats = _collider.GetComponent<PlayerStats>();
         if (stats != null)
-            stats.IsInside = true;
+            stats.IsInside = false;
     }
 }

@@ -47,7 +47,7 @@ public class PlayerStats : EnvironmentObject, IWarm, IWater, IEat
 	public bool IsInside;
 	public bool IsStatsTick;
 
-	public bool IsHitable
+	public override bool IsHitable
 	{
 		// Only a living player who is inside can be hit.
 		get { return Health.CurrentValue > 0 && IsInside; }

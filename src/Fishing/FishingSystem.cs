@@ -84,12 +84,14 @@ namespace Fishing{
 		{
 			EventManager.Instance.onStartFishing += SetFishing;
 			EventManager.Instance.onEquip += SkipFishing;
+			FishingTapButton.pull += Pull;
 		}
 
 		void OnDisable()
 		{
 			EventManager.Instance.onStartFishing -= SetFishing;
 			EventManager.Instance.onEquip -= SkipFishing;
+			FishingTapButton.pull -= Pull;
 		}
 
 		public const string FISH_EDU_KEY = "fedu";

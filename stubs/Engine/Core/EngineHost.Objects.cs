@@ -116,7 +116,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(go, type);
             AddRequiredComponents(go, type);
             Component c;
-            try { c = (Component)Activator.CreateInstance(type, true); }
+            try { c = (Component)Object.Create(type); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
             c.m_GameObject = go;
             go.m_Components.Add(c);
@@ -284,7 +284,7 @@ namespace UnityEngine
             {
                 if (c is Transform || !Object.IsAlive(c)) continue;
                 Component nc;
-                try { nc = (Component)Activator.CreateInstance(c.GetType(), true); }
+                try { nc = (Component)Object.Create(c.GetType()); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); continue; }
                 nc.m_GameObject = go;
                 go.m_Components.Add(nc);

@@ -41,10 +41,12 @@ namespace UnityEngine
                 Time.Advance(FrameStep);
                 RunStarts();
                 RunPass("FixedUpdate");
+                Rigidbody.Step();
                 Physics.SendTriggerMessages();
                 RunPass("Update");
                 RunInvokes();
                 RunCoroutines(false);
+                Animator.Step();
                 RunPass("LateUpdate");
                 SceneManager.Tick();
                 RunCoroutines(true);

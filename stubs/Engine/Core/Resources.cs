@@ -98,7 +98,8 @@ namespace UnityEngine
                 && !f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase));
         }
 
-        // a prefab is a text file listing its component types, one per line; loaded as an inactive template
+        // a prefab is a text file listing its component types, one per line (a type may be followed by its serialized
+        // field values as JSON, Unity's field rules); loaded as an inactive template whose references to its own parts are set
         static GameObject LoadPrefab(string file, string name)
         {
             bool was = EngineHost.s_CreatingTemplate;
@@ -108,10 +109,17 @@ namespace UnityEngine
                 var go = new GameObject(name);
                 foreach (string line in File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
                 {
-                    Type t = FindType(line);
+                    int json = line.IndexOf('{');
+                    Type t = FindType(json < 0 ? line : line.Substring(0, json).Trim());
                     if (t == null) Debug.LogWarning("Prefab '" + name + "': component type '" + line + "' not found");
-                    else go.AddComponent(t);
+                    else JsonUtility.FromJsonOverwrite(json < 0 ? null : line.Substring(json), go.AddComponent(t));
                 }
+                // empty serialized references to a part it holds (a component of that type, its transform) point at it
+                foreach (Component c in go.GetComponents<Component>())
+                    foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                        if (typeof(Component).IsAssignableFrom(f.FieldType) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
+                            && f.GetValue(c) as Object == null && go.GetComponent(f.FieldType) != null)
+                            f.SetValue(c, go.GetComponent(f.FieldType));
                 return go;
             }
             finally { EngineHost.s_CreatingTemplate = was; }

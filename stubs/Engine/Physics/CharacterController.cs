@@ -8,6 +8,7 @@ namespace UnityEngine
         float m_Radius = 0.5f;
 
         public float height { get; set; } = 2f;
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public bool isGrounded { get; private set; }
         public Vector3 velocity { get; private set; }
 

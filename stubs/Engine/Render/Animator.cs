@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: Animator (parameters kept and given back, host-set states), AnimatorStateInfo, parameter and IK enums.
+// Stand-in for Unity's engine: Animator (parameters kept and given back, host-set states and root motion, the animation step), AnimatorStateInfo, parameter and IK enums.
 using System;
 using System.Collections.Generic;
 
@@ -32,6 +32,7 @@ namespace UnityEngine
         readonly Dictionary<string, Param> m_Params = new Dictionary<string, Param>();
         readonly List<string> m_Order = new List<string>();
         readonly Dictionary<int, State> m_States = new Dictionary<int, State>();
+        Dictionary<string, Vector3> m_RootMotion = new Dictionary<string, Vector3>();   // copied by Instantiate, as the controller is
 
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
@@ -83,6 +84,33 @@ namespace UnityEngine
             if (!m_States.TryGetValue(layerIndex, out State s)) s = new State { setAt = Time.time };
             float t = s.start + (Time.time - s.setAt) * speed / s.length;
             return new AnimatorStateInfo(s.name, (layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex) + "." + s.name, t);
+        }
+
+        // Host-facing (not Unity API): the root motion the controller's clips would bring, in metres per second along the
+        // object's own axes per unit of a float parameter (e.g. a walk blend driven by "Forward").
+        public void SetRootMotion(string parameter, Vector3 perUnit) { m_RootMotion[parameter] = perUnit; }
+
+        // The player loop's animation step (after Update): the frame's root motion, then OnAnimatorMove on the animator's
+        // object (or, with none there and applyRootMotion on, the move itself), then OnAnimatorIK (layer 0).
+        internal static void Step()
+        {
+            foreach (Animator a in FindObjectsOfType<Animator>())
+            {
+                if (!a.isActiveAndEnabled) continue;
+                if (a.m_RootMotion.Count > 0)
+                {
+                    Vector3 v = Vector3.zero;
+                    foreach (var p in a.m_RootMotion) v += p.Value * a.Get(p.Key);
+                    a.deltaPosition = a.transform.rotation * v * (Time.deltaTime * a.speed);
+                }
+                Component[] parts = a.GetComponents<Component>();
+                if (!EngineHost.SendMessageTo(parts, "OnAnimatorMove", null) && a.applyRootMotion)
+                {
+                    CharacterController cc = a.GetComponent<CharacterController>();
+                    if (cc != null) cc.Move(a.deltaPosition); else a.transform.position += a.deltaPosition;
+                }
+                EngineHost.SendMessageTo(parts, "OnAnimatorIK", 0);
+            }
         }
 
         // IK needs a humanoid skeleton, which art would bring: the goals are accepted and not solved.

@@ -9,6 +9,7 @@ namespace GALMEZA.Reusable.Scriptable.Powerups
     {
         [SerializeField]
         float _timer;
+        [SerializeField]
         float _executionTime;
 
         public override void ApplyTo(GameObject go)

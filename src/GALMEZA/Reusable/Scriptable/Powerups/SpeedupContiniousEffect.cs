@@ -20,6 +20,7 @@ namespace GALMEZA.Reusable.Scriptable.Powerups {
 			if (survivalStat!=null){
 				survivalStat.Speed.CurrentValue*=SpeedFactor;
 			}
+			base.ApplyTo(go);
 		}
 
 	}
