@@ -134,7 +134,8 @@ public static class GameHost
         {
             var names = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
             s.AppendLine("  " + PathOf(go.transform) + " [" + string.Join(", ", names) + "]"
-                + (go.GetComponent<Collider>() != null ? " at " + go.transform.position : ""));   // things of the world: where they are
+                + (go.GetComponent<Collider>() != null ? " at " + go.transform.position : "")   // things of the world: where they are
+                + (go.GetComponent<EnvironmentObject>() != null ? " health " + go.GetComponent<EnvironmentObject>().Health.CurrentValue : ""));   // and the health bars
             foreach (var text in go.GetComponents<UnityEngine.UI.Text>())
                 if (!string.IsNullOrEmpty(text.text)) s.AppendLine("    text: " + text.text);
         }

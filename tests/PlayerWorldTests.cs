@@ -1,46 +1,361 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using AI;
+using GALMEZA.Patterns;
+using GALMEZA.Reusable.Scriptable.Powerups;
+using GameItems;
 using UnityEngine;
 using Xunit;
 
-// Jobs J21-J27, J48: stats, combat, animals, fishing, day and night, water, movement, power-ups, in the GameScene of a new game.
+// Jobs J21-J27 and J48 in the GameScene of a new game: stats, combat, animals, fishing, day and night, water, movement, power-ups.
 public class PlayerWorldTests
 {
-    // Boots the host, starts a new game and runs until the player stands in GameScene; the exceptions logged from then on.
+    const string Tap = "pointer 640 360\nbutton Pickup down\nframes 2\nbutton Pickup up\nframes 2\n";
+    const string Swing = Tap + "anim Player(Clone) AttackMarker 1\nframes 2\nanim Player(Clone) AttackMarker 0\nframes 2\n";
+
+    // The host's boot and New Game, run until the player stands in GameScene; the exceptions logged from then on.
     static List<string> NewGame()
     {
         var exceptions = StartTests.Boot();
-        GameHost.Run(new StringReader("frames 20\nclick LevelLoader.NewGame GameScene\nframes 30\n"), new StringWriter());
+        Host("frames 20\nclick LevelLoader.NewGame GameScene\nframes 30");
+        exceptions.Clear();
         return exceptions;
     }
 
     static string Host(string commands)
     {
         var output = new StringWriter();
-        foreach (string line in commands.Split('\n')) GameHost.Execute(line, output);
+        foreach (string line in commands.Split('\n')) if (line.Length > 0) GameHost.Execute(line, output);
         return output.ToString();
     }
 
-    static T Find<T>(string name) where T : Component
+    static PlayerStats Player { get { return PlayerStats.instance; } }
+    static SmartAI Boar { get { return Object.FindObjectsOfType<SmartAI>().First(); } }
+    static int Count(AllItems item) { return InventoryDB.inventoryDB.GetRecord((int)item).count; }
+    static object Field(object owner, string name) { return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner); }
+    static void Day(float time) { Singleton<DayTime>.Instance.DayCycle.CurrentValue = time; }
+
+    // Runs frames until the player's once-a-second stats tick has happened.
+    static void Tick()
     {
-        return Object.FindObjectsOfType<T>().First(c => c.name == name);
+        float eat = Player.Eat.CurrentValue, health = Player.Health.CurrentValue;
+        for (int i = 0; i < 60 && Player.Eat.CurrentValue == eat && Player.Health.CurrentValue == health; i++) Host("frames 1");
+    }
+
+    // ---- J21 stats
+
+    [Fact]
+    public void StatsTickOncePerSecondWarmingByDayAndChillingByNight()
+    {
+        var exceptions = NewGame();
+        Day(1000f);
+        Tick();
+        float eat = Player.Eat.CurrentValue, water = Player.Water.CurrentValue, warm = Player.Warm.CurrentValue;
+        Tick();
+        Assert.Equal(new[] { eat - 1, water - 1, warm + 1 }, new[] { Player.Eat.CurrentValue, Player.Water.CurrentValue, Player.Warm.CurrentValue });
+
+        Day(2500f);
+        Tick();
+        Assert.Equal(warm, Player.Warm.CurrentValue);
+        Assert.Empty(exceptions);
     }
 
     [Fact]
-    public void Debug1()
+    public void EachEmptyStatCostsHealthAndSwimmingChillsTwiceMore()
     {
-        var ex = NewGame();
-        var tree = Find<EnvironmentItemSource>("Tree");
-        System.Console.WriteLine("tree " + tree.Health.CurrentValue + "/" + tree.Health.MaxValue + " " + tree.objectType);
-        Host("click EquipSystem.EquipItem 1");
-        for (int i = 0; i < 5; i++)
-        {
-            Host("pointer 640 360\nbutton Pickup down\nframes 2\nbutton Pickup up\nframes 2\nanim Player(Clone) AttackMarker 1\nframes 2\nanim Player(Clone) AttackMarker 0\nframes 2");
-            System.Console.WriteLine("tree " + tree.Health.CurrentValue + "/" + tree.Health.MaxValue + " " + tree.objectType + " " + PlayerAttack.instance.damageType + " " + PlayerAttack.instance.addDamage);
-        }
-        Host("frames 20");
-        System.Console.WriteLine("tree active " + tree.gameObject.activeSelf + " " + string.Join(",", Object.FindObjectsOfType<EnvironmentItemSource>().Select(t => t.name + t.transform.position + t.Health.CurrentValue)));
-        foreach (var e in ex) System.Console.WriteLine(e);
+        NewGame();
+        Day(2500f);
+        Tick();
+        Player.Eat.CurrentValue = Player.Water.CurrentValue = 0f;
+        Player.Warm.CurrentValue = 3f;
+        UserControl.Instance.SetSwim(true);
+        float health = Player.Health.CurrentValue;
+        Tick();
+        Assert.Equal(0f, Player.Warm.CurrentValue);   // 3 - 2 swimming - 1 by night
+        Assert.Equal(health - 3f, Player.Health.CurrentValue);
+    }
+
+    [Fact]
+    public void DeathEndsTheGameHealingGivesHalfAndExperienceRaisesLevels()
+    {
+        NewGame();
+        Player.GetDamage(1000f, DamageType.Animal);
+        Assert.True(InterfaceController.Instance.gameOverPanel.activeSelf);
+        Assert.False(Player.IsHitable);
+
+        Player.Health.CurrentValue = 100f;
+        Player.HealUp();
+        Assert.Equal(400f, Player.Health.CurrentValue);
+
+        Assert.Equal(new[] { 0f, 7.72f, 52.48f }, new[] { 1, 2, 6 }.Select(l => (float)System.Math.Round(PlayerStats.ExpToLevel(l), 2)));
+        int ups = 0;
+        System.Action up = () => ups++;
+        PlayerStats.onPlayerLevelUp += up;
+        PlayerStats.Experience = 7;
+        PlayerStats.Experience = 8;
+        PlayerStats.onPlayerLevelUp -= up;
+        Assert.Equal(2, PlayerStats.CurrentLevel);
+        Assert.Equal(1, ups);
+    }
+
+    // ---- J22 combat
+
+    [Fact]
+    public void AxeSwingsDropTheTreesLogsAndFellIt()
+    {
+        var exceptions = NewGame();
+        var tree = Object.FindObjectOfType<EnvironmentItemSource>();
+        string output = Host("click EquipSystem.EquipItem 1\n" + Swing + Swing + Swing + Swing + Swing + "frames 5\nstate");
+
+        Assert.True(Count(AllItems.Log) >= 10);
+        Assert.Contains("text: Log", output);
+        Assert.False(tree.gameObject.activeSelf);
+        Assert.True(tree != null);   // back in the pool, not destroyed
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void BowArrowsHitTheAnimalInSightAndDropItsLoot()
+    {
+        NewGame();
+        Boar.transform.position = new Vector3(0f, 0f, -6f);
+        InventoryDB.inventoryDB.AddItem((int)AllItems.MakeshiftWoodenArrows, 5, true);
+        string shot = Tap + "anim Player(Clone) ArrowMarker 1\nframes 2\nanim Player(Clone) AttackMarker 1\nframes 2\nanim Player(Clone) ArrowMarker 0\nanim Player(Clone) AttackMarker 0\nframes 60\n";
+        Host("click EquipSystem.EquipItem 2\naxis Horizontal 1\nframes 50\naxis Horizontal 0\n" + shot);
+
+        Assert.Equal(35f, Boar.Health.CurrentValue);   // 60 - (10 arrow + 15 bow)
+        Assert.Equal(4, Count(AllItems.MakeshiftWoodenArrows));
+        Assert.Equal(2, Count(AllItems.Meat));
+    }
+
+    [Fact]
+    public void AnArrowShotAtNothingFliesAlongItsLengthAndStopsAtWhatItHits()
+    {
+        NewGame();
+        var arrow = Object.Instantiate(Resources.Load<GameObject>("Items/MakeshiftWoodenArrows"), new Vector3(0f, 1.5f, 0f), Quaternion.Euler(90f, 0f, 0f));
+        var script = arrow.GetComponent<ArrowScript>();
+        script.LaunchTo();
+        Host("frames 30");
+        Assert.False(script.enabled);   // stopped at the tree 2 m ahead
+        Assert.InRange(arrow.transform.position.z, 1f, 2.1f);
+    }
+
+    [Fact]
+    public void TrapsAndBodyPartsScaleTheDamage()
+    {
+        NewGame();
+        var body = new GameObject("Body").AddComponent<DamageAplier>();
+        body.transform.position = new Vector3(10f, 1f, -5f);
+        body.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        body.Health.SetValues(0f, 100f, 100f);
+        var head = body.gameObject.AddComponent<SphereCollider>();
+        typeof(DamageAplier).GetField("damageColliders", BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(body, new[] { new DamageGetter(HumanoidParts.Head) { colliders = new Collider[] { head }, multiply = 3f } });
+        var trap = new GameObject("Trap").AddComponent<Trap>();
+        trap.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        trap.transform.position = body.transform.position;
+        Host("frames 2");
+        Assert.Equal(95f, body.Health.CurrentValue);
+
+        body.GetDamage(10f, DamageType.Null, null, Vector3.zero, head);
+        body.GetDamage(10f, DamageType.Null, null, Vector3.zero, new GameObject("Elsewhere").AddComponent<BoxCollider>());
+        Assert.Equal(65f, body.Health.CurrentValue);
+    }
+
+    // ---- J23 animals
+
+    [Fact]
+    public void ABoarPatrolsAttacksThePlayerItSeesAndDiesWithLootAndExperience()
+    {
+        var exceptions = NewGame();
+        var boar = Boar;
+        var states = new List<string>();
+        for (int i = 0; i < 400 && boar.state != "Patrol"; i++) Host("frames 1");
+        states.Add(boar.state);
+        Host("click EquipSystem.EquipItem 1\naxis Horizontal 1\nframes 50\naxis Horizontal 0\naxis MouseTouchY -50\nframes 15\naxis MouseTouchY 0\naxis Vertical 1\nframes 200\naxis Vertical 0");
+        for (int i = 0; i < 600 && Player.Health.CurrentValue == 400f; i++) Host("frames 1");
+        states.Add(boar.state);
+        int experience = PlayerStats.Experience;
+        for (int i = 0; i < 8 && boar.Health.CurrentValue > 0; i++) Host(Swing);
+        states.Add(boar.state);
+
+        Assert.Equal(new[] { "Patrol", "Attack", "Die" }, states);
+        Assert.True(Player.Health.CurrentValue < 400f);
+        Assert.Equal(6, Count(AllItems.Meat));   // a drop of 2 for each 20 of damage
+        Assert.True(PlayerStats.Experience >= experience + 10);
+        Host("frames 600");
+        Assert.False(boar.gameObject.activeSelf);
+        Assert.Single(Object.FindObjectsOfType<SmartAI>());   // the pack's young one
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void AnAnimalThatCannotAttackRunsAndNoneTargetsAPlayerOutsideTheIsland()
+    {
+        NewGame();
+        var boar = Boar;
+        boar.transform.position = Player.transform.position + new Vector3(0f, 0f, -5f);
+        boar.isCanAttack = false;
+        for (int i = 0; i < 200 && boar.state != "Run"; i++) Host("frames 1");
+        Assert.Equal("Run", boar.state);
+        Host("frames 150");
+        Assert.True(Vector3.Distance(boar.transform.position, Player.transform.position) > 7f);
+
+        Player.IsInside = false;
+        boar.isCanAttack = true;
+        boar.transform.position = Player.transform.position + new Vector3(0f, 0f, -3f);
+        Host("frames 200");
+        Assert.Null(boar.TargetObject);
+    }
+
+    // ---- J24 fishing
+
+    // New game, hooks, the rod in hand at the edge of the beach looking down at the sea, and a cast (the first tap after
+    // looking around is taken for the end of the swipe).
+    static void Cast(bool tutorial)
+    {
+        NewGame();
+        if (!tutorial) Fishing.FishingSystem.Instance.FishEdu = 0f;   // past the tutorial, a bite waits one second
+        InventoryDB.inventoryDB.AddItem((int)AllItems.Hook, 3, true);
+        Host("click EquipSystem.EquipItem 86\naxis Vertical 1\nframes 152\naxis Vertical 0\naxis MouseTouchY -50\nframes 60\naxis MouseTouchY 0\n"
+            + Tap + Tap + "frames 100\nanim Player(Clone) 1 FishingIdle\nframes 2");
+    }
+
+    static bool Showing(string panel) { return GameObject.Find(panel) != null; }
+
+    [Fact]
+    public void APullInTimeAndASwipeLandTheFish()
+    {
+        Cast(true);
+        for (int i = 0; i < 600 && !Showing("panelPull"); i++) Host("frames 1");
+        Host("click FishingTapButton.Pull\nframes 80\naxis MouseTouchY -50\nframes 3\naxis MouseTouchY 0\nframes 5");
+
+        Assert.True(Count(AllItems.Fish) > 0);
+        Assert.Equal(0f, Fishing.FishingSystem.Instance.FishEdu);   // the tutorial is done
+        Assert.False(Showing("panelSwipe"));
+    }
+
+    [Fact]
+    public void WithoutAPullTheFishIsLostAndAwayFromWaterThereIsNoCast()
+    {
+        Cast(false);
+        Host("frames 700");
+        Assert.Equal(0, Count(AllItems.Fish));
+        Assert.False(Showing("panelPull"));
+
+        NewGame();
+        InventoryDB.inventoryDB.AddItem((int)AllItems.Hook, 3, true);
+        Host("click EquipSystem.EquipItem 86\n" + Tap + "frames 100");
+        Assert.Null(Field(Fishing.FishingSystem.Instance, "startFishing"));
+    }
+
+    // ---- J25 day and night
+
+    [Fact]
+    public void TheDayCycleWrapsIntoNightAndTimeScalePrioritiesHold()
+    {
+        var exceptions = NewGame();
+        Day(1999.5f);
+        Assert.False(SunController.IsNight);
+        Host("frames 60");
+        Assert.True(SunController.IsNight);
+        Day(2699f);
+        Host("frames 100");
+        Assert.InRange(SunController.GetDayTime(), 0f, 2f);
+        Assert.True(SunController.IsNight);
+
+        SunController.SetTimeScale(0f, 2);
+        SunController.SetTimeScale(1f, 1);
+        Assert.Equal(0f, Time.timeScale);
+        SunController.SetTimeScale(1f, 2);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(exceptions);
+    }
+
+    // ---- J26 water
+
+    [Fact]
+    public void DivingDrainsOxygenThenHealthAndSurfacingDriesTheLens()
+    {
+        var exceptions = NewGame();
+        Player.transform.position = new Vector3(0f, -5f, 20f);
+        Host("frames 5");
+        var water = Object.FindObjectOfType<GameWater>();
+        Assert.True(GameWater.IsUnderWater);
+        Assert.True(water.oxygenPanel.activeSelf);
+        Host("frames 600");
+        Assert.InRange(water.oxygenFill.fillAmount, 0.45f, 0.6f);
+        Assert.Equal(400f, Player.Health.CurrentValue);
+        Host("frames 800");
+        Assert.True(Player.Health.CurrentValue < 400f);
+
+        Player.transform.position = Vector3.zero;
+        Host("frames 2");
+        Assert.False(GameWater.IsUnderWater);
+        Assert.False(water.oxygenPanel.activeSelf);
+        Assert.True(((Renderer)Field(Camera.main.GetComponent<AquaLens>(), "_render")).enabled);
+        Assert.Equal(new string[0], exceptions);
+    }
+
+    [Fact]
+    public void TheIslandTriggerMarksThePlayerInsideUntilHeLeavesIt()
+    {
+        NewGame();
+        Assert.True(Player.IsInside);
+        Player.transform.position = new Vector3(0f, -5f, 40f);
+        Host("frames 2");
+        Assert.False(Player.IsInside);
+    }
+
+    // ---- J27 movement
+
+    [Fact]
+    public void AxisInputWalksAndTurnsThePlayer()
+    {
+        var exceptions = NewGame();
+        string output = Host("axis Vertical 1\nframes 50\naxis Vertical 0\naxis Horizontal 1\nframes 25\naxis Horizontal 0\nframes 20\nstate");
+        Assert.InRange(Player.transform.position.z, 2.5f, 3.5f);
+        Assert.InRange(Player.transform.eulerAngles.y, 80f, 100f);
+        Assert.Contains("Player(Clone) [PlayerStats", output);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void BothFirstPersonControllersNoticeTheLanding()
+    {
+        NewGame();
+        var first = new GameObject("First").AddComponent<ModifyFirstPersonController>();
+        JsonUtility.FromJsonOverwrite("{\"walkSpeed\":5,\"jumpSpeed\":5,\"stickToGroundForce\":1,\"_gravityMultiplier\":2}", first);
+        var second = new GameObject("Second").AddComponent<PlayerController>();
+        JsonUtility.FromJsonOverwrite("{\"_gravityMultiplier\":0.05}", second);
+        first.transform.position = new Vector3(5f, 1f, 0f);
+        second.transform.position = new Vector3(-5f, 3f, 0f);
+        Host("frames 5");
+        first.jump();
+        Host("frames 100");
+        Assert.False((bool)Field(first, "_jumping"));
+        Assert.Equal(0f, ((Vector3)Field(second, "_moveDir")).y);
+    }
+
+    // ---- J48 power-ups
+
+    [Fact]
+    public void ASpeedEffectRunsForItsTimeThenEnds()
+    {
+        NewGame();
+        var effect = ScriptableObject.CreateInstance<SpeedupContiniousEffect>();
+        JsonUtility.FromJsonOverwrite("{\"_executionTime\":2,\"SpeedFactor\":2}", effect);
+        int completed = 0;
+        ContiniousEffectsController.Instance.OnCompleteEffect += e => completed++;
+        effect.ApplyTo(Player.gameObject);
+        Host("frames 50");
+        Assert.Equal(2f, Player.GetComponent<PlayerSpeed>().Speed.CurrentValue);
+        Assert.Equal(2f, Player.GetComponent<ThirdPersonCharacter>().m_MoveSpeedMultiplier);
+        Assert.Equal(0, completed);
+        Host("frames 60");
+        Assert.Equal(1, completed);
+        Assert.Empty(ContiniousEffectsController.Instance.GetEffects(effect.GetInstanceID()));
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: UnityEngine.AI (NavMesh, NavMeshAgent, NavMeshHit); no navmesh data, agents go straight to their destination.
+// Stand-in for Unity's engine: UnityEngine.AI (NavMesh, NavMeshAgent, NavMeshHit); the walkable surface is the tops of the solid colliders, agents go straight to their destination.
 namespace UnityEngine.AI
 {
     public struct NavMeshHit
@@ -10,11 +10,21 @@ namespace UnityEngine.AI
     {
         public const int AllAreas = -1;
 
-        // Without navmesh data every point counts as on the mesh: the hit is the given position.
+        // No baked navmesh: the walkable surface is the tops of the solid colliders. The hit is the point on the top nearest
+        // the position, straight above or below it within maxDistance; none there, no hit.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition };
-            return true;
+            float best = float.PositiveInfinity, top = 0f;
+            foreach (Collider c in Physics.Colliders(Physics.AllLayers, QueryTriggerInteraction.Ignore))
+            {
+                Bounds b = c.bounds;
+                float d = Mathf.Abs(b.max.y - sourcePosition.y);
+                if (sourcePosition.x < b.min.x || sourcePosition.x > b.max.x || sourcePosition.z < b.min.z || sourcePosition.z > b.max.z || d > maxDistance || d >= best) continue;
+                best = d;
+                top = b.max.y;
+            }
+            hit = new NavMeshHit { position = new Vector3(sourcePosition.x, top, sourcePosition.z) };
+            return best <= maxDistance;
         }
     }
 
