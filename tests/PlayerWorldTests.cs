@@ -325,10 +325,10 @@ public class PlayerWorldTests
     [Fact]
     public void BothFirstPersonControllersNoticeTheLanding()
     {
-        NewGame();
+        var exceptions = NewGame();
         var first = new GameObject("First").AddComponent<ModifyFirstPersonController>();
         JsonUtility.FromJsonOverwrite("{\"walkSpeed\":5,\"jumpSpeed\":5,\"stickToGroundForce\":1,\"_gravityMultiplier\":2}", first);
-        var second = new GameObject("Second").AddComponent<PlayerController>();
+        var second = new GameObject("Second").AddComponent<CharacterController>().gameObject.AddComponent<PlayerController>();
         JsonUtility.FromJsonOverwrite("{\"_gravityMultiplier\":0.05}", second);
         first.transform.position = new Vector3(5f, 1f, 0f);
         second.transform.position = new Vector3(-5f, 3f, 0f);
@@ -337,6 +337,8 @@ public class PlayerWorldTests
         Host("frames 100");
         Assert.False((bool)Field(first, "_jumping"));
         Assert.Equal(0f, ((Vector3)Field(second, "_moveDir")).y);
+        Assert.True(second.transform.position.y < 1.1f);
+        Assert.Empty(exceptions);
     }
 
     // ---- J48 power-ups
