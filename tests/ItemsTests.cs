@@ -174,7 +174,7 @@ public class ItemsTests
     {
         var exceptions = NewGame(Pickup + Pickup);
         EventManager.Instance.OnEquip(1);   // the item menu's Equip
-        const string hand = "EquipSystem/rightHand/MakeshiftStoneAxe(Clone)";
+        const string hand = "PlayerRig(Clone)/Player/Spine/Shoulder/Arm/rightHand/MakeshiftStoneAxe(Clone)";
 
         Assert.NotNull(GameObject.Find(hand));
         Assert.Equal(WeaponType.Melee, PlayerAttack.instance.weaponType);
@@ -192,8 +192,8 @@ public class ItemsTests
         Assert.Equal(WeaponType.Null, PlayerAttack.instance.weaponType);
         Assert.Empty(EquipSystem.Instance.equipedItems);
         Assert.Equal(0, Count(1));
-        InventoryDB.inventoryDB.AddItem((int)AllItems.MakeshiftWoodenBow, 1);
-        EventManager.Instance.OnEquip((int)AllItems.MakeshiftWoodenBow);   // no prefab to hold: not equipped
+        InventoryDB.inventoryDB.AddItem((int)AllItems.MakeshiftStonePickaxe, 1);
+        EventManager.Instance.OnEquip((int)AllItems.MakeshiftStonePickaxe);   // no prefab to hold: not equipped
         Assert.Empty(EquipSystem.Instance.equipedItems);
         Assert.Empty(exceptions);
     }
