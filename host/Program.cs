@@ -9,7 +9,7 @@ using UnityEngine;
 
 public static class GameHost
 {
-    const string Help = "commands: click Component.Method [arg] | press Path | push key=value,... | axis Name value | button Name down|up | mouse down|move|up X Y | frames N | state | quit";
+    const string Help = "commands: click Component.Method [arg] | press Path | push key=value,... | axis Name value | button Name down|up | mouse down|move|up X Y | anim Path Parameter value | anim Path Layer State | frames N | state | quit";
 
     public static int Main(string[] args)
     {
@@ -54,6 +54,7 @@ public static class GameHost
                 case "axis": Input.SetAxis(words[1], float.Parse(words[2])); break;
                 case "button": Input.SetButton(words[1], words[2] == "down"); break;
                 case "mouse": Mouse(words[1], float.Parse(words[2]), float.Parse(words[3])); break;
+                case "anim": output.WriteLine(Anim(words[1], words[2], words[3])); break;
                 case "click": output.WriteLine(Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null)); break;
                 case "press": output.WriteLine(Press(string.Join(" ", words.Skip(1)))); break;
                 case "push": GoogleCloudMessageService.EnqueueMessage(string.Join(" ", words.Skip(1))); output.WriteLine("queued push " + string.Join(" ", words.Skip(1))); break;
@@ -81,13 +82,19 @@ public static class GameHost
     }
 
     // Calls a public handler on the live component, as a UI button's persistent call does; the handler's
-    // optional parameters after the given argument take their defaults.
+    // optional parameters after the given argument take their defaults. "Path:Component.Method" calls it on the
+    // component of the object at that path (as `state` prints it), e.g. one slot of a list.
     static string Click(string target, string arg)
     {
+        int colon = target.LastIndexOf(':');
+        string path = colon < 0 ? null : target.Substring(0, colon);
+        target = target.Substring(colon + 1);
         int dot = target.LastIndexOf('.');
         if (dot < 0) return "click takes Component.Method";
         Type type = SceneTable.Find(target.Substring(0, dot));
-        var component = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
+        GameObject at = path == null ? null : EngineHost.Objects.FirstOrDefault(g => g.activeInHierarchy && PathOf(g.transform) == path);
+        if (path != null && at == null) return "no object " + path;
+        var component = type == null ? null : at != null ? at.GetComponent(type) : UnityEngine.Object.FindObjectOfType(type);
         if (type == null)   // an active object of that name: its component that has the handler
         {
             GameObject go = EngineHost.Objects.FirstOrDefault(g => g.name == target.Substring(0, dot) && g.activeInHierarchy);
@@ -96,9 +103,12 @@ public static class GameHost
         }
         if (component == null) return "no live " + target.Substring(0, dot);
         int given = arg == null ? 0 : 1;
+        Func<MethodInfo, Type> first = m => given == 0 ? null : m.GetParameters()[0].ParameterType;
         MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
-            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(q => q.IsOptional)
-                && (given == 0 || m.GetParameters()[0].ParameterType.IsPrimitive || m.GetParameters()[0].ParameterType.IsEnum || m.GetParameters()[0].ParameterType == typeof(string)));
+            .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(q => q.IsOptional)
+                && (given == 0 || first(m).IsPrimitive || first(m).IsEnum || first(m) == typeof(string) || typeof(Component).IsAssignableFrom(first(m))))
+            .OrderBy(m => given == 1 && first(m).IsEnum && Enum.GetNames(first(m)).Contains(arg) ? 0 : given == 1 && typeof(Component).IsAssignableFrom(first(m)) ? 2 : 1)
+            .FirstOrDefault();   // an enum overload first when the argument names one of its members, one taking an object last
         // the inspector's part, for the editor tools: a [ContextMenu] item of the component whatever its access, or a
         // serialized bool ticked as its checkbox is (the component acts on it in its next Update)
         string member = target.Substring(dot + 1);
@@ -113,9 +123,24 @@ public static class GameHost
         if (method == null) return "no handler " + target;
         ParameterInfo[] ps = method.GetParameters();
         object[] values = ps.Select(q => Type.Missing).ToArray();    // Type.Missing: the parameter's default
-        if (given == 1) values[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg) : Convert.ChangeType(arg, ps[0].ParameterType);
+        if (given == 1) values[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg)
+            : typeof(Component).IsAssignableFrom(ps[0].ParameterType) ? LiveObject(arg)?.GetComponent(ps[0].ParameterType)   // an object argument
+            : Convert.ChangeType(arg, ps[0].ParameterType);
         method.Invoke(component, values);
         return "clicked " + target;
+    }
+
+    // What the animation clips would bring (no art here): a float parameter (a clip's curve, e.g. AttackMarker) or, for a
+    // number, the state a layer of the object's Animator is in (e.g. `anim Player 1 FishingIdle`).
+    static string Anim(string path, string what, string value)
+    {
+        GameObject go = LiveObject(path);
+        Animator animator = go == null ? null : go.GetComponent<Animator>();
+        if (animator == null) return "no Animator on " + path;
+        int layer;
+        if (int.TryParse(what, out layer)) animator.SetState(layer, value, 0f);
+        else animator.SetFloat(what, float.Parse(value));
+        return "animator " + path + ": " + what + " " + value;
     }
 
     // Invokes the onClick of the Button on the object named by its path (as `state` prints it) or its name, as a
@@ -123,10 +148,7 @@ public static class GameHost
     static string Press(string path)
     {
         if (path.Length == 0) return "press takes the path or name of an object";
-        GameObject[] live = EngineHost.Objects.ToArray();
-        GameObject go = live.FirstOrDefault(g => PathOf(g.transform) == path)
-            ?? live.FirstOrDefault(g => g.name == path && g.activeInHierarchy)
-            ?? live.FirstOrDefault(g => g.name == path);
+        GameObject go = LiveObject(path);
         if (go == null) return "no object " + path;
         var button = go.GetComponent<UnityEngine.UI.Button>();
         if (button == null) return "no Button on " + path;
@@ -136,7 +158,17 @@ public static class GameHost
         return "pressed " + path;
     }
 
-    // What the game shows: the loaded scenes, the active objects with their components, and the texts on screen.
+    // The live object at that path (as `state` prints it) or of that name.
+    static GameObject LiveObject(string path)
+    {
+        GameObject[] live = EngineHost.Objects.ToArray();
+        return live.FirstOrDefault(g => PathOf(g.transform) == path)
+            ?? live.FirstOrDefault(g => g.name == path && g.activeInHierarchy)
+            ?? live.FirstOrDefault(g => g.name == path);
+    }
+
+    // What the game shows: the loaded scenes, the active objects with their components (and where the player and the things
+    // of the world are), and the texts on screen.
     public static string State()
     {
         var s = new StringBuilder();
@@ -145,10 +177,11 @@ public static class GameHost
         foreach (GameObject go in EngineHost.Objects.Where(g => g.activeInHierarchy))
         {
             var names = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
-            s.AppendLine("  " + PathOf(go.transform) + " [" + string.Join(", ", names) + "]");
-            if (go.CompareTag("Player")) s.AppendLine("    position: " + go.transform.position);
+            s.AppendLine("  " + PathOf(go.transform) + " [" + string.Join(", ", names) + "]"
+                + (go.GetComponent<Collider>() != null || go.CompareTag("Player") ? " at " + go.transform.position : "")   // the player and the things of the world: where they are
+                + (go.GetComponent<EnvironmentObject>() != null ? " health " + go.GetComponent<EnvironmentObject>().Health.CurrentValue : ""));   // and the health bars
             foreach (var text in go.GetComponents<UnityEngine.UI.Text>())
-                if (!string.IsNullOrEmpty(text.text)) s.AppendLine("    text: " + text.text);
+                if (!string.IsNullOrEmpty(text.text) && text.enabled && text.color.a * text.canvasRenderer.GetAlpha() > 0.01f) s.AppendLine("    text: " + text.text);   // faded out: not on screen
             foreach (var toggle in go.GetComponents<UnityEngine.UI.Toggle>()) s.AppendLine("    toggle: " + (toggle.isOn ? "on" : "off"));
             foreach (var slider in go.GetComponents<UnityEngine.UI.Slider>()) s.AppendLine("    slider: " + slider.value);
         }

@@ -96,6 +96,7 @@ public class ContentTests : IDisposable
         {
             var exceptions = Boot();
             RunUntil(() => AssetBundleManager.IsBundleLoaded("island_east"));
+            GameHost.Execute("frames 1", _output);   // the version is saved the frame after the base bundles start
 
             Assert.True(ContentManager.connected);
             Assert.Equal(1, ContentManager.Instance.ConfigVersion);

@@ -25,7 +25,7 @@ sealed class CrossPromoStats
             TcpClient client;
             try { client = await _listener.AcceptTcpClientAsync(); }
             catch (Exception) { return; }
-            _ = Task.Run(() => Serve(client));
+            _ = Task.Factory.StartNew(() => Serve(client), TaskCreationOptions.LongRunning);   // a thread of its own: it blocks for the connection's life
         }
     }
 

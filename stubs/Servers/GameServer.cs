@@ -305,7 +305,7 @@ sealed class Line
                 catch (Exception) { break; }
                 var line = new Line(client);
                 lock (lines) lines.Add(line);
-                _ = Task.Run(() => line.Read(answer, closed));
+                _ = Task.Factory.StartNew(() => line.Read(answer, closed), TaskCreationOptions.LongRunning);   // blocks for the connection's life
             }
             lock (lines) foreach (Line line in lines) line.Close();
         });
