@@ -126,8 +126,8 @@ public static class GameHost
         if (given == 1) values[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg)
             : typeof(Component).IsAssignableFrom(ps[0].ParameterType) ? LiveObject(arg)?.GetComponent(ps[0].ParameterType)   // an object argument
             : Convert.ChangeType(arg, ps[0].ParameterType);
-        method.Invoke(component, values);
-        return "clicked " + target;
+        object read = method.Invoke(component, values);
+        return "clicked " + target + (method.Name.StartsWith("get_") ? ": " + read : "");   // a getter: the value it reads, as the inspector shows it
     }
 
     // What the animation clips would bring (no art here): a float parameter (a clip's curve, e.g. AttackMarker) or, for a

@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The editor tools are in no scene a player reaches: each test builds the tool's object, as it stands in the editor's
-// scene, and runs its action through the host's click (the inspector's checkbox or context-menu item).
+// Each test builds the tool's object by code, as it stands in the editor's scene (the host's scene EditorTools holds them
+// all), and runs its action through the host's click (the inspector's checkbox or context-menu item).
 public class EditorToolsTests
 {
     static string Click(string command)
