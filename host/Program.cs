@@ -106,8 +106,8 @@ public static class GameHost
         Func<MethodInfo, Type> first = m => given == 0 ? null : m.GetParameters()[0].ParameterType;
         MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(q => q.IsOptional)
-                && (given == 0 || first(m).IsPrimitive || first(m).IsEnum || first(m) == typeof(string) || typeof(Component).IsAssignableFrom(first(m))))
-            .OrderBy(m => given == 1 && first(m).IsEnum && Enum.GetNames(first(m)).Contains(arg) ? 0 : given == 1 && typeof(Component).IsAssignableFrom(first(m)) ? 2 : 1)
+                && (given == 0 || first(m).IsPrimitive || first(m).IsEnum || first(m) == typeof(string) || IsObject(first(m))))
+            .OrderBy(m => given == 1 && first(m).IsEnum && Enum.GetNames(first(m)).Contains(arg) ? 0 : given == 1 && IsObject(first(m)) ? (LiveObject(arg) != null ? 0 : 2) : 1)
             .FirstOrDefault();   // an enum overload first when the argument names one of its members, one taking an object last
         // the inspector's part, for the editor tools: a [ContextMenu] item of the component whatever its access, or a
         // serialized bool ticked as its checkbox is (the component acts on it in its next Update)
@@ -124,7 +124,8 @@ public static class GameHost
         ParameterInfo[] ps = method.GetParameters();
         object[] values = ps.Select(q => Type.Missing).ToArray();    // Type.Missing: the parameter's default
         if (given == 1) values[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg)
-            : typeof(Component).IsAssignableFrom(ps[0].ParameterType) ? LiveObject(arg)?.GetComponent(ps[0].ParameterType)   // an object argument
+            : ps[0].ParameterType == typeof(GameObject) ? LiveObject(arg)   // an object argument
+            : typeof(Component).IsAssignableFrom(ps[0].ParameterType) ? LiveObject(arg)?.GetComponent(ps[0].ParameterType)
             : Convert.ChangeType(arg, ps[0].ParameterType);
         object read = method.Invoke(component, values);
         return "clicked " + target + (method.Name.StartsWith("get_") ? ": " + read : "");   // a getter: the value it reads, as the inspector shows it
@@ -159,6 +160,8 @@ public static class GameHost
     }
 
     // The live object at that path (as `state` prints it) or of that name.
+    static bool IsObject(Type type) { return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type); }
+
     static GameObject LiveObject(string path)
     {
         GameObject[] live = EngineHost.Objects.ToArray();

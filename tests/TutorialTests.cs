@@ -194,7 +194,10 @@ public class TutorialTests
         Play("axis MouseTouchX 1", "axis MouseTouchY 1", "frames 40", "axis MouseTouchX 0", "axis MouseTouchY 0", "frames 200");
         Assert.Equal("Tap the enemy to attack.", Tip());
         Assert.Equal(0.05f, Time.timeScale);
-        Play("click TutorialCreep_Scr.GetDamage 200", "frames 250");   // the lion, close by, takes the player's blows
+        Play("frames 1300");   // the lion comes up to the player, then takes his blows: taps, each landing at its clip's marker
+        for (int i = 0; i < 10; i++)
+            Play("mouse move 640 360", "button Pickup down", "frames 2", "button Pickup up", "frames 2", "anim Player AttackMarker 1", "frames 2", "anim Player AttackMarker 0", "frames 2");
+        Play("frames 250");
         Assert.Equal("It seems there is a cave forward!", Tip());
         Play("click UserControl.SetCrouch true", "click UserControl.SetCrouch false", "frames 50");
         Assert.Equal("Take the cube.", Tip());
