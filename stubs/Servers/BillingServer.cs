@@ -21,7 +21,6 @@ sealed class BillingServer
     static readonly string[] Statuses = { "Error", "TryAgain", "Success" };
 
     readonly Servers _servers;
-    readonly TcpListener _listener;
     readonly X509Certificate2 _certificate;
     readonly Dictionary<string, long> _payments = new Dictionary<string, long>();   // purchase token -> payment id
 
@@ -32,19 +31,7 @@ sealed class BillingServer
         using (X509Certificate2 cert = new CertificateRequest("CN=billing server", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
             .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1)))
             _certificate = X509CertificateLoader.LoadPkcs12(cert.Export(X509ContentType.Pfx), null);
-        _listener = servers.Listen("Billings");
-        Task.Run(Accept);
-    }
-
-    async Task Accept()
-    {
-        while (true)
-        {
-            TcpClient client;
-            try { client = await _listener.AcceptTcpClientAsync(); }
-            catch (Exception) { return; }
-            _ = Serve(client);
-        }
+        servers.Accept("Billings", client => { _ = Serve(client); });
     }
 
     // One TLS session a connection; a command a line, each answered in one line.

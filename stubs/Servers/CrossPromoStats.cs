@@ -4,29 +4,15 @@ using System;
 using System.IO;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 
 sealed class CrossPromoStats
 {
     readonly Servers _servers;
-    readonly TcpListener _listener;
 
     public CrossPromoStats(Servers servers)
     {
         _servers = servers;
-        _listener = servers.Listen("CrossPromo");
-        Task.Run(Accept);
-    }
-
-    async Task Accept()
-    {
-        while (true)
-        {
-            TcpClient client;
-            try { client = await _listener.AcceptTcpClientAsync(); }
-            catch (Exception) { return; }
-            _ = Task.Factory.StartNew(() => Serve(client), TaskCreationOptions.LongRunning);   // a thread of its own: it blocks for the connection's life
-        }
+        servers.Accept("CrossPromo", Serve);
     }
 
     // Records until the game closes the connection.

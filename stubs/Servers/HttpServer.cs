@@ -5,29 +5,15 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 
 sealed class HttpServer
 {
     readonly Servers _servers;
-    readonly TcpListener _listener;
 
     public HttpServer(Servers servers)
     {
         _servers = servers;
-        _listener = servers.Listen("Bundles");
-        Task.Run(Accept);
-    }
-
-    async Task Accept()
-    {
-        while (true)
-        {
-            TcpClient client;
-            try { client = await _listener.AcceptTcpClientAsync(); }
-            catch (Exception) { return; }
-            _ = Task.Run(() => Serve(client));
-        }
+        servers.Accept("Bundles", Serve);
     }
 
     // One request a connection: the request line and headers (a GET has no body), then the answer and close.

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 
 public sealed class Servers : IDisposable
 {
@@ -55,6 +56,23 @@ public sealed class Servers : IDisposable
         Ports[name] = ((IPEndPoint)listener.LocalEndpoint).Port;
         _listeners.Add(listener.Server);
         return listener;
+    }
+
+    /// <summary>Listens at the named server's port and serves each client on a thread of its own (serving may block for the
+    /// connection's life), until the listener is stopped.</summary>
+    public void Accept(string name, Action<TcpClient> serve)
+    {
+        TcpListener listener = Listen(name);
+        Task.Run(async () =>
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = await listener.AcceptTcpClientAsync(); }
+                catch (Exception) { return; }
+                _ = Task.Factory.StartNew(() => serve(client), TaskCreationOptions.LongRunning);
+            }
+        });
     }
 
     public string HostMap
