@@ -55,8 +55,8 @@ public static class GameHost
                 case "button": Input.SetButton(words[1], words[2] == "down"); break;
                 case "mouse": Mouse(words[1], float.Parse(words[2]), float.Parse(words[3])); break;
                 case "anim": output.WriteLine(Anim(words[1], words[2], words[3])); break;
-                case "click": output.WriteLine(Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null)); break;
-                case "press": output.WriteLine(Press(string.Join(" ", words.Skip(1)))); break;
+                case "click": Touch(() => Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null), output); return true;
+                case "press": Touch(() => Press(string.Join(" ", words.Skip(1))), output); return true;
                 case "push": GoogleCloudMessageService.EnqueueMessage(string.Join(" ", words.Skip(1))); output.WriteLine("queued push " + string.Join(" ", words.Skip(1))); break;
                 default: output.WriteLine("unknown command '" + words[0] + "'; " + Help); return true;
             }
@@ -66,12 +66,19 @@ public static class GameHost
             output.WriteLine("bad arguments; " + Help);
             return true;
         }
-        catch (TargetInvocationException e)
-        {
-            Debug.LogException(e.InnerException ?? e);   // as the player's event system logs a handler's exception
-        }
         EngineHost.Frame();
         return true;
+    }
+
+    // A touch on a button runs inside a frame, as Unity's event system handles it there: a scene its handler loads comes at the frame's end.
+    static void Touch(Func<string> handle, TextWriter output)
+    {
+        EngineHost.Frame(() =>
+        {
+            try { output.WriteLine(handle()); }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException) { output.WriteLine("bad arguments; " + Help); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }   // as the player's event system logs a handler's exception
+        });
     }
 
     // The pointer (a touch on the screen): moves to the pixel, then presses or lifts the first button there.
@@ -92,7 +99,7 @@ public static class GameHost
         int dot = target.LastIndexOf('.');
         if (dot < 0) return "click takes Component.Method";
         Type type = SceneTable.Find(target.Substring(0, dot));
-        GameObject at = path == null ? null : EngineHost.Objects.FirstOrDefault(g => g.activeInHierarchy && PathOf(g.transform) == path);
+        GameObject at = path == null ? null : AtPath(EngineHost.Objects.Where(g => g.activeInHierarchy), path);
         if (path != null && at == null) return "no object " + path;
         var component = type == null ? null : at != null ? at.GetComponent(type) : UnityEngine.Object.FindObjectOfType(type);
         if (type == null)   // an active object of that name: its component that has the handler
@@ -165,9 +172,17 @@ public static class GameHost
     static GameObject LiveObject(string path)
     {
         GameObject[] live = EngineHost.Objects.ToArray();
-        return live.FirstOrDefault(g => PathOf(g.transform) == path)
+        return AtPath(live.Where(g => g.activeInHierarchy), path) ?? live.FirstOrDefault(g => PathOf(g.transform) == path)
             ?? live.FirstOrDefault(g => g.name == path && g.activeInHierarchy)
             ?? live.FirstOrDefault(g => g.name == path);
+    }
+
+    // The object at that path; "Path#n" the n-th object there as `state` lists them (from 1), e.g. the second slot of a list.
+    static GameObject AtPath(System.Collections.Generic.IEnumerable<GameObject> objects, string path)
+    {
+        int hash = path.LastIndexOf('#'), n;
+        if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out n)) { hash = path.Length; n = 1; }
+        return objects.Where(g => PathOf(g.transform) == path.Substring(0, hash)).Skip(n - 1).FirstOrDefault();
     }
 
     // What the game shows: the loaded scenes, the active objects with their components (and where the player and the things

@@ -248,8 +248,7 @@ public class EconomyTests
         CreepSlot lion = UnityEngine.Object.FindObjectsOfType<CreepSlot>().First(s => s.saveKey == "LionCompanion");
         Assert.Equal("150", lion.costText.text);
 
-        lion.BuyThis();
-        Do("press ErrorDialog/panel/ActionButton");
+        Do("click MinionsManager/slotsRoot/CreepSlot(Clone)#2:CreepSlot.BuyThis", "press ErrorDialog/panel/ActionButton");   // the list's second slot
         lion = UnityEngine.Object.FindObjectsOfType<CreepSlot>().First(s => s.saveKey == "LionCompanion");
         Assert.Equal(50, Wallet.Instance.Gold);
         Assert.False(lion.buyThisPanel.activeSelf);

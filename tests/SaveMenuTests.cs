@@ -106,6 +106,7 @@ public class SaveMenuTests
 
         Assert.Contains("Toast/_text [CanvasRenderer, Text]\n    text: Game Saved", saved);
         Assert.Contains("LoadSlot1/dataText [CanvasRenderer, Text]\n    text: " + SaveController.GetKey<string>("SaveTime", 1), menu);
+        Assert.DoesNotContain("ErrorDialog", menu);   // the OK's handler closed the game's dialog: no error scene came in its place
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.Equal(new Vector3(12, 3, -7), loaded.position);
         Assert.Equal(333, loaded.eat);

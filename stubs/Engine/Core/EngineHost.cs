@@ -35,8 +35,8 @@ namespace UnityEngine
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
-        /// <summary>One player-loop frame.</summary>
-        public static void Frame()
+        /// <summary>One player-loop frame; `touches` (the host's input on the UI) run where the event system handles them, before Update.</summary>
+        public static void Frame(Action touches = null)
         {
             s_InFrame = true;
             try
@@ -46,6 +46,7 @@ namespace UnityEngine
                 RunPass("FixedUpdate");
                 Rigidbody.Step();
                 Physics.SendTriggerMessages();
+                if (touches != null) touches();
                 RunPass("Update");
                 RunInvokes();
                 RunCoroutines(false);
