@@ -40,7 +40,7 @@ public class BuildingTests
     {
         PlayerStats.instance.transform.position = new Vector3(point.x, 0f, point.z - 5f);
         PlayerStats.instance.transform.rotation = Quaternion.identity;
-        Camera.main.transform.position = PlayerStats.instance.transform.position + new Vector3(0f, 1.6f, 0f);
+        Camera.main.transform.parent.position = PlayerStats.instance.transform.position + new Vector3(0f, 1.6f, 0f);   // the axis, that follows him
         Camera.main.transform.LookAt(point);
     }
 

@@ -41,7 +41,7 @@ public class ItemsTests
     {
         Transform cam = Camera.main.transform, player = PlayerStats.instance.transform;
         player.position = new Vector3(0f, 0f, 4f);
-        cam.position = player.position + new Vector3(0f, 1.6f, 0f);
+        cam.parent.position = player.position + new Vector3(0f, 1.6f, 0f);   // the axis, that follows him
         cam.LookAt(player.position + new Vector3(0f, 0f, 1.5f));
     }
 
@@ -257,7 +257,7 @@ public class ItemsTests
     [Fact]
     public void PanelsShowOneAtATimeAsTheirCallersAskAndTellWhichIsShown()
     {
-        NewGame();
+        var exceptions = NewGame();
         InterfaceController ui = InterfaceController.Instance;
         var shown = new List<string>();
         ui.onSetActiveInterfacePanel += go => shown.Add(go == null ? "none" : go.name);
@@ -270,7 +270,10 @@ public class ItemsTests
         Assert.True(active("PlayerCanvas") && !active("CraftPanel"));
         ui.SetActivePanel((GameObject)null);
         Assert.False(active("PlayerCanvas"));
-        Assert.Equal(new[] { "CraftPanel", "CraftItemsTab", "PlayerCanvas", "none" }, shown);
+        ui.SetActivePanel(ui.InventroyTab);   // the near cameras go off; the player's control still finds the main camera
+        Run("frames 2");
+        Assert.Equal(new[] { "CraftPanel", "CraftItemsTab", "PlayerCanvas", "none", "InventroyTab" }, shown);
+        Assert.Empty(exceptions);
 
         ItemDescription.SetDescriptionm((int)AllItems.BadWater);
         Assert.Contains("ItemDescription/panel/name [CanvasRenderer, Text]\n    text: BadWater", Run("state"));

@@ -123,7 +123,7 @@ public class PlayerWorldTests
         Boar.transform.position = new Vector3(0f, 0f, -6f);
         InventoryDB.inventoryDB.AddItem((int)AllItems.MakeshiftWoodenArrows, 5, true);
         string shot = Tap + "anim Player ArrowMarker 1\nframes 2\nanim Player AttackMarker 1\nframes 2\nanim Player ArrowMarker 0\nanim Player AttackMarker 0\nframes 60\n";
-        Host("click EquipSystem.EquipItem 2\naxis Horizontal 1\nframes 50\naxis Horizontal 0\n" + shot);
+        Host("click EquipSystem.EquipItem 2\nbutton Pickup down\naxis MouseTouchX 180\nframes 49\naxis MouseTouchX 0\nbutton Pickup up\n" + shot);
 
         Assert.Equal(35f, Boar.Health.CurrentValue);   // 60 - (10 arrow + 15 bow)
         Assert.Equal(4, Count(AllItems.MakeshiftWoodenArrows));
@@ -174,11 +174,11 @@ public class PlayerWorldTests
         var states = new List<string>();
         for (int i = 0; i < 400 && boar.state != "Patrol"; i++) Host("frames 1");
         states.Add(boar.state);
-        Host("click EquipSystem.EquipItem 1\naxis Horizontal 1\nframes 50\naxis Horizontal 0\naxis MouseTouchY -50\nframes 15\naxis MouseTouchY 0\naxis Vertical 1\nframes 200\naxis Vertical 0");
+        Host("click EquipSystem.EquipItem 1\naxis MouseTouchX 180\nframes 49\naxis MouseTouchX 0\naxis MouseTouchY -50\nframes 15\naxis MouseTouchY 0\naxis Vertical 1\nframes 200\naxis Vertical 0");
         for (int i = 0; i < 600 && Player.Health.CurrentValue == 400f; i++) Host("frames 1");
         states.Add(boar.state);
         int experience = PlayerStats.Experience;
-        Player.transform.LookAt(new Vector3(boar.transform.position.x, 0f, boar.transform.position.z));   // he turns to face it
+        Camera.main.transform.parent.LookAt(new Vector3(boar.transform.position.x, 1.6f, boar.transform.position.z));   // he turns to face it
         for (int i = 0; i < 8 && boar.Health.CurrentValue > 0; i++) Host(Swing);
         states.Add(boar.state);
 
@@ -316,7 +316,7 @@ public class PlayerWorldTests
     public void AxisInputWalksAndTurnsThePlayer()
     {
         var exceptions = NewGame();
-        string output = Host("axis Vertical 1\nframes 50\naxis Vertical 0\naxis Horizontal 1\nframes 25\naxis Horizontal 0\nframes 20\nstate");
+        string output = Host("axis Vertical 1\nframes 50\naxis Vertical 0\naxis MouseTouchX 90\nframes 49\naxis MouseTouchX 0\nframes 100\nstate");
         Assert.InRange(Player.transform.position.z, 2.5f, 3.5f);
         Assert.InRange(Player.transform.eulerAngles.y, 80f, 100f);
         Assert.Contains("PlayerRig(Clone)/Player [PlayerStats", output);

@@ -194,7 +194,7 @@ public class TutorialTests
         Play("axis MouseTouchX 1", "axis MouseTouchY 1", "frames 40", "axis MouseTouchX 0", "axis MouseTouchY 0", "frames 200");
         Assert.Equal("Tap the enemy to attack.", Tip());
         Assert.Equal(0.05f, Time.timeScale);
-        Play("frames 1300");   // the lion comes up to the player, then takes his blows: taps, each landing at its clip's marker
+        Play("frames 600");   // the lion comes within 3 m of the player, then takes his blows: taps, each landing at its clip's marker
         for (int i = 0; i < 10; i++)
             Play("mouse move 640 360", "button Pickup down", "frames 2", "button Pickup up", "frames 2", "anim Player AttackMarker 1", "frames 2", "anim Player AttackMarker 0", "frames 2");
         Play("frames 250");
@@ -204,7 +204,7 @@ public class TutorialTests
         Play("click ItemDescription.CloseDescription", "frames 100");
         Assert.Equal("Leave the cave and come to boat.", Tip());
 
-        Play("click UserControl.Use", "frames 200");
+        Play("axis Vertical -1", "frames 100", "axis Vertical 0", "click UserControl.Use", "frames 200");   // back to the boat, still facing the lion
         TriggerScript.cubeEnter -= onCube;
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.Equal(1f, PlayerPrefs.GetFloat("Tutorial", 0f));
