@@ -83,15 +83,13 @@ public class TutorialTests
     public void TheMovementHintWaitsForSevenMetresAndTheLookHintForTheFingerToLift()
     {
         var exceptions = Boot();
-        Play("frames 20", "click LevelLoader.NewGame GameScene", "frames 700", "mouse down 200 200", "mouse up 200 200");
-        Transform cutscenePlayer = Object.FindObjectOfType<Player_Scr>().transform;
+        Play("frames 20", "click LevelLoader.NewGame GameScene", "frames 700", "mouse down 200 200", "axis Vertical 1");
 
-        cutscenePlayer.position += new Vector3(3f, 0f, 0f);
-        Play("frames 50");
+        Play("frames 100");   // 3 m
         Assert.False(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase1));
-        cutscenePlayer.position += new Vector3(5f, 0f, 0f);
-        Play("frames 5");
+        Play("frames 150");   // past 7 m, before the 7 s timer
         Assert.True(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase1));
+        Play("axis Vertical 0", "mouse up 200 200");
 
         Play("frames 500");
         Assert.Equal("Slide on the right side of the screen to look around.", Hint());
