@@ -83,15 +83,13 @@ public class TutorialTests
     public void TheMovementHintWaitsForSevenMetresAndTheLookHintForTheFingerToLift()
     {
         var exceptions = Boot();
-        Play("frames 20", "click LevelLoader.NewGame GameScene", "frames 700", "mouse down 200 200", "mouse up 200 200");
-        Transform cutscenePlayer = Object.FindObjectOfType<Player_Scr>().transform;
+        Play("frames 20", "click LevelLoader.NewGame GameScene", "frames 700", "mouse down 200 200", "axis Vertical 1");
 
-        cutscenePlayer.position += new Vector3(3f, 0f, 0f);
-        Play("frames 50");
+        Play("frames 100");   // 3 m
         Assert.False(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase1));
-        cutscenePlayer.position += new Vector3(5f, 0f, 0f);
-        Play("frames 5");
+        Play("frames 150");   // past 7 m, before the 7 s timer
         Assert.True(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase1));
+        Play("axis Vertical 0", "mouse up 200 200");
 
         Play("frames 500");
         Assert.Equal("Slide on the right side of the screen to look around.", Hint());
@@ -194,7 +192,7 @@ public class TutorialTests
         Play("axis MouseTouchX 1", "axis MouseTouchY 1", "frames 40", "axis MouseTouchX 0", "axis MouseTouchY 0", "frames 200");
         Assert.Equal("Tap the enemy to attack.", Tip());
         Assert.Equal(0.05f, Time.timeScale);
-        Play("frames 1300");   // the lion comes up to the player, then takes his blows: taps, each landing at its clip's marker
+        Play("frames 600");   // the lion comes within 3 m of the player, then takes his blows: taps, each landing at its clip's marker
         for (int i = 0; i < 10; i++)
             Play("mouse move 640 360", "button Pickup down", "frames 2", "button Pickup up", "frames 2", "anim Player AttackMarker 1", "frames 2", "anim Player AttackMarker 0", "frames 2");
         Play("frames 250");
@@ -204,7 +202,7 @@ public class TutorialTests
         Play("click ItemDescription.CloseDescription", "frames 100");
         Assert.Equal("Leave the cave and come to boat.", Tip());
 
-        Play("click UserControl.Use", "frames 200");
+        Play("axis Vertical -1", "frames 100", "axis Vertical 0", "click UserControl.Use", "frames 200");   // back to the boat, still facing the lion
         TriggerScript.cubeEnter -= onCube;
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.Equal(1f, PlayerPrefs.GetFloat("Tutorial", 0f));
