@@ -21,6 +21,8 @@ namespace GameItems
         private GameObject equipButton;
         [SerializeField]
         private GameObject eatButton;
+        [SerializeField]
+        private GameObject fastSlotButton;
 
         private int _itemId;
 
@@ -30,6 +32,7 @@ namespace GameItems
             panel.transform.position = slot.position;
             equipButton.SetActive(types != null && (types.Contains(ItemTypes.Weapon) || types.Contains(ItemTypes.Armour)));
             eatButton.SetActive(types != null && types.Contains(ItemTypes.Consumable));
+            fastSlotButton.SetActive(equipButton.activeSelf || eatButton.activeSelf);
             panel.SetActive(true);
 
             if (onChooseItem != null)
@@ -45,6 +48,12 @@ namespace GameItems
         public void Eat()
         {
             GameEvents.EventManager.Instance.OnEat(_itemId);
+            Close();
+        }
+
+        public void AddFastSlot()
+        {
+            GameEvents.EventManager.Instance.AddFastSlot(_itemId, InventoryDB.inventoryDB.GetRecord(_itemId).count);
             Close();
         }
 

@@ -186,6 +186,7 @@ public class ItemsTests
         EventManager.Instance.OnEquip(1);
         EquipSystem.Instance.DisDurability(40);
         Assert.Equal(60, InventoryDB.inventoryDB.GetRecord(1).durability);
+        Assert.Equal(0.6f, GameObject.Find("Interface_AttackButton/_durability").GetComponent<Image>().fillAmount, 3);   // the attack button's bar
         EquipSystem.Instance.DisDurability(60);
         Run("frames 1");
         Assert.Null(GameObject.Find(hand));
@@ -224,11 +225,15 @@ public class ItemsTests
     {
         NewGame();
         InventoryDB.inventoryDB.AddItem((int)AllItems.Apple, 2);
-        EventManager.Instance.AddFastSlot((int)AllItems.Apple, 2);
         float food = PlayerStats.instance.Eat.CurrentValue;
 
+        // the inventory tab's slot of the apple, its menu's quick bar button, then the quick slot's menu
+        InterfaceController.Instance.InventroyTab.SetActive(true);
+        string menu = Run("click InterfaceController/InventroyTab/slotsRoot/InventorySlot(Clone):InventorySlot.SetActive\nstate\nclick ContextMenu.AddFastSlot");
+        InterfaceController.Instance.InventroyTab.SetActive(false);
         string state = Run("click InterfaceController/PlayerCanvas/BarSlot1:FastUsageSlot.SetActive\nstate\nclick ContextMenu.Eat");
 
+        Assert.Contains("ContextMenu/panel/fastSlotButton", menu);
         Assert.Contains("ContextMenu/panel/eatButton", state);
         Assert.DoesNotContain("ContextMenu/panel/equipButton", state);
         Assert.InRange(PlayerStats.instance.Eat.CurrentValue, food + 70, food + 80);

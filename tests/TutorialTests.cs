@@ -117,6 +117,11 @@ public class TutorialTests
         Play("click GameUI.Helper.HelperUIView.Btn_close", Report(HelperEventType.OpenInventory), "frames 60");
         Assert.Null(Hint());
         Assert.Equal(1f, Time.timeScale);
+
+        InventoryDB.inventoryDB.AddItem((int)GameItems.AllItems.MakeshiftStoneAxe, 1);   // the inventory tab shows an axe
+        InterfaceController.Instance.InventroyTab.SetActive(true);
+        Play("frames 80");
+        Assert.Equal("You have something to equip: tap it.", Hint());
         Assert.Empty(exceptions);
     }
 

@@ -6,7 +6,6 @@ namespace HelperSystem.Actions {
 	using GameUI.Helper;
 	using HelperSystem.Utils;
 	using UnityEngine;
-	using InventorySlot = global::ChestSlot;
 
 	public class ActionPlayerHasItemToEquip : ActionBasic {
 
