@@ -21,6 +21,16 @@ namespace GALMEZA.Patterns
             _handIcon = _icon.sprite;
         }
 
+        private void OnEnable()
+        {
+            EquipSystem.onWeaponDurabilityChanged += SetDurability;
+        }
+
+        private void OnDisable()
+        {
+            EquipSystem.onWeaponDurabilityChanged -= SetDurability;
+        }
+
         public void SetInfo(float durability, Sprite icon)
         {
             _icon.sprite = icon;

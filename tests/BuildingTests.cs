@@ -104,6 +104,8 @@ public class BuildingTests
         {
             Run("click GameWorkbench.Use\nclick CraftManager.SetInfo 51\nclick CraftManager.Craft");    // 2 Stick, 2 s
             Assert.Equal(1, Count(AllItems.Stick));
+            Assert.Equal("1/2", GameObject.Find("CraftManager/ingredientsRoot/CraftSlot(Clone)/countText").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Subset(Object.FindObjectsOfType<CraftSlot>().Select(s => s.items[0].id).ToHashSet(), new HashSet<int> { 2, 22, 86, 5, 28 });   // bow, arrows, rod, torch, bucket
             Run("frames 90");
             Assert.Equal(0, Count(AllItems.ProcessedStick));
             Run("frames 15");
@@ -148,6 +150,17 @@ public class BuildingTests
         Assert.Null(PlacingItemSystem.Instance.placingItem);
         Assert.False(wall.activeSelf);
         Assert.Equal(1, Count(AllItems.WoodenWall));
+
+        Give(AllItems.WoodenFoundation, 1);
+        Run("click PlacingItemSystem.Place 37\nframes 5\nclick PlacingItemSystem.AcceptPlaceItem");
+        Vector3 edge = Foundations().Single().transform.position + new Vector3(0f, 0f, -0.95f);
+        LookAt(edge);                                    // the foundation's south wall point
+        Run("click PlacingItemSystem.Place 40\nframes 5");
+        wall = PlacingItemSystem.Instance.placingItem;
+        Run("click PlacingItemSystem.AcceptPlaceItem");
+        Assert.Null(PlacingItemSystem.Instance.placingItem);
+        Assert.Equal(edge, wall.transform.position);
+        Assert.Equal(0, Count(AllItems.WoodenWall));
         Assert.Empty(exceptions);
     }
 
@@ -158,6 +171,8 @@ public class BuildingTests
         Give(AllItems.Meat, 1);
         Run("click CookingSystem.SetInfo RoastedMeat\nclick CookingSystem.CookButton");
         Assert.Contains("The pot is not warm enough.", GameHost.State());
+        Run("click CookingFire(Clone):GameWorkbench.Use\nclick CraftManager.SetInfo 8\nclick CraftManager.Craft\nframes 520");   // the pot's craft panel
+        Assert.Equal(1, Count(AllItems.Meat));
 
         Run("click GameFire.Use\nframes 1100\nclick CookingSystem.CookButton\nframes 450");
         Assert.Equal(0, Count(AllItems.Meat));

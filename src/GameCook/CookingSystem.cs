@@ -53,8 +53,8 @@ namespace GameCook {
         }
 
         /// <summary>
-        /// Cook button: at the pot the player stands at, once it is warm enough, crafts the item on the
-        /// pot's workbench (its recipe's ingredients, its craft time).
+        /// Cook button: at the pot the player stands at, crafts the item on the pot's workbench (its
+        /// recipe's ingredients, its craft time; CraftManager cooks only once the pot is warm enough).
         /// </summary>
         void Cook(int id)
         {
@@ -65,11 +65,6 @@ namespace GameCook {
                 return;
             }
             SetCookingPotInfo(pot);
-            if (pot.Warm.CurrentValue < cookTemperature)
-            {
-                TipsController.instance.LocalizeAndSet("The pot is not warm enough.");
-                return;
-            }
             CraftManager.instance.CreatSlots(0, pot.GetComponent<GameWorkbench>().WbStates.ToList(), true);
             CraftManager.instance.SetInfo(id);
             CraftManager.instance.Craft();

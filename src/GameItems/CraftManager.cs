@@ -14,6 +14,8 @@ namespace GameItems
     /// <summary>
     /// Crafting. Recipes are the CraftRecord rows of the items database; a recipe line that names a
     /// workbench needs one of that type and level among the placed ones (or the one in use).
+    /// A cooking recipe (made on the cooking fire) cooks only at the pot the player stands at, once
+    /// it is warm enough (CookingSystem.cookTemperature).
     /// One craft runs at a time: it takes the ingredients, waits the item's craftTime, gives the
     /// item and raises itemCrafted with the craft depth. Skipping costs SKIP_PRICE gold (or an ad).
     /// In multiplayer the server takes and gives the items (DoCraft, BreakCraft, FinishCraft and
@@ -64,6 +66,31 @@ namespace GameItems
                     nearestPot = null;
                 }
             };
+        }
+
+        private void OnEnable()
+        {
+            DataService.OnAddItems += RefreshCounts;
+        }
+
+        private void OnDisable()
+        {
+            DataService.OnAddItems -= RefreshCounts;
+        }
+
+        /// <summary>
+        /// Keeps the recipe list's counts and the chosen recipe's "have/need" up to date with the inventory.
+        /// </summary>
+        private void RefreshCounts()
+        {
+            foreach (BaseSlot slot in slotsRoot.GetComponentsInChildren<BaseSlot>())
+            {
+                slot.InitializeSlot(slot.items[0].id, Have(slot.items[0].id));
+            }
+            foreach (BaseSlot slot in ingredientsRoot.GetComponentsInChildren<BaseSlot>())
+            {
+                slot.countText.text = Have(slot.items[0].id) + "/" + slot.items[0].count;
+            }
         }
 
         private static List<CraftRecord> RecipeOf(int itemId)
@@ -170,6 +197,12 @@ namespace GameItems
             if (!recipe.All(HasWorkbench))
             {
                 TipsController.instance.LocalizeAndSet("Need a workbench");
+                return;
+            }
+            if (recipe.Any(line => line.workbench == (int)Workbench.CookingFire)
+                && (nearestPot == null || nearestPot.Warm.CurrentValue < CookingSystem.instance.cookTemperature))
+            {
+                TipsController.instance.LocalizeAndSet("The pot is not warm enough.");
                 return;
             }
             if (recipe.Any(line => Have(line.itemId) < line.count))
