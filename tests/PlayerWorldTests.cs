@@ -113,6 +113,10 @@ public class PlayerWorldTests
         Assert.Contains("text: Log", output);
         Assert.False(tree.gameObject.activeSelf);
         Assert.True(tree != null);   // back in the pool, not destroyed
+        Host("click EquipSystem.EquipItem 5\n" + Swing);                 // the torch's flame burns in hand
+        Assert.True(Object.FindObjectOfType<SimpleGameFire>().IsFire);
+        Host("click EquipSystem.EquipItem 28\naxis Vertical 1\nframes 152\naxis Vertical 0\naxis MouseTouchY -50\nframes 60\naxis MouseTouchY 0\n" + Swing + Swing);
+        Assert.Equal(1, Count(AllItems.BadWater));                        // the bucket filled at the sea
         Assert.Empty(exceptions);
     }
 
