@@ -232,6 +232,24 @@ public class MultiplayerTests : IDisposable
         WaitFor(() => waiting.Count <= 3);
         // left waiting: only the commands the stand-in holds no table for, none of the 100 heartbeat commands
         Assert.Equal(new[] { "getCraftRecord", "getShopItem", "getSource" }, waiting.Select(c => c.CommandName).OrderBy(n => n).ToArray());
+
+        // crafts on the server: each takes its recipe's 2 sticks of the 5 it was sent and runs its 2 s; too few are refused
+        Func<int, int> count = id => InventoryDB.inventoryDB.GetRecord(id)?.count ?? 0;
+        InventoryDB.inventoryDB.AddItem(14, 5, true);
+        NetworkController.Instance.PutItemsToServer();
+        GameHost.Execute("click WorkTable(Clone):GameWorkbench.Use", _output);
+        GameHost.Execute("click CraftManager.SetInfo 51", _output);
+        for (int made = 1; made <= 2; made++)
+        {
+            GameHost.Execute("click CraftManager.Craft", _output);
+            GameHost.Execute("frames 50", _output);
+            Assert.Equal(made - 1, count(51));
+            RunUntil(() => count(51) == made);
+        }
+        InventoryDB.inventoryDB.AddItem(14, 1, true);      // one more stick the server was never sent
+        GameHost.Execute("click CraftManager.Craft", _output);
+        RunUntil(() => ServerLog("too few ingredients").Length == 1);
+        Assert.Equal(new[] { 2, 2 }, new[] { count(14), count(51) });
         Assert.Empty(exceptions);
     }
 

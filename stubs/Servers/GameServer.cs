@@ -1,7 +1,7 @@
 // Stand-in for the game's multiplayer server: binary newAccount (1) and newPerson (2) and JSON {"cmd":name,"data":[fields]}
 // commands, answered in the shape the game's command classes parse from what the clients sent (accounts, persons, locations,
-// placed objects, items, stats, crafts). It holds no balance tables (shop, sources, craft records, animal data, item
-// parameters): those requests go unanswered and the game keeps its own.
+// placed objects, items, stats, crafts; a craft from the game's recipes in its items database). It holds no balance tables
+// (shop, sources, craft records, animal data, item parameters): those requests go unanswered and the game keeps its own.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,6 +12,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
+using SQLite;
 
 sealed class GameServer
 {
@@ -35,6 +36,10 @@ sealed class GameServer
     readonly List<Person> _persons = new List<Person>();
     readonly List<JsonObject> _objects = new List<JsonObject>();
     long _lastId;
+
+    // The game's items database (its recipe lines, CraftRecord, and item data, ItemDataDB), read for the crafts.
+    static readonly string ItemsDb = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "_ItemDataDB");
+    sealed class CraftLine { public int itemId { get; set; } public int count { get; set; } }
 
     public GameServer(Servers servers)
     {
@@ -196,8 +201,7 @@ sealed class GameServer
                 data = me?.Stats == null ? None() : new[] { me.Stats.DeepClone() };
                 break;
             case "doCraft":
-                if (me != null) me.Craft = new JsonObject { ["itemDataId"] = NextId(), ["craftId"] = L(d["craftId"]), ["multiplier"] = L(d["multiplier"]), ["craftTime"] = 0, ["currentCraftTime"] = 0, ["items"] = new JsonArray() };
-                data = me?.Craft == null ? None() : new[] { me.Craft.DeepClone() };
+                data = me == null ? None() : Craft(me, L(d["craftId"]), L(d["multiplier"]));
                 break;
             case "lastCraft":
             case "breakCraft":
@@ -232,6 +236,38 @@ sealed class GameServer
                 return;
         }
         line.Write(Reply(cmd, data));
+    }
+
+    // A craft by its recipe: the ingredients (times the multiplier) taken from the person's items, the item's craft time. With
+    // too few of them none starts (the reply holds no craft); a new craft is answered with item record 0, so the client applies
+    // the changed items (lastCraft answers the craft going on with its record).
+    IEnumerable<JsonNode> Craft(Person me, long craftId, long multiplier)
+    {
+        List<CraftLine> recipe;
+        double time;
+        using (var db = new SQLiteConnection(ItemsDb, SQLiteOpenFlags.ReadOnly))
+        {
+            recipe = db.Query<CraftLine>("select itemId, count from CraftRecord where craftItemId = ?", craftId);
+            time = db.ExecuteScalar<double>("select craftTime from ItemDataDB where id = ?", craftId);
+        }
+        Func<CraftLine, JsonObject> held = line => me.Items.FirstOrDefault(i => L(i["itemId"]) == line.itemId && L(i["count"]) >= line.count * multiplier);
+        if (recipe.Count == 0 || recipe.Any(line => held(line) == null))
+        {
+            _servers.Log("game doCraft: person " + me.Id + " has too few ingredients for item " + craftId + ", refused");
+            return None();
+        }
+        var changed = new JsonArray();
+        foreach (CraftLine line in recipe)
+        {
+            JsonObject item = held(line);
+            item["count"] = L(item["count"]) - line.count * multiplier;
+            changed.Add(item.DeepClone());
+        }
+        _servers.Log("game doCraft: person " + me.Id + " crafts item " + craftId + " x" + multiplier + " in " + time + " s, ingredients taken: " + changed.ToJsonString());
+        me.Craft = new JsonObject { ["itemDataId"] = NextId(), ["craftId"] = craftId, ["multiplier"] = multiplier, ["craftTime"] = (int)time, ["currentCraftTime"] = 0, ["items"] = changed };
+        JsonObject started = (JsonObject)me.Craft.DeepClone();
+        started["itemDataId"] = 0;
+        return new[] { started };
     }
 
     // A binary command is its fields and no more: one with bytes past them is not answered.
