@@ -95,9 +95,12 @@ public class ContentTests : IDisposable
         using (Servers servers = StartServers())
         {
             var exceptions = Boot();
-            RunUntil(() => AssetBundleManager.IsBundleLoaded("island_east"));
+            Canvas screen = GameObject.Find("ContentDownloadIndicator").GetComponent<Canvas>();
+            RunUntil(() => !screen.enabled);   // the download screen closes once all bundles are in
             GameHost.Execute("frames 1", _output);   // the version is saved the frame after the base bundles start
 
+            Assert.True(AssetBundleManager.IsBundleLoaded("island_east"));
+            Assert.Equal("100%", GameObject.Find("ContentDownloadIndicator/_progressText").GetComponent<UnityEngine.UI.Text>().text);
             Assert.True(ContentManager.connected);
             Assert.Equal(1, ContentManager.Instance.ConfigVersion);
             Assert.Equal(File.ReadAllText(ContentFile(servers.ContentFolder, "globalMap.xml")),

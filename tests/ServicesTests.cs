@@ -239,9 +239,13 @@ public class ServicesTests : IDisposable
         FieldInfo behavior = typeof(FirebaseCrashLogger).GetField("_behavior", BindingFlags.Instance | BindingFlags.NonPublic);
         Assert.Null(behavior.GetValue(FirebaseCrashLogger.Instance));
 
+        TextWriter console = Console.Out, printed = new StringWriter();
+        Console.SetOut(printed);
         Debug.LogError("something broke");
+        Console.SetOut(console);
 
         Assert.IsType<GALMEZA.Services.FirebaseCrashLogger.Platforms.FBaseAndroidCrashLogger>(behavior.GetValue(FirebaseCrashLogger.Instance));
+        Assert.Contains("[AndroidJava] com.google.firebase.crash.FirebaseCrash.report(java.lang.Exception(something broke, java.lang.Throwable(", printed.ToString());
     }
 
     [Fact]

@@ -165,6 +165,7 @@ public class TutorialTests
         Play("mouse down 700 300", "mouse move 300 300", "mouse up 300 300");
         Assert.Equal(1, comics.CurrentSlideID);
         Assert.True(dots[1].isOn);
+        Assert.False(dots[0].isOn);
         Assert.Contains("Comics/Slide2 []", GameHost.State());
         Assert.DoesNotContain("Comics/Slide1 []", GameHost.State());
 
@@ -173,6 +174,8 @@ public class TutorialTests
 
         Play("mouse down 300 300", "mouse move 700 300", "mouse up 700 300");
         Assert.Equal(0, comics.CurrentSlideID);
+        Assert.True(dots[0].isOn);
+        Assert.False(dots[1].isOn);
         Assert.Empty(exceptions);
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: UnityEngine.UI controls (Selectable, Button, Toggle, Slider, Dropdown, CanvasScaler).
+// Stand-in for Unity's engine: UnityEngine.UI controls (Selectable, Button, Toggle, ToggleGroup, Slider, Dropdown, CanvasScaler).
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -40,11 +40,23 @@ namespace UnityEngine.UI
             set { _onValueChanged = value; _eventOwner = GetInstanceID(); }
         }
 
-        // Setting a new value fires onValueChanged, as a click on the toggle does.
+        public ToggleGroup group { get; set; }
+
+        // Setting a new value fires onValueChanged, as a click on the toggle does; turned on, it first turns its group's others off.
         public bool isOn
         {
             get { return _isOn; }
-            set { if (_isOn == value) return; _isOn = value; if (onValueChanged != null) onValueChanged.Invoke(value); }
+            set { if (_isOn == value) return; _isOn = value; if (value && group != null) group.NotifyToggleOn(this); if (onValueChanged != null) onValueChanged.Invoke(value); }
+        }
+    }
+
+    // The toggles whose group it is: one on turns the other active ones off.
+    public class ToggleGroup : MonoBehaviour
+    {
+        internal void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (Toggle other in FindObjectsOfType<Toggle>())
+                if (other.group == this && other != toggle) other.isOn = false;
         }
     }
 

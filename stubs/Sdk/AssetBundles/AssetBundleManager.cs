@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using GALMEZA.Patterns;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -16,6 +17,7 @@ namespace AssetBundles
         static readonly Dictionary<string, AssetBundle> loaded = new Dictionary<string, AssetBundle>();
         static readonly Dictionary<string, WWW> loading = new Dictionary<string, WWW>();
         static readonly Dictionary<string, string> errors = new Dictionary<string, string>();
+        static readonly Dictionary<string, UnityWebRequest> requests = new Dictionary<string, UnityWebRequest>();
         static AssetBundleManager driver;
         static bool wasDownloading;
 
@@ -23,13 +25,14 @@ namespace AssetBundles
         public static string BaseDownloadingURL = "";
         public static bool atleastOne;
 
-        // Each frame while a bundle downloads: its name (no web request is exposed, so null and size 0); once when all are in: "".
+        // Each frame while a bundle downloads: its name, its request (a BufferingDownloadHandler, handed the bytes when the download
+        // is in: the transfer comes whole) and its size (0 until it is in); once when all are in: "" (null, 0).
         public static event Action<string, UnityWebRequest, int> DownloadingAsset = delegate { };
 
         // A new run of the app (EngineHost.Reset): nothing downloaded, no manifest, no listeners.
         static void Reset()
         {
-            loaded.Clear(); loading.Clear(); errors.Clear();
+            loaded.Clear(); loading.Clear(); errors.Clear(); requests.Clear();
             driver = null; wasDownloading = false; atleastOne = false;
             AssetBundleManifestObject = null; BaseDownloadingURL = "";
             DownloadingAsset = delegate { };
@@ -62,6 +65,8 @@ namespace AssetBundles
             if (loaded.ContainsKey(key) || loading.ContainsKey(key)) return;
             errors.Remove(key);
             loading[key] = WWW.LoadFromCacheOrDownload(BaseDownloadingURL + key, VersionOf(key));
+            requests[key] = new UnityWebRequest(BaseDownloadingURL + key, "GET") { downloadHandler = new BufferingDownloadHandler() };
+            wasDownloading = true;
             if (driver == null)
             {
                 driver = new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
@@ -88,8 +93,14 @@ namespace AssetBundles
 
         void Update()
         {
+            foreach (KeyValuePair<string, WWW> p in loading)
+            {
+                DownloadHandler handler = requests[p.Key].downloadHandler;
+                if (p.Value.isDone && p.Value.error == null && !handler.isDone) handler.Deliver(p.Value.bytes);
+                DownloadingAsset(p.Key, requests[p.Key], p.Value.bytes.Length);
+                break;
+            }
             Poll();
-            foreach (string name in loading.Keys) { wasDownloading = true; DownloadingAsset(name, null, 0); break; }
             if (loading.Count == 0 && wasDownloading) { wasDownloading = false; DownloadingAsset(string.Empty, null, 0); }
         }
 
