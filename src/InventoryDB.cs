@@ -33,14 +33,14 @@ public class InventoryDB : Singleton<InventoryDB>
     }
 
     /// <summary>
-    /// A game scene starts on the database of the chosen save slot; a new game gets a fresh inventory
-    /// (every item, none held) and no chests.
+    /// A game scene starts on the database of the chosen save slot; a new game, or a slot that never had
+    /// one (no inventory table), gets a fresh inventory (every item, none held) and no chests.
     /// </summary>
     public override void Awake()
     {
         base.Awake();
         DisposeInventoryDb();
-        if (MySingleton.isNewGame)
+        if (MySingleton.isNewGame || !inventoryDB.GetAllTableNames().Contains(typeof(InventoryDB_Record).Name))
         {
             inventoryDB.CreatDatabase();
             inventoryDB.CreatDatabase<ChestDB_Record>();

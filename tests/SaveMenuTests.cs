@@ -124,16 +124,19 @@ public class SaveMenuTests
     public void ASlotSavedWithNoHealthLoadsAtTheSpawnPointWithDefaultStats()
     {
         StartTests.Boot();
-        NewGame();
+        Do("frames 20", "click LevelLoader.LoadLevelUnstatic GameScene", "frames 5");   // continued on a device that never started a game
         Vector3 spawn = PlayerStats.instance.spawnPlace;
         PlayerStats.instance.transform.position = new Vector3(40, 0, 40);
         PlayerStats.instance.Health.CurrentValue = 0;
+        InventoryDB.inventoryDB.AddItems<InventoryDB_Record>(new[] { new Item { id = 0, count = 6 } });
         Do("click SaveController.SaveAll 1");
+        Assert.True(File.Exists(SaveFile("matrix.xml")));
         LeaveToMenu();
         var loaded = LoadSlot(1);
 
         Assert.Equal(spawn, loaded.position);
         Assert.Equal(400, loaded.health);
+        Assert.Equal(6, InventoryDB.inventoryDB.GetRecord(0).count);
     }
 
     [Fact]
