@@ -33,6 +33,11 @@ public class StartLevelLoading : MonoBehaviour
 		ContentManager.backGroundMode = indexLevel == "TutorialEvolve";
 		if(indexLevel == "MainMenu" || indexLevel == "TutorialEvolve" || indexLevel == "GameScene")
         {
+            while (BalanceManager.ShopBalance == null || BalanceManager.SourceBalance == null)
+            {
+                yield return null;   // the island's sources and shop read the balance as they start
+            }
+
             var async = SceneManager.LoadSceneAsync(indexLevel, LoadSceneMode.Additive);
             
             while(!async.isDone)

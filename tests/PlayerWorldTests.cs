@@ -169,7 +169,8 @@ public class PlayerWorldTests
     [Fact]
     public void ABoarPatrolsAttacksThePlayerItSeesAndDiesWithLootAndExperience()
     {
-        var exceptions = NewGame();
+        var exceptions = StartTests.Boot();
+        Host("click LevelLoader.LoadLevelUnstatic GameScene\nframes 30");   // entered once, at the launch: the island starts on the balance data
         var boar = Boar;
         var states = new List<string>();
         for (int i = 0; i < 400 && boar.state != "Patrol"; i++) Host("frames 1");
