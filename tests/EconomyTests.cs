@@ -84,7 +84,9 @@ public class EconomyTests
         Do("click ShopSlot.BuyThis");
         Assert.Contains("text: Not enough money!", GameHost.State());
         Assert.Contains("ErrorDialog/panel/StoreButton [Button]", GameHost.State());
-        Do("press ErrorDialog/panel/CloseButton", "click MinionsManager.UpdateSlots");
+        Assert.DoesNotContain("GameShopUIController/CoinsTab", GameHost.State());
+        Do("click ErrorDialog.Btn_visitStore", "click MinionsManager.UpdateSlots");   // the dialog's store button: the coin shop
+        Assert.Contains("GameShopUIController/CoinsTab []", GameHost.State());
         Assert.DoesNotContain("ErrorDialog/panel", GameHost.State());
 
         UnityEngine.Object.FindObjectsOfType<CreepSlot>().First(s => s.saveKey == "LionCompanion").BuyThis();
@@ -258,7 +260,9 @@ public class EconomyTests
         Do("frames 10");
         lion.SetActive();
         Do("frames 10");
-        Assert.Single(EngineHost.Objects, g => g.name == "LionCompanion(Clone)" && g.activeSelf);
+        GameObject pet = Assert.Single(EngineHost.Objects, g => g.name == "LionCompanion(Clone)" && g.activeSelf);
+        Assert.True(pet.GetComponent<AI.SmartAI>().enabled && pet.transform.position.y > 10f);   // placed on the land behind the player
+        Assert.Contains(pet.GetComponentsInChildren<Transform>(), t => t.name == "FriendlyArrow(Clone)");
         Assert.InRange(lion.filledPlace.fillAmount, 0.99f, 1f - 1e-6f);
 
         ToGameAgain(exceptions);

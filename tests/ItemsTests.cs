@@ -12,12 +12,12 @@ using Xunit;
 // Items, inventory, chests, equipment, quick slots, eating, balance data; panels, tips, toasts and dialogs (J9-J15, J30, J31).
 public class ItemsTests
 {
-    // A fresh game from the main menu's New Game, continued (the new game's cutscene hides the player), in GameScene: a
+    // A fresh game from the main menu's New Game, continued (the new game's cutscene hides the player), past the first session's sensitivity screen, in GameScene: a
     // stick (5), an axe and a chest kit lie within reach.
     static List<string> NewGame(string then = "", bool play = true)
     {
         var exceptions = StartTests.Boot();
-        Run("frames 20\nclick LevelLoader.NewGame GameScene\nframes 100\n" + (play ? "click LevelLoader.LoadLevelUnstatic GameScene\nframes 100\n" : "") + then);
+        Run("frames 20\nclick LevelLoader.NewGame GameScene\nframes 100\n" + (play ? "click LevelLoader.LoadLevelUnstatic GameScene\nframes 100\nclick TutorialSystem.SetSensetivityFlag true\n" : "") + then);
         return exceptions;
     }
 
@@ -40,7 +40,7 @@ public class ItemsTests
     static void LookAtFeet()
     {
         Transform cam = Camera.main.transform, player = PlayerStats.instance.transform;
-        player.position = new Vector3(0f, 0f, 4f);
+        player.position = new Vector3(0f, 11.5f, 4f);
         cam.position = player.position + new Vector3(0f, 1.6f, 0f);
         cam.LookAt(player.position + new Vector3(0f, 0f, 1.5f));
     }
@@ -213,7 +213,7 @@ public class ItemsTests
         Assert.False(slot("FSManager/FastSlot1").GetComponent<Button>().interactable);
 
         InventoryDB.inventoryDB.AddItem(14, 2);
-        Run("click SaveController.SaveAll 0\nclick LevelLoader.LoadLevelUnstatic GameScene\nframes 150");
+        Run("click SaveController.SaveAll 0\nclick LevelLoader.LoadLevelUnstatic GameScene\nframes 150\nclick TutorialSystem.SetSensetivityFlag true");
         Assert.Equal(14, slot("InterfaceController/PlayerCanvas/BarSlot1").items[0].id);
         Assert.Equal("2", slot("InterfaceController/PlayerCanvas/BarSlot1").countText.text);
         Assert.Empty(exceptions);

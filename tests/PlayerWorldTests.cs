@@ -32,7 +32,7 @@ public class PlayerWorldTests
     }
 
     static PlayerStats Player { get { return PlayerStats.instance; } }
-    static SmartAI Boar { get { return Object.FindObjectsOfType<SmartAI>().First(); } }
+    static SmartAI Boar { get { return Object.FindObjectsOfType<SmartAI>().First(a => a.name.StartsWith("Boar")); } }
     static int Count(AllItems item) { return InventoryDB.inventoryDB.GetRecord((int)item).count; }
     static object Field(object owner, string name) { return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner); }
     static void Day(float time) { Singleton<DayTime>.Instance.DayCycle.CurrentValue = time; }
@@ -120,7 +120,7 @@ public class PlayerWorldTests
     public void BowArrowsHitTheAnimalInSightAndDropItsLoot()
     {
         NewGame();
-        Boar.transform.position = new Vector3(0f, 0f, -6f);
+        Boar.transform.position = new Vector3(0f, 11.5f, -6f);
         InventoryDB.inventoryDB.AddItem((int)AllItems.MakeshiftWoodenArrows, 5, true);
         string shot = Tap + "anim Player ArrowMarker 1\nframes 2\nanim Player AttackMarker 1\nframes 2\nanim Player ArrowMarker 0\nanim Player AttackMarker 0\nframes 60\n";
         Host("click EquipSystem.EquipItem 2\naxis Horizontal 1\nframes 50\naxis Horizontal 0\n" + shot);
@@ -134,7 +134,7 @@ public class PlayerWorldTests
     public void AnArrowShotAtNothingFliesAlongItsLengthAndStopsAtWhatItHits()
     {
         NewGame();
-        var arrow = Object.Instantiate(Resources.Load<GameObject>("Items/MakeshiftWoodenArrows"), new Vector3(0f, 1.5f, 0f), Quaternion.Euler(90f, 0f, 0f));
+        var arrow = Object.Instantiate(Resources.Load<GameObject>("Items/MakeshiftWoodenArrows"), new Vector3(0f, 13f, 0f), Quaternion.Euler(90f, 0f, 0f));
         var script = arrow.GetComponent<ArrowScript>();
         script.LaunchTo();
         Host("frames 30");
@@ -147,7 +147,7 @@ public class PlayerWorldTests
     {
         NewGame();
         var body = new GameObject("Body").AddComponent<DamageAplier>();
-        body.transform.position = new Vector3(10f, 1f, -5f);
+        body.transform.position = new Vector3(10f, 12.5f, -5f);
         body.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         body.Health.SetValues(0f, 100f, 100f);
         var head = body.gameObject.AddComponent<SphereCollider>();
@@ -178,7 +178,7 @@ public class PlayerWorldTests
         for (int i = 0; i < 600 && Player.Health.CurrentValue == 400f; i++) Host("frames 1");
         states.Add(boar.state);
         int experience = PlayerStats.Experience;
-        Player.transform.LookAt(new Vector3(boar.transform.position.x, 0f, boar.transform.position.z));   // he turns to face it
+        Player.transform.LookAt(new Vector3(boar.transform.position.x, Player.transform.position.y, boar.transform.position.z));   // he turns to face it
         for (int i = 0; i < 8 && boar.Health.CurrentValue > 0; i++) Host(Swing);
         states.Add(boar.state);
 
@@ -188,7 +188,7 @@ public class PlayerWorldTests
         Assert.True(PlayerStats.Experience >= experience + 10);
         Host("frames 600");
         Assert.False(boar.gameObject.activeSelf);
-        Assert.Single(Object.FindObjectsOfType<SmartAI>());   // the pack's young one
+        Assert.Single(Object.FindObjectsOfType<SmartAI>(), a => a.spawnSpot == boar.spawnSpot);   // the pack's young one
         Assert.Empty(exceptions);
     }
 
@@ -196,13 +196,14 @@ public class PlayerWorldTests
     public void AnAnimalThatCannotAttackRunsAndNoneTargetsAPlayerOutsideTheIsland()
     {
         NewGame();
-        var boar = Boar;
-        boar.transform.position = Player.transform.position + new Vector3(0f, 0f, -5f);
-        boar.isCanAttack = false;
-        for (int i = 0; i < 200 && boar.state != "Run"; i++) Host("frames 1");
-        Assert.Equal("Run", boar.state);
+        var deer = Object.FindObjectsOfType<SmartAI>().First(a => a.name == "Deer");
+        Host("axis Horizontal 1\nframes 25\naxis Horizontal 0\naxis Vertical 1\nframes 250\naxis Vertical 0");   // the player walks up to the deer
+        for (int i = 0; i < 300 && deer.state != "Run"; i++) Host("frames 1");
+        Assert.Equal("Run", deer.state);
         Host("frames 150");
-        Assert.True(Vector3.Distance(boar.transform.position, Player.transform.position) > 7f);
+        Assert.True(Vector3.Distance(deer.transform.position, Player.transform.position) > 7f);
+
+        var boar = Boar;
 
         Player.IsInside = false;
         boar.isCanAttack = true;
@@ -281,9 +282,10 @@ public class PlayerWorldTests
     public void DivingDrainsOxygenThenHealthAndSurfacingDriesTheLens()
     {
         var exceptions = NewGame();
-        Player.transform.position = new Vector3(0f, -5f, 20f);
-        Host("frames 5");
         var water = Object.FindObjectOfType<GameWater>();
+        Assert.False(water.underwater.activeInHierarchy || water.oxygenPanel.activeInHierarchy);   // on land
+        Player.transform.position = new Vector3(0f, 6.5f, 20f);
+        Host("frames 5");
         Assert.True(GameWater.IsUnderWater);
         Assert.True(water.oxygenPanel.activeSelf);
         Host("frames 600");
@@ -292,10 +294,10 @@ public class PlayerWorldTests
         Host("frames 800");
         Assert.True(Player.Health.CurrentValue < 400f);
 
-        Player.transform.position = Vector3.zero;
+        Player.transform.position = new Vector3(0f, 11.5f, 0f);
         Host("frames 2");
         Assert.False(GameWater.IsUnderWater);
-        Assert.False(water.oxygenPanel.activeSelf);
+        Assert.False(water.oxygenPanel.activeSelf || water.oxygenFill.gameObject.activeInHierarchy || water.underwater.activeSelf);
         Assert.True(((Renderer)Field(Camera.main.GetComponent<AquaLens>(), "_render")).enabled);
         Assert.Equal(new string[0], exceptions);
     }
@@ -305,7 +307,7 @@ public class PlayerWorldTests
     {
         NewGame();
         Assert.True(Player.IsInside);
-        Player.transform.position = new Vector3(0f, -5f, 40f);
+        Player.transform.position = new Vector3(0f, 6.5f, 40f);
         Host("frames 2");
         Assert.False(Player.IsInside);
     }
@@ -319,6 +321,7 @@ public class PlayerWorldTests
         string output = Host("axis Vertical 1\nframes 50\naxis Vertical 0\naxis Horizontal 1\nframes 25\naxis Horizontal 0\nframes 20\nstate");
         Assert.InRange(Player.transform.position.z, 2.5f, 3.5f);
         Assert.InRange(Player.transform.eulerAngles.y, 80f, 100f);
+        Assert.InRange(Object.FindObjectOfType<MapScr>().dotTrans.localPosition.y, 0.3f, 0.45f);   // the map's dot: 800 m over its 100 px
         Assert.Contains("PlayerRig(Clone)/Player [PlayerStats", output);
         Assert.Empty(exceptions);
     }
@@ -331,14 +334,14 @@ public class PlayerWorldTests
         JsonUtility.FromJsonOverwrite("{\"walkSpeed\":5,\"jumpSpeed\":5,\"stickToGroundForce\":1,\"_gravityMultiplier\":2}", first);
         var second = new GameObject("Second").AddComponent<CharacterController>().gameObject.AddComponent<PlayerController>();
         JsonUtility.FromJsonOverwrite("{\"_gravityMultiplier\":0.05}", second);
-        first.transform.position = new Vector3(5f, 1f, 0f);
-        second.transform.position = new Vector3(-5f, 3f, 0f);
+        first.transform.position = new Vector3(5f, 12.5f, 0f);
+        second.transform.position = new Vector3(-5f, 14.5f, 0f);
         Host("frames 5");
         first.jump();
         Host("frames 100");
         Assert.False((bool)Field(first, "_jumping"));
         Assert.Equal(0f, ((Vector3)Field(second, "_moveDir")).y);
-        Assert.True(second.transform.position.y < 1.1f);
+        Assert.True(second.transform.position.y < 12.6f);
         Assert.Empty(exceptions);
     }
 

@@ -52,18 +52,20 @@ public class SaveMenuTests
     public void TheMenuBootsWithDefaultSettingsAndAsksForARatingOnTheNextLaunch()
     {
         var exceptions = StartTests.Boot();
-        bool? rateUs = null;
-        Action<bool> listener = state => rateUs = state;
 
         string first = Do("frames 20", "state");
-        MoreGames.showRate += listener;
-        try { Restart(); } finally { MoreGames.showRate -= listener; }
+        Restart();
+        string second = Do("frames 2", "click MoreGames.SetInt", "state");
+        Restart();
+        string rated = Do("frames 2", "state");
 
         Assert.Contains("<Sensitivity>7</Sensitivity>", File.ReadAllText(SaveFile("settings.xml")));   // no settings file: defaults written
         Assert.Contains("SettingsView/sensitivitySlider [Slider]\n    slider: 7", first);
         Assert.DoesNotContain("LoadSlot1", first);   // no save, no slot
         Assert.True(PlayerPrefs.HasKey(MySingleton.FIRST_LAUNCH_KEY));
-        Assert.True(rateUs);
+        Assert.DoesNotContain("MoreGames/rateUsPanel", first);
+        Assert.Contains("MoreGames/rateUsPanel []", second);
+        Assert.DoesNotContain("MoreGames/rateUsPanel", rated);
         Assert.Empty(exceptions);
     }
 
@@ -201,13 +203,15 @@ public class SaveMenuTests
     {
         StartTests.Boot();
         NewGame();
+        Do("frames 100");   // the islands around the player streamed in
 
         PlayerStats.instance.GetDamage(1000);
         string over = Do("state");
         float pausedScale = Time.timeScale;
-        Do("click LevelLoader.LoadLevelUnstatic MainMenu", "frames 20");
+        string menu = Do("click LevelLoader.LoadLevelUnstatic MainMenu", "frames 20", "state");
 
         Assert.Contains("InterfaceController/gameOverPanel []", over);
+        Assert.DoesNotContain("StartLevelLoading", menu);   // the loading scene unloaded
         Assert.Equal(0, pausedScale);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.Equal(1, Time.timeScale);

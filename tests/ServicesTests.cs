@@ -106,7 +106,7 @@ public class ServicesTests : IDisposable
         var exceptions = Boot();
         Assert.Contains("text: New Game", Do("frames 2", "state"));
 
-        string switched = Do("click Localization.SetLocale ru", "state");
+        string switched = Do("click Localization/dd:Dropdown.set_value 1", "click Localization.SetLocale dd", "state");   // the menu's language list
         Restart();
         string restarted = Do("frames 2", "state");
 

@@ -65,6 +65,8 @@ public class TutorialTests
 
         Play("mouse down 900 300", "frames 50", "mouse up 900 300", "frames 300");
         Assert.Equal("Tap the action button to open the chest.", Hint());
+        Transform use = InterfaceController.Instance._playerControls.use.transform;
+        Assert.Equal(HelperController.Instance.UIController.ParentForExternalUI, use.parent);   // the helper lifts the use button onto its canvas
 
         Play("click UserControl.Use", "frames 300");
         Assert.Equal("Well done! Now survive on the island.", Hint());
@@ -74,6 +76,7 @@ public class TutorialTests
         Play("click GameUI.Helper.HelperUIView.Btn_close", "frames 5");
         Assert.Null(Hint());
         Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(InterfaceController.Instance.transform, use.parent);   // and puts it back
         Assert.True(HelperController.Instance.IsTutorialCompleted);
         Assert.Contains("TutorialPhase4", PlayerPrefs.GetString("HelperCompletedMessages"));
         Assert.Empty(exceptions);
@@ -201,7 +204,8 @@ public class TutorialTests
         Assert.Equal("It seems there is a cave forward!", Tip());
         Play("click UserControl.SetCrouch true", "click UserControl.SetCrouch false", "frames 50");
         Assert.Equal("Take the cube.", Tip());
-        Play("click ItemDescription.CloseDescription", "frames 100");
+        Play("click UserControl.Use", "frames 60", "click ItemDescription.SetDescription 76", "click ItemDescription.CloseDescription", "frames 100");
+        Assert.Equal(1, InventoryDB.inventoryDB.GetRecord((int)GameItems.AllItems.TeleportCube).count);   // the cube lying in the cave
         Assert.Equal("Leave the cave and come to boat.", Tip());
 
         Play("click UserControl.Use", "frames 200");
@@ -212,10 +216,16 @@ public class TutorialTests
     }
 
     [Fact]
-    public void TheFirstSessionPagesTurnAndTheLastOneHides()
+    public void TheFirstSessionAsksForTheSensitivityAndItsPagesTurnAndTheLastOneHides()
     {
         var exceptions = Boot();
-        Play("frames 5", "click TutorialSystem.NextStep 1", "click TutorialSystem.NextStep 1");
+        Play("frames 20", "click LevelLoader.LoadLevelUnstatic GameScene", "frames 60");
+        Assert.Contains("TutorialSystem/sensetivityCanvas []", GameHost.State());
+        Assert.DoesNotContain("InterfaceController/PlayerCanvas []", GameHost.State());
+        Play("click TutorialSystem.SetSensetivityFlag true", "frames 2");
+        Assert.Contains("InterfaceController/PlayerCanvas []", GameHost.State());
+
+        Play("click TutorialSystem.NextStep 1", "click TutorialSystem.NextStep 1");
         Assert.Contains("TutorialSystem/Panel3 []", GameHost.State());
         Assert.DoesNotContain("TutorialSystem/Panel1 []", GameHost.State());
 
