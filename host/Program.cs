@@ -9,7 +9,7 @@ using UnityEngine;
 
 public static class GameHost
 {
-    const string Help = "commands: click Component.Method [arg] | press Path | push key=value,... | axis Name value | button Name down|up | mouse down|move|up X Y | anim Path Parameter value | anim Path Layer State | frames N | state | quit";
+    const string Help = "commands: click Component.Method [arg] | press Path | inspect Component [Button [n]] | push key=value,... | axis Name value | button Name down|up | key KeyCode down|up | mouse down|move|up X Y | anim Path Parameter value | anim Path Layer State | frames N | state | quit";
 
     public static int Main(string[] args)
     {
@@ -53,10 +53,12 @@ public static class GameHost
                 case "state": output.Write(State()); return true;
                 case "axis": Input.SetAxis(words[1], float.Parse(words[2])); break;
                 case "button": Input.SetButton(words[1], words[2] == "down"); break;
+                case "key": Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]), words[2] == "down"); break;
                 case "mouse": Mouse(words[1], float.Parse(words[2]), float.Parse(words[3])); break;
                 case "anim": output.WriteLine(Anim(words[1], words[2], words[3])); break;
                 case "click": output.WriteLine(Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null)); break;
                 case "press": output.WriteLine(Press(string.Join(" ", words.Skip(1)))); break;
+                case "inspect": output.WriteLine(Inspect(words[1], words.Length > 2 ? words[2] : null, words.Length > 3 ? int.Parse(words[3]) : 1)); break;
                 case "push": GoogleCloudMessageService.EnqueueMessage(string.Join(" ", words.Skip(1))); output.WriteLine("queued push " + string.Join(" ", words.Skip(1))); break;
                 default: output.WriteLine("unknown command '" + words[0] + "'; " + Help); return true;
             }
@@ -129,6 +131,23 @@ public static class GameHost
             : Convert.ChangeType(arg, ps[0].ParameterType);
         object read = method.Invoke(component, values);
         return "clicked " + target + (method.Name.StartsWith("get_") ? ": " + read : "");   // a getter: the value it reads, as the inspector shows it
+    }
+
+    // The inspector of a live component that has a custom editor, as Unity's shows it when its object is selected: prints
+    // what the editor draws (a row per line, buttons in brackets); with a button's text (and which of them, from 1) presses
+    // it in that pass, then a frame runs.
+    static string Inspect(string name, string button, int nth)
+    {
+        Type type = SceneTable.Find(name);
+        var component = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
+        if (component == null) return "no live " + name;
+        var editor = UnityEditor.Editor.CreateEditor(component);
+        if (editor == null) return "no custom editor for " + name;
+        GUILayout.Lines.Clear();
+        GUILayout.Press(button, nth - 1);
+        editor.OnInspectorGUI();
+        GUILayout.Press(null, 0);
+        return "inspector of " + name + (button == null ? "" : ", pressed " + button + " " + nth) + ":\n  " + string.Join("\n  ", GUILayout.Lines);
     }
 
     // What the animation clips would bring (no art here): a float parameter (a clip's curve, e.g. AttackMarker) or, for a

@@ -243,6 +243,7 @@ public class PlayerAttack : MonoBehaviour
         if (!hitEO) yield break;
         Debug.Log(hitEO.gameObject);
         hitEO.GetDamage(baseDamage + addDamage, damageType, transform, hit.point, hit.collider);
+        SerifController.CreateSerif(hit, hitEO.objectType);
         
         if (Interface_TargetInfo.instance != null)
         {

@@ -11,7 +11,7 @@ public class ShakeOnTrigger : MonoBehaviour {
         // Faded out at once so the shake is silent until the player enters. Entering fades it in
         // over 1 second; leaving fades it out over 3.
         _shakeInstance.StartFadeOut(0);
-        _shakeInstance.DeleteOnInactive = true;
+        _shakeInstance.DeleteOnInactive = false;
 	}
 
 	void OnTriggerEnter(Collider c)
