@@ -79,4 +79,46 @@ public class EditorToolsTests
         Assert.Equal(new Vector3(-4f, 0.5f, 9f), spawns.SpawnRecords[1].spawnPoint);
         Assert.Empty(exceptions);
     }
+
+    [Fact]
+    public void TheLoggersInspectorListsTheMissedKeysAndItsUndoForgetsOne()
+    {
+        var exceptions = StartTests.Boot();
+        Localization.GetValueWithinCategory("Game.", "NoSuchKey");
+        Localization.GetValueWithinCategory("Game.", "NorThis");
+        Assert.Contains("NorThis  [UNDO]", Click("inspect LocalizationLogger"));
+
+        Click("inspect LocalizationLogger UNDO 2");
+
+        string file = File.ReadAllText(Path.Combine(Application.persistentDataPath, "missedLocalizationKeys.txt"));
+        Assert.Contains("NoSuchKey", file);
+        Assert.DoesNotContain("NorThis", file);
+        Assert.DoesNotContain("NorThis", Click("inspect LocalizationLogger"));
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void TheFlyCameraShakesNearTheQuakeAndInTheZoneAndTheAgentWalksToItsTarget()
+    {
+        var exceptions = StartTests.Boot();
+        Click("click LevelLoader.LoadLevelUnstatic EditorTools");
+        EngineHost.Frames(100);
+        Transform fly = GameObject.Find("FlyCamera").transform, camera = fly.GetChild(0);
+        Assert.Equal(Vector3.zero, camera.localEulerAngles);
+        Assert.True(Vector3.Distance(new Vector3(3f, 0f, 3f), GameObject.Find("SimpleNav").transform.position) < 0.1f);
+
+        fly.position = new Vector3(0f, 0f, 15f);   // 5 m from the quake
+        EngineHost.Frames(5);
+        Assert.NotEqual(Vector3.zero, camera.localEulerAngles);
+        fly.position = new Vector3(0f, 0f, 40f);   // in the zone, far from the quake
+        EngineHost.Frames(60);
+        Assert.NotEqual(Vector3.zero, camera.localEulerAngles);
+        fly.position = new Vector3(0f, 0f, 80f);
+        EngineHost.Frames(200);
+        Assert.Equal(Vector3.zero, camera.localEulerAngles);
+        Click("key LeftShift down");
+        EngineHost.Frames(1);
+        Assert.NotEqual(Vector3.zero, camera.localEulerAngles);
+        Assert.Empty(exceptions);
+    }
 }

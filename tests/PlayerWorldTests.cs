@@ -113,6 +113,7 @@ public class PlayerWorldTests
         Assert.Contains("text: Log", output);
         Assert.False(tree.gameObject.activeSelf);
         Assert.True(tree != null);   // back in the pool, not destroyed
+        Assert.NotEmpty(tree.GetComponentsInChildren<SerifController>(true));   // the blows' marks
         Assert.Empty(exceptions);
     }
 
@@ -146,22 +147,24 @@ public class PlayerWorldTests
     public void TrapsAndBodyPartsScaleTheDamage()
     {
         NewGame();
-        var body = new GameObject("Body").AddComponent<DamageAplier>();
-        body.transform.position = new Vector3(10f, 1f, -5f);
-        body.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-        body.Health.SetValues(0f, 100f, 100f);
-        var head = body.gameObject.AddComponent<SphereCollider>();
-        typeof(DamageAplier).GetField("damageColliders", BindingFlags.Instance | BindingFlags.NonPublic)
-            .SetValue(body, new[] { new DamageGetter(HumanoidParts.Head) { colliders = new Collider[] { head }, multiply = 3f } });
-        var trap = new GameObject("Trap").AddComponent<Trap>();
-        trap.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        trap.transform.position = body.transform.position;
-        Host("frames 2");
+        var body = Object.FindObjectOfType<DamageAplier>();   // the humanoid of the scene, standing in its trap
         Assert.Equal(95f, body.Health.CurrentValue);
 
-        body.GetDamage(10f, DamageType.Null, null, Vector3.zero, head);
+        body.GetDamage(10f, DamageType.Null, null, Vector3.zero, GameObject.Find("Head").GetComponent<Collider>());
         body.GetDamage(10f, DamageType.Null, null, Vector3.zero, new GameObject("Elsewhere").AddComponent<BoxCollider>());
         Assert.Equal(65f, body.Health.CurrentValue);
+    }
+
+    [Fact]
+    public void ABushWhereTheBedStandsHidesAndTheOldCreepOnceActiveBitesThePlayerNearIt()
+    {
+        NewGame();
+        Assert.False(GameObject.Find("Bush").GetComponent<MeshRenderer>().enabled);
+        Host("frames 100");
+        Assert.Equal(400f, Player.Health.CurrentValue);
+
+        Host("click AnimatorCreeps.SetActiveCreep True\nframes 100");
+        Assert.True(Player.Health.CurrentValue < 400f);
     }
 
     // ---- J23 animals

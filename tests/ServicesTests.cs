@@ -256,4 +256,34 @@ public class ServicesTests : IDisposable
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GPConnectionIndicator>().icon.sprite);
         Assert.Empty(exceptions);
     }
+
+    [Fact]
+    public void TheLegacyBannersShowFromTheirConfigsOnceTheServerConfigLoads()
+    {
+        using (StartServers())
+        {
+            var exceptions = Boot();
+            var banner = GameObject.Find("BannerLoader").GetComponent<UnityEngine.UI.Image>();
+            Do("click LegacyBanners/BannerLoader:BannerLoader.UpdateBanner");   // the menu's own banner gives up after 5 s: this one waits
+            RunUntil(() => banner.sprite != null && Do("state").Contains("BannerListener/_closeButton"));
+
+            Assert.Contains(_served, l => l.Contains("Banners/BannersConfig"));
+            Assert.Contains(_served, l => l.Contains("config/com.DefaultCompany.Game.txt"));
+            Assert.Contains("LegacyBanners/BannerLoader/closeButton", Do("state"));
+            Assert.Empty(exceptions);
+        }
+    }
+
+    [Fact]
+    public void TheMenuHintTypesItsTextAndFadesOutAndTheGooglePlayTestPanelConnects()
+    {
+        var exceptions = Boot();
+        Assert.Contains("text: Tap to start", Do("frames 2", "click Hint.CompleteImmediate", "state"));
+        Assert.DoesNotContain("text: Tap to start", Do("click Hint.Hide", "frames 30", "state"));
+
+        Do("click LevelLoader.LoadLevelUnstatic GooglePlayTest", "frames 30");
+        Assert.Contains("Connected!", _log);
+        Assert.Contains(_log, l => l.StartsWith("[AndroidMessage] Accounts Loaded"));
+        Assert.Empty(exceptions);
+    }
 }
