@@ -38,7 +38,8 @@ namespace UnityEngine
             }
         }
 
-        // The highest top of another solid collider under the body's own solid collider, between its bottom now and after the move.
+        // The highest top of another solid collider under the body's own solid collider, between its bottom now (or up to 10 cm
+        // above it: a body a little inside it, as a tilted one is, is pushed out on top) and after the move.
         static bool Landing(Rigidbody rb, Vector3 move, out float fall)
         {
             fall = 0f;
@@ -52,7 +53,7 @@ namespace UnityEngine
                 Transform t = c.transform;
                 while (t != null && t != rb.transform) t = t.parent;
                 Bounds o = c.bounds;
-                if (t != null || o.max.y > b.min.y + 0.01f || o.max.y < b.min.y + move.y) continue;
+                if (t != null || o.max.y > b.min.y + 0.1f || o.max.y < b.min.y + move.y) continue;
                 if (b.max.x + move.x < o.min.x || b.min.x + move.x > o.max.x || b.max.z + move.z < o.min.z || b.min.z + move.z > o.max.z) continue;
                 if (o.max.y > best) best = o.max.y;
             }
