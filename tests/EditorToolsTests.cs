@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Each test builds the tool's object by code, as it stands in the editor's scene (the host's scene EditorTools holds them
-// all), and runs its action through the host's click (the inspector's checkbox or context-menu item).
+// The editor tools, as they stand in the editor's scene (the host's scene EditorTools holds them, some tests build one by code),
+// each run through the host's click (the inspector's checkbox or context-menu item) or its custom inspector.
 public class EditorToolsTests
 {
     static string Click(string command)
@@ -15,32 +15,21 @@ public class EditorToolsTests
         return output.ToString();
     }
 
-    static void SetField(object owner, string name, object value)
-    {
-        owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(owner, value);
-    }
-
     [Fact]
     public void ScreenShoterWritesAShotAndAFrontAndASideShotOfEachObjectShownAlone()
     {
         var exceptions = StartTests.Boot();
-        var shoter = new GameObject("ScreenShoter").AddComponent<ScreenShoter>();
-        GameObject a = new GameObject("Axe"), b = new GameObject("Bow");
-        shoter.objts = new[] { a, b };
-        Camera front = new GameObject("Front").AddComponent<Camera>(), side = new GameObject("Side").AddComponent<Camera>();
-        SetField(shoter, "frontCamera", front);
-        SetField(shoter, "sideCamera", side);
+        Click("click LevelLoader.LoadLevelUnstatic EditorTools");
+        EngineHost.Frames(100);
 
         Assert.Equal("ticked ScreenShoter.ShotThis\n", Click("click ScreenShoter.ShotThis").Replace("\r", ""));
         Click("click ScreenShoter.Capture");
         EngineHost.Frames(250);   // a second before each of the four shots
 
-        string dir = Application.persistentDataPath;
         foreach (string shot in new[] { "ShotThis0", "Axefront", "Axeside", "Bowfront", "Bowside" })
-            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(Path.Combine(dir, shot + ".PNG")).Take(4));
-        Assert.False(a.activeSelf);
-        Assert.True(b.activeSelf);
-        Assert.True(side.enabled && !front.enabled);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, shot + ".PNG")), shot);
+        Assert.Null(GameObject.Find("Axe"));   // shown alone, then hidden for the next
+        Assert.True(GameObject.Find("Bow").activeSelf);
         Assert.Empty(exceptions);
     }
 

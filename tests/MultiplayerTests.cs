@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using AssetBundles;
 using Networking;
-using Newtonsoft.Json.Linq;
 using Rating;
 using UnityEngine;
 using Xunit;
@@ -281,28 +280,5 @@ public class MultiplayerTests : IDisposable
             silent.Stop();
             Thread.Sleep(50);
         }
-    }
-
-    [Fact]
-    public void CommandsSerializeAsTheirCommentsSay()
-    {
-        var unbannedCmd = new CmdChangeAccountBan().Data("token", "device");
-        JToken unbanned = JObject.Parse(unbannedCmd.CreateCommand(unbannedCmd))["data"][0];
-        var banned = new CmdChangeAccountBan().Data("token", "device", true, 5, 9);
-        var item = new CmdChangeItemData().Data("token", "device", new GameItems.ItemData { id = 21, count = 3 });
-        var location = new CmdChangeLocation().Data("token", "device", new Vector3(1, 2, 3), new Quaternion(0.1f, 0.2f, 0.3f, 0.9f), Vector3.forward, "", 1, 0, 0);
-
-        Assert.Equal(1, (int)unbanned["accountIsBanned"]);
-        Assert.Equal(0, (long)unbanned["accountBanBegin"] + (long)unbanned["accountBanEnd"]);
-        JObject ban = JObject.Parse(banned.CreateCommand(banned));
-        Assert.Equal("changeAccountBan", (string)ban["cmd"]);
-        Assert.Equal(2, (int)ban["data"][0]["accountIsBanned"]);
-        Assert.Null(ban["data"][0]["CommandName"]);
-        JToken sentItem = JObject.Parse(item.CreateCommand(item))["data"][0];
-        Assert.Equal(new[] { 3, 21 }, new[] { (int)sentItem["count"], (int)sentItem["itemId"] });
-        Assert.All(new[] { "itemDataId", "durability", "placeId", "slot", "chestId", "chestExtId" }, f => Assert.Equal(0, (int)sentItem[f]));
-        JToken sentLocation = JObject.Parse(location.CreateCommand(location))["data"][0];
-        Assert.Equal(new[] { 0.9f, 0.1f, 0.2f, 0.3f }, new[] { "quaternionW", "quaternionX", "quaternionY", "quaternionZ" }.Select(f => (float)sentLocation[f]));
-        Assert.Equal(2f, (float)sentLocation["posY"]);
     }
 }

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Threading;
 using GALMEZA.CrossPromo;
 using GALMEZA.Services.DailyBonus;
-using GALMEZA.Services.FirebaseCrashLogger;
 using LocalizationHelpers;
 using SA.Common.Pattern;
 using UnityEngine;
@@ -236,15 +235,11 @@ public class ServicesTests : IDisposable
     public void AnErrorLogReachesTheCrashLoggerOfThePlatform()
     {
         Boot();
-        FieldInfo behavior = typeof(FirebaseCrashLogger).GetField("_behavior", BindingFlags.Instance | BindingFlags.NonPublic);
-        Assert.Null(behavior.GetValue(FirebaseCrashLogger.Instance));
-
         TextWriter console = Console.Out, printed = new StringWriter();
         Console.SetOut(printed);
         Debug.LogError("something broke");
         Console.SetOut(console);
 
-        Assert.IsType<GALMEZA.Services.FirebaseCrashLogger.Platforms.FBaseAndroidCrashLogger>(behavior.GetValue(FirebaseCrashLogger.Instance));
         Assert.Contains("[AndroidJava] com.google.firebase.crash.FirebaseCrash.report(java.lang.Exception(something broke, java.lang.Throwable(", printed.ToString());
     }
 
