@@ -72,6 +72,7 @@ public class TutorialTests
         Assert.Equal("Well done! Now survive on the island.", Hint());
         Assert.Equal(0f, Time.timeScale);
         Assert.True(PlayerStats.instance.gameObject.activeInHierarchy);
+        Assert.True(PlayerStats.instance.transform.position.y > 10f);   // left where the cutscene ends: on the land, not under the sea
 
         Play("click GameUI.Helper.HelperUIView.Btn_close", "frames 5");
         Assert.Null(Hint());
