@@ -12,12 +12,12 @@ using Xunit;
 // Items, inventory, chests, equipment, quick slots, eating, balance data; panels, tips, toasts and dialogs (J9-J15, J30, J31).
 public class ItemsTests
 {
-    // A fresh game from the main menu's New Game, continued (the new game's cutscene hides the player), past the first session's sensitivity screen, in GameScene: a
-    // stick (5), an axe and a chest kit lie within reach.
+    // A fresh game from the main menu's New Game, continued (the new game's cutscene hides the player), past the camera's intro and the
+    // first session's sensitivity screen, in GameScene: a stick (5), an axe and a chest kit lie within reach.
     static List<string> NewGame(string then = "", bool play = true)
     {
         var exceptions = StartTests.Boot();
-        Run("frames 20\nclick LevelLoader.NewGame GameScene\nframes 100\n" + (play ? "click LevelLoader.LoadLevelUnstatic GameScene\nframes 100\nclick TutorialSystem.SetSensetivityFlag true\n" : "") + then);
+        Run("frames 20\nclick LevelLoader.NewGame GameScene\nframes 100\n" + (play ? "click LevelLoader.LoadLevelUnstatic GameScene\nframes 500\nclick TutorialSystem.SetSensetivityFlag true\n" : "") + then);
         return exceptions;
     }
 

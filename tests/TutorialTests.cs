@@ -226,7 +226,7 @@ public class TutorialTests
     public void TheFirstSessionAsksForTheSensitivityAndItsPagesTurnAndTheLastOneHides()
     {
         var exceptions = Boot();
-        Play("frames 20", "click LevelLoader.LoadLevelUnstatic GameScene", "frames 60");
+        Play("frames 20", "click LevelLoader.LoadLevelUnstatic GameScene", "frames 460");   // the third-person camera's intro (8 s) first
         Assert.Contains("TutorialSystem/sensetivityCanvas []", GameHost.State());
         Assert.DoesNotContain("InterfaceController/PlayerCanvas []", GameHost.State());
         Play("click TutorialSystem.SetSensetivityFlag true", "frames 2");
@@ -237,6 +237,10 @@ public class TutorialTests
         Assert.DoesNotContain("TutorialSystem/Panel1 []", GameHost.State());
 
         Play("click TutorialSystem.NextStep 1");
+        Assert.DoesNotContain("TutorialSystem/Panel", GameHost.State());
+
+        EngineHost.Reset(); StartTests.DropDeadHandlers(); GameHost.Boot();   // a later launch on the same data folder shows no page
+        Play("frames 20", "click LevelLoader.LoadLevelUnstatic GameScene", "frames 460");
         Assert.DoesNotContain("TutorialSystem/Panel", GameHost.State());
         Assert.Empty(exceptions);
     }
