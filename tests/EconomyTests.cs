@@ -261,6 +261,7 @@ public class EconomyTests
         Do("frames 10");
         GameObject pet = Assert.Single(EngineHost.Objects, g => g.name == "LionCompanion(Clone)" && g.activeSelf);
         Assert.True(pet.GetComponent<AI.SmartAI>().enabled && pet.transform.position.y > 10f);   // placed on the land behind the player
+        Assert.Equal(30, pet.GetComponent<AI.SmartAI>().damageScores);   // its bite from the animal data
         Assert.Contains(pet.GetComponentsInChildren<Transform>(), t => t.name == "FriendlyArrow(Clone)");
         Assert.InRange(lion.filledPlace.fillAmount, 0.99f, 1f - 1e-6f);
 
