@@ -186,7 +186,7 @@ namespace Networking
         {
             if (!_socketLocked)
             {
-                _commands.Add(command);
+                lock (_commands) _commands.Add(command);
                 string msg = command.CreateCommand(command);
                 byte[] commandBytes = _cryptKey.Length > 0 ? EncryptCommand(msg) : Encoding.ASCII.GetBytes(msg);
                 SocketAsyncEventArgs sendEventArgs = new SocketAsyncEventArgs();
@@ -206,7 +206,7 @@ namespace Networking
         {
             if (!_socketLocked)
             {
-                _commands.Add(command);
+                lock (_commands) _commands.Add(command);
                 byte[] commandBytes = EncryptCommand(stream.ToArray());
                 SocketAsyncEventArgs sendEventArgs = new SocketAsyncEventArgs();
                 if (_clientSocket.Connected)
@@ -223,7 +223,7 @@ namespace Networking
 
         public void RegisterCommand(CommandProcessor command)
         {
-            _commands.Add(command);
+            lock (_commands) _commands.Add(command);
         }
 
         private void ReconnectSocket()
@@ -302,11 +302,12 @@ namespace Networking
         private void ProcessCommands(String strMessage)
         {
             String commandName = GetCommandName(strMessage);
-            CommandProcessor cmdProcessor = _commands.FirstOrDefault(item => item.CommandName == commandName);
+            CommandProcessor cmdProcessor;
+            lock (_commands) cmdProcessor = _commands.FirstOrDefault(item => item.CommandName == commandName);
             if(cmdProcessor != null)
             {
                 cmdProcessor.ProcessCommand(strMessage);
-                _commands.Remove(cmdProcessor);
+                lock (_commands) _commands.Remove(cmdProcessor);
             }
         }
 
@@ -337,11 +338,12 @@ namespace Networking
                     commandName = "newAccount";
                     break;
             }
-            CommandProcessor cmdProcessor = _commands.FirstOrDefault(item => item.CommandName == commandName);
+            CommandProcessor cmdProcessor;
+            lock (_commands) cmdProcessor = _commands.FirstOrDefault(item => item.CommandName == commandName);
             if (cmdProcessor != null)
             {
                 cmdProcessor.ProcessCommand(commandBytes);
-                _commands.Remove(cmdProcessor);
+                lock (_commands) _commands.Remove(cmdProcessor);
             }
         }
 
