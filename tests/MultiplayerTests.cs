@@ -232,10 +232,10 @@ public class MultiplayerTests : IDisposable
         // left waiting: only the commands the stand-in holds no table for, none of the 100 heartbeat commands
         Assert.Equal(new[] { "getCraftRecord", "getShopItem", "getSource" }, waiting.Select(c => c.CommandName).OrderBy(n => n).ToArray());
 
-        // crafts on the server: each takes its recipe's 2 sticks of the 5 it was sent and runs its 2 s; too few are refused
+        // crafts on the server from the inventory each hands it: each takes its recipe's 2 sticks of the 5 picked up after
+        // signing in and runs its 2 s
         Func<int, int> count = id => InventoryDB.inventoryDB.GetRecord(id)?.count ?? 0;
         InventoryDB.inventoryDB.AddItem(14, 5, true);
-        NetworkController.Instance.PutItemsToServer();
         GameHost.Execute("click WorkTable(Clone):GameWorkbench.Use", _output);
         GameHost.Execute("click CraftManager.SetInfo 51", _output);
         for (int made = 1; made <= 2; made++)
@@ -245,10 +245,8 @@ public class MultiplayerTests : IDisposable
             Assert.Equal(made - 1, count(51));
             RunUntil(() => count(51) == made);
         }
-        InventoryDB.inventoryDB.AddItem(14, 1, true);      // one more stick the server was never sent
-        GameHost.Execute("click CraftManager.Craft", _output);
-        RunUntil(() => ServerLog("too few ingredients").Length == 1);
-        Assert.Equal(new[] { 2, 2 }, new[] { count(14), count(51) });
+        Assert.Equal(1, count(14));
+        Assert.Empty(ServerLog("too few ingredients"));
         Assert.Empty(exceptions);
     }
 

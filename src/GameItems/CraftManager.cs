@@ -216,6 +216,7 @@ namespace GameItems
             }
             if (MySingleton.isMultiplayer)
             {
+                NetworkController.Instance.PutItemsToServer();   // the server crafts from the inventory it holds
                 NetworkController.Instance.DoCraft(_chosenId, 1);
                 return;
             }
