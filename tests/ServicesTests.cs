@@ -274,6 +274,15 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
+    public void TheGooglePlayAvailabilityCheckAsksTheApiThroughJavaAndLogsItsState()
+    {
+        Boot();
+        Assert.True(GALMEZA.Services.GooglePlay.GooglePlayServiceUtils.IsServicesAvailable());   // the Java calls' default answer: SUCCESS
+        Assert.Contains("PLAY_SERVICE_AVAILABLE_STATE::SUCCESS", _log);
+        Assert.Contains(_log, l => l.EndsWith("GoogleApiAvailability.getInstance().isGooglePlayServicesAvailable(com.unity3d.player.UnityPlayer.currentActivity)"));
+    }
+
+    [Fact]
     public void TheMenuHintTypesItsTextAndFadesOutAndTheGooglePlayTestPanelConnects()
     {
         var exceptions = Boot();
