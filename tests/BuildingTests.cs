@@ -242,6 +242,7 @@ public class BuildingTests
 
         Run("click GameBoat.Use\naxis Horizontal 1\naxis Vertical 1\nframes 50");
         Assert.Same(boat.transform, PlayerStats.instance.transform.parent.parent);      // on its seat
+        Assert.True(Vector3.Distance(PlayerStats.instance.transform.parent.position, PlayerStats.instance.transform.position) < 0.1f);   // still sitting there
         Assert.NotEqual(0f, boat.transform.eulerAngles.y);     // steered
         Run("axis Horizontal 0\naxis Vertical 0\nclick GameBoat.Use");
         Assert.Null(PlayerStats.instance.transform.parent);

@@ -185,10 +185,13 @@ public class ContentTests : IDisposable
     [Fact]
     public void WalkingAcrossASegmentBorderLoadsTheNextIslandAndUnloadsTheFarOnes()
     {
-        using (StartServers())
+        using (StartServers(folder => File.WriteAllText(ContentFile(folder, "ContentManagerConfig.txt"),
+            "{\"version\":1,\"configs\":[],\"manifest\":\"/Android\",\"baseBundles\":[\"island_east\"]}")))   // no data files: the bundle comes at once
         {
             var exceptions = Boot();
             RunUntil(() => AssetBundleManager.IsBundleLoaded("island_east"));
+            GameHost.Execute("frames 1", _output);
+            Assert.Equal("100%", GameObject.Find("ContentDownloadIndicator/_progressText").GetComponent<UnityEngine.UI.Text>().text);
             int levelLoaded = 0;
             Action raised = () => levelLoaded++;
             SaveController.levelLoaded += raised;
@@ -202,6 +205,7 @@ public class ContentTests : IDisposable
             Assert.True(SceneManager.GetSceneByName("island_south").isLoaded);
             Assert.False(SceneManager.GetSceneByName("island_east").isLoaded);
             Assert.False(SceneManager.GetSceneByName("loadingScene").isLoaded);
+            Assert.True(ContentManager.Instance.indicatior != null);   // the download screen, kept across scenes with the content manager
 
             PlayerStats.instance.transform.position = new Vector3(150, 0, 0);   // a walk east over the border of the home segment
             GameHost.Execute("frames 1", _output);

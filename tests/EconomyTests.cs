@@ -224,15 +224,17 @@ public class EconomyTests
     public void RewardedVideosHealAndRespawnThePlayer()
     {
         var exceptions = ToGame();
+        Do("click LevelLoader.LoadLevelUnstatic GameScene", "frames 30");   // continued: the new game's cutscene hides the player
         PlayerStats player = PlayerStats.instance;
         player.Health.CurrentValue = 100;
 
         Do("click AdButton.ShowRewarded " + (int)RewardType.HEAL_UP);
         Assert.Equal(400, player.Health.CurrentValue);
 
-        player.Health.CurrentValue = 0;
-        Do("click AdButton.ShowRewarded " + (int)RewardType.PLAYER_RESPAWN);
-        Assert.True(player.Health.CurrentValue > 0);
+        player.transform.position = new Vector3(5f, 11.5f, -8f);
+        Do("frames 5", "click PlayerStats.GetDamage 500", "frames 5");   // game over away from the spawn point
+        Do("click AdButton.ShowRewarded " + (int)RewardType.PLAYER_RESPAWN, "frames 5");
+        Assert.Equal(400, player.Health.CurrentValue);   // nothing at the spawn point hurts him
         Assert.Empty(exceptions);
     }
 

@@ -160,14 +160,14 @@ public class PlayerWorldTests
     }
 
     [Fact]
-    public void ABushWhereTheBedStandsHidesAndTheOldCreepOnceActiveBitesThePlayerNearIt()
+    public void ABushHoldingTheHumanoidHidesAndTheOldCreepOnceActiveBitesThePlayerWhoWalksToIt()
     {
         NewGame();
         Assert.False(GameObject.Find("Bush").GetComponent<MeshRenderer>().enabled);
-        Host("frames 100");
-        Assert.Equal(400f, Player.Health.CurrentValue);
-
         Host("click AnimatorCreeps.SetActiveCreep True\nframes 100");
+        Assert.Equal(400f, Player.Health.CurrentValue);   // out of its reach at the spawn point
+
+        Host("button Pickup down\naxis MouseTouchX -90\nframes 50\naxis MouseTouchX 0\nbutton Pickup up\naxis Vertical 1\nframes 150\naxis Vertical 0\nframes 150");   // 10 m west
         Assert.True(Player.Health.CurrentValue < 400f);
     }
 

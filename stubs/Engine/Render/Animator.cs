@@ -33,6 +33,7 @@ namespace UnityEngine
         readonly List<string> m_Order = new List<string>();
         readonly Dictionary<int, State> m_States = new Dictionary<int, State>();
         Dictionary<string, Vector3> m_RootMotion = new Dictionary<string, Vector3>();   // copied by Instantiate, as the controller is
+        Dictionary<string, string> m_RootMotionPose = new Dictionary<string, string>();   // per parameter: the pose parameter that stops it
 
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
@@ -87,8 +88,13 @@ namespace UnityEngine
         }
 
         // Host-facing (not Unity API): the root motion the controller's clips would bring, in metres per second along the
-        // object's own axes per unit of a float parameter (e.g. a walk blend driven by "Forward").
-        public void SetRootMotion(string parameter, Vector3 perUnit) { m_RootMotion[parameter] = perUnit; }
+        // object's own axes per unit of a float parameter (e.g. a walk blend driven by "Forward"); with a pose parameter, only
+        // while that parameter is 0 (another pose, e.g. seated, has clips without root motion).
+        public void SetRootMotion(string parameter, Vector3 perUnit, string poseParameter = null)
+        {
+            m_RootMotion[parameter] = perUnit;
+            m_RootMotionPose[parameter] = poseParameter;
+        }
 
         // The player loop's animation step (after Update): the frame's root motion, then OnAnimatorMove on the animator's
         // object (or, with none there and applyRootMotion on, the move itself), then OnAnimatorIK (layer 0).
@@ -100,7 +106,7 @@ namespace UnityEngine
                 if (a.m_RootMotion.Count > 0)
                 {
                     Vector3 v = Vector3.zero;
-                    foreach (var p in a.m_RootMotion) v += p.Value * a.Get(p.Key);
+                    foreach (var p in a.m_RootMotion) if (a.Get(a.m_RootMotionPose[p.Key]) == 0f) v += p.Value * a.Get(p.Key);
                     a.deltaPosition = a.transform.rotation * v * (Time.deltaTime * a.speed);
                 }
                 Component[] parts = a.GetComponents<Component>();

@@ -18,6 +18,7 @@ namespace AssetBundles
         static readonly Dictionary<string, WWW> loading = new Dictionary<string, WWW>();
         static readonly Dictionary<string, string> errors = new Dictionary<string, string>();
         static readonly Dictionary<string, UnityWebRequest> requests = new Dictionary<string, UnityWebRequest>();
+        static readonly List<KeyValuePair<string, WWW>> finished = new List<KeyValuePair<string, WWW>>();   // in, not yet reported
         static AssetBundleManager driver;
         static bool wasDownloading;
 
@@ -25,14 +26,14 @@ namespace AssetBundles
         public static string BaseDownloadingURL = "";
         public static bool atleastOne;
 
-        // Each frame while a bundle downloads: its name, its request (a BufferingDownloadHandler, handed the bytes when the download
-        // is in: the transfer comes whole) and its size (0 until it is in); once when all are in: "" (null, 0).
+        // Each frame while a bundle downloads, and once as it is in: its name, its request (a BufferingDownloadHandler, handed the
+        // bytes when the download is in: the transfer comes whole) and its size (0 until it is in); once when all are in: "" (null, 0).
         public static event Action<string, UnityWebRequest, int> DownloadingAsset = delegate { };
 
         // A new run of the app (EngineHost.Reset): nothing downloaded, no manifest, no listeners.
         static void Reset()
         {
-            loaded.Clear(); loading.Clear(); errors.Clear(); requests.Clear();
+            loaded.Clear(); loading.Clear(); errors.Clear(); requests.Clear(); finished.Clear();
             driver = null; wasDownloading = false; atleastOne = false;
             AssetBundleManifestObject = null; BaseDownloadingURL = "";
             DownloadingAsset = delegate { };
@@ -82,7 +83,7 @@ namespace AssetBundles
                 if (!p.Value.isDone) continue;
                 loading.Remove(p.Key);
                 AssetBundle bundle = p.Value.error == null ? p.Value.assetBundle : null;
-                if (bundle != null) { loaded[p.Key] = bundle; atleastOne = true; }
+                if (bundle != null) { loaded[p.Key] = bundle; atleastOne = true; finished.Add(p); }
                 else
                 {
                     errors[p.Key] = p.Value.error ?? "not an asset bundle";
@@ -93,15 +94,18 @@ namespace AssetBundles
 
         void Update()
         {
-            foreach (KeyValuePair<string, WWW> p in loading)
-            {
-                DownloadHandler handler = requests[p.Key].downloadHandler;
-                if (p.Value.isDone && p.Value.error == null && !handler.isDone) handler.Deliver(p.Value.bytes);
-                DownloadingAsset(p.Key, requests[p.Key], p.Value.bytes.Length);
-                break;
-            }
+            foreach (KeyValuePair<string, WWW> p in loading) { Report(p); break; }
             Poll();
+            foreach (KeyValuePair<string, WWW> p in finished) Report(p);
+            finished.Clear();
             if (loading.Count == 0 && wasDownloading) { wasDownloading = false; DownloadingAsset(string.Empty, null, 0); }
+        }
+
+        static void Report(KeyValuePair<string, WWW> p)
+        {
+            DownloadHandler handler = requests[p.Key].downloadHandler;
+            if (p.Value.isDone && p.Value.error == null && !handler.isDone) handler.Deliver(p.Value.bytes);
+            DownloadingAsset(p.Key, requests[p.Key], p.Value.bytes.Length);
         }
 
         public static bool IsBundleLoaded(string assetBundleName) { Poll(); return loaded.ContainsKey(Key(assetBundleName)); }
