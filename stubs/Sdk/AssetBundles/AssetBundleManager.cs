@@ -94,7 +94,7 @@ namespace AssetBundles
 
         void Update()
         {
-            foreach (KeyValuePair<string, WWW> p in loading) { Report(p); break; }
+            foreach (KeyValuePair<string, WWW> p in loading) if (!p.Value.isDone) { Report(p); break; }   // one still coming; those in, below
             Poll();
             foreach (KeyValuePair<string, WWW> p in finished) Report(p);
             finished.Clear();
