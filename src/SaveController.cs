@@ -9,7 +9,7 @@ using UnityEngine;
 public class SaveController : MonoBehaviour
 {
     public static SaveController instance;
-    public bool isDestroyOnSave             = true;
+    public bool isDestroyOnSave             = false;
     public const  string     keysFileName   = "SaveSlot";
     public const  string     locationFileName = "Location";
     public static string     loadPath { get { return Application.persistentDataPath + "/"; } }
@@ -311,10 +311,13 @@ public class SaveController : MonoBehaviour
             }
         }
         if (isDestroyOnSave)
+        {
             foreach (GameObject obj in objects)
             {
                 SmartPool.Instance.Despawn(obj);
             }
+            objects.Clear();
+        }
         Debug.Log("isDestroyOnSave");
         BinSaveToFile.Save(objectsTable, loadPath + locationFileName + saveID.ToString());
     }

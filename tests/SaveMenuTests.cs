@@ -103,6 +103,7 @@ public class SaveMenuTests
         PlayerStats.Experience = 20;
 
         string saved = Do("click SaveController.SaveAll 1", "state");
+        Assert.True(fire.activeSelf);   // the save (as the autosave's) leaves the placed objects in the game
         string menu = LeaveToMenu();
         var loaded = LoadSlot(1);
 
