@@ -290,6 +290,11 @@ public class EconomyTests
         fox = UnityEngine.Object.FindObjectsOfType<CreepSlot>().First(s => s.saveKey == "FoxCompanion");
         Assert.False(fox.buyThisPanel.activeSelf);
         Assert.Equal(0, Wallet.Instance.Gold);
+
+        ToGameAgain(exceptions);   // a pet added before the panel loaded the cloud's data saves no bits over it
+        GALMEZA.Patterns.Singleton<MinionsManager>.Instance.AddCreep(Creeps.LionCompanion);
+        Do("click MinionsManager.UpdateSlots");
+        Assert.False(UnityEngine.Object.FindObjectsOfType<CreepSlot>().First(s => s.saveKey == "FoxCompanion").buyThisPanel.activeSelf);
         Assert.Empty(exceptions);
     }
 

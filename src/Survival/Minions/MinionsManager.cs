@@ -17,6 +17,7 @@ namespace Survival.Minions
         public const string keyName = "MinionsSave";
 
         private System.Collections.BitArray bits = new System.Collections.BitArray(System.Enum.GetNames(typeof(Creeps)).Length);
+        private bool isLoaded;   // bits hold the cloud's data: only then may they be saved over it
 
         private void Start()
         {
@@ -98,7 +99,8 @@ namespace Survival.Minions
 
             SpawnCreeps();
 
-            SingletonMonoBehaviour<CloudServicesManager>.Instance.SaveData(keyName, bytes);
+            if (isLoaded)
+                SingletonMonoBehaviour<CloudServicesManager>.Instance.SaveData(keyName, bytes);
 
             Debug.Log("Save Minions Bits: " + GALMEZA.Patterns.Base.ToBitString(bits));
         }
@@ -113,6 +115,7 @@ namespace Survival.Minions
             }
 
             this.bits = new System.Collections.BitArray(_result.Snapshot.bytes);
+            isLoaded = true;
 
             Debug.Log("Load Minions Bits: " + GALMEZA.Patterns.Base.ToBitString(bits));
         }
