@@ -125,7 +125,7 @@ public class ChestController : MonoBehaviour{
 
 	{
 
-		if(chestDB.isOpen) // если сундук открыт
+		if(chestDB != null && chestDB.isOpen) // если сундук открыт
 
 		{
 

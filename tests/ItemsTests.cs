@@ -135,6 +135,8 @@ public class ItemsTests
         Assert.Contains(ChestSlot + "/countText [CanvasRenderer, Text]\n    text: 3", state);
         Assert.Equal(3, Count(14));
         Assert.Contains(InventoryDB.inventoryDB.GetTable<ChestInfo_Record>(), r => r.id == chestId);
+        Assert.False(UnityEngine.Object.FindObjectOfType<DB_Chest>().isOpen);
+        EventManager.Instance.OnItemMoved(EngineHost.Objects.First(g => g.GetComponent<ChestSlot>() != null));   // a slot's move with the chest closed does nothing
 
         Run("click SaveController.SaveAll 0\nclick LevelLoader.LoadLevelUnstatic GameScene\nframes 150");
         var chest = UnityEngine.Object.FindObjectOfType<DB_Chest>();
