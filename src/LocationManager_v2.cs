@@ -88,12 +88,12 @@ public class LocationManager_v2 : MonoBehaviour  {
 
 	public void GetMap() {
         segments.Clear();
-		segments 				= Base.XmlSerial.ReadXml<List<WorldSegment>>(Application.persistentDataPath + "/_globalMap.xml");
+		segments 				= Base.XmlSerial.ReadXml<List<WorldSegment>>(Application.persistentDataPath + "/_globalMap.xml") ?? new List<WorldSegment>();
 		if (segments == null || segments.Count == 0) {
             Debug.Log("Checking streamingAssetsPath _globalMap.xml");
             StartCoroutine(GALMEZA.Patterns.Base.GetFileInStreamingAssets(Application.streamingAssetsPath + "/_globalMap.xml", (string data) => {
                 Debug.Log("Checking streamingAssetsPath True");
-                segments = Base.XmlSerial.GetObjectFromXML<List<WorldSegment>>(data);
+                segments = Base.XmlSerial.GetObjectFromXML<List<WorldSegment>>(data) ?? new List<WorldSegment>();
             }));
         }
 	}
