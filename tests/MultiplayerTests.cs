@@ -221,6 +221,29 @@ public class MultiplayerTests : IDisposable
     }
 
     [Fact]
+    public void ACommandSentWhileDisconnectedGoesOnceTheReconnectReachesTheOtherServer()
+    {
+        var primary = new TcpListener(IPAddress.Loopback, 0);
+        primary.Start();
+        int port = ((IPEndPoint)primary.LocalEndpoint).Port;
+        var exceptions = Boot(config => config.Replace("\"Primary\": { \"IPAdress\": \"127.0.0.1\", \"Port\": $MultiplayerServer }",
+            "\"Primary\": { \"IPAdress\": \"127.0.0.1\", \"Port\": " + port + " }"));
+        var client = new TcpConnect((string)typeof(NetworkController).GetField("CRYPT_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null),
+            (string)typeof(NetworkController).GetField("INITIALIZATION_VECTOR", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+        client.Connect();                                  // on the primary
+        TcpClient accepted = primary.AcceptTcpClient();
+        client.CloseSocket();
+        primary.Stop();                                    // the primary goes down: the reconnect's connect fails on it
+        accepted.Close();
+
+        var account = new Reply("newAccount");
+        client.SendCommand(account, new CmdCreateNewAccount().MemoryData("player", "player@host", "", "", "", "", 0, "device"));
+        WaitFor(() => account.Data != null);               // sent on the secondary once connected, and answered
+        Assert.Contains(Log(), l => l.Contains("Socket connect exception") && l.Contains("port : " + port));
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
     public void RepliesReachTheirCommandsByNameOrFirstByteAndLeaveTheWaitingList()
     {
         var exceptions = Boot();

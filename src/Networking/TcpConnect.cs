@@ -85,7 +85,7 @@ namespace Networking
                 _clientSocket.SendTimeout = 1000;
                 _clientSocket.ReceiveTimeout = 1000;
                 _clientSocket.ReceiveBufferSize = _recieveBuffer.Length;
-                _clientSocket.BeginReceive(_recieveBuffer, 0, _recieveBuffer.Length, SocketFlags.None, ReceiveCallback, null);
+                _clientSocket.BeginReceive(_recieveBuffer, 0, _recieveBuffer.Length, SocketFlags.None, ReceiveCallback, _clientSocket);
             }
         }
 
@@ -111,7 +111,10 @@ namespace Networking
 
         private void ReceiveCallback(IAsyncResult iar)
         {
-            int len = _clientSocket.EndReceive(iar);
+            Socket socket = (Socket)iar.AsyncState;
+            if (!socket.Connected)
+                return;
+            int len = socket.EndReceive(iar);
             if (len <= 0)
                 return;
             String s = String.Empty;
@@ -174,7 +177,7 @@ namespace Networking
             }
 
 
-            _clientSocket.BeginReceive(_recieveBuffer, 0, _recieveBuffer.Length, SocketFlags.None, ReceiveCallback, null);
+            socket.BeginReceive(_recieveBuffer, 0, _recieveBuffer.Length, SocketFlags.None, ReceiveCallback, socket);
         }
 
         private byte GetCommandNum(byte[] data)
@@ -197,6 +200,7 @@ namespace Networking
                 }
                 else
                 {
+                    _unsentCommand = commandBytes;
                     ReconnectSocket();
                 }
             }
@@ -216,6 +220,7 @@ namespace Networking
                 }
                 else
                 {
+                    _unsentCommand = commandBytes;
                     ReconnectSocket();
                 }
             }
@@ -229,6 +234,7 @@ namespace Networking
         private void ReconnectSocket()
         {
             _socketLocked = true;
+            _otherServerTried = false;
             _clientSocket.Close();
             _clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             try
@@ -257,12 +263,20 @@ namespace Networking
                 {
                     _clientSocket.SendTimeout = 500;
                     _clientSocket.ReceiveTimeout = 500;
-                    _clientSocket.BeginReceive(_recieveBuffer, 0, _recieveBuffer.Length, SocketFlags.None, ReceiveCallback, null);
+                    _clientSocket.BeginReceive(_recieveBuffer, 0, _recieveBuffer.Length, SocketFlags.None, ReceiveCallback, _clientSocket);
+                    if (_unsentCommand != null)
+                        _clientSocket.Send(_unsentCommand);
+                    _unsentCommand = null;
                 }
             }
             catch (Exception ex)
             {
                 Debug.LogError("###### Socket connect exception : " + ex.Message + " ip : " + _ip + " port : " + _port);
+                if (!_otherServerTried)
+                {
+                    TryToReconnectToSecondaryServer();
+                    return;
+                }
             }
             _socketLocked = false;
         }
@@ -271,6 +285,7 @@ namespace Networking
         private void TryToReconnectToSecondaryServer()
         {
             _socketLocked = true;
+            _otherServerTried = true;
             _clientSocket.Close();
             _clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             try
@@ -288,6 +303,7 @@ namespace Networking
 
                 _ip = server.IPAdress;
                 _port = server.Port;
+                _isPrimaryServer = !_isPrimaryServer;
 
                 _clientSocket.BeginConnect(IPAddress.Parse(_ip), _port, ConnectCallback, _clientSocket);
             }
@@ -459,5 +475,7 @@ namespace Networking
 
         private bool _isRatingServer = false;
         private bool _isPrimaryServer=false;
+        private bool _otherServerTried = false;
+        private byte[] _unsentCommand;
     }
 }
