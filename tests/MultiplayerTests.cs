@@ -238,7 +238,7 @@ public class MultiplayerTests : IDisposable
 
         var account = new Reply("newAccount");
         client.SendCommand(account, new CmdCreateNewAccount().MemoryData("player", "player@host", "", "", "", "", 0, "device"));
-        WaitFor(() => account.Data != null);               // sent on the secondary once connected, and answered
+        RunUntil(() => account.Data != null);              // sent on the secondary once connected, and answered
         Assert.Contains(Log(), l => l.Contains("Socket connect exception") && l.Contains("port : " + port));
         Assert.Empty(exceptions);
     }
