@@ -485,6 +485,7 @@ public class ContentManager : MonoBehaviour
             if (_downloadingErrors.Count > 0)
             {
                 yield return AskForRetryDownloadManifest(bundle, sceneName, mode, cancelAction);
+                yield break;   // asked once: a retry loads the scene in a coroutine of its own
             }
             else
             {
@@ -523,7 +524,7 @@ public class ContentManager : MonoBehaviour
 
     private IEnumerator AskForRetryDownloadManifest(string bundle, string sceneName, LoadSceneMode mode, UnityAction cancelAction)
     {
-
+        bool answered = false;
 
         ErrorDialog.Instance.SetError("Cannot connect to destination host. Do you want to retry download?",
             () =>
@@ -531,6 +532,7 @@ public class ContentManager : MonoBehaviour
                 ErrorDialog.Instance.SetActive(false);
                 _tryGetManifest = false;
                 _downloadingErrors.Clear();
+                answered = true;
                 StartCoroutine(LoadSceneAnync(bundle, sceneName, mode, cancelAction));
             },
             () =>
@@ -540,9 +542,10 @@ public class ContentManager : MonoBehaviour
                     cancelAction.Invoke();
                 }
                 ErrorDialog.Instance.SetActive(false);
+                answered = true;
             });
 
-        yield return null;
+        while (!answered) yield return null;
     }
 
     private IEnumerator InitializeManifest(string manifestBunleName)

@@ -183,6 +183,42 @@ public class ContentTests : IDisposable
     }
 
     [Fact]
+    public void AnIslandWhoseManifestFailedAsksOnceToRetryAndTheRetryLoadsItOnce()
+    {
+        string manifest = null;
+        using (StartServers(folder => {
+            File.WriteAllText(ContentFile(folder, "ContentManagerConfig.txt"), "{\"version\":1,\"configs\":[],\"manifest\":\"/Android\",\"baseBundles\":[]}");
+            manifest = Path.Combine(folder, "bundles", "2", "Android", "Android");
+            File.Move(manifest, manifest + ".away");   // the manifest download fails
+        }))
+        {
+            var exceptions = Boot();
+            RunUntil(() => _log.Exists(l => l.Contains("InitializeManifest Error")));
+            GameHost.Execute("click LevelLoader.LoadLevelUnstatic GameScene", _output);
+            GameHost.Execute("frames 100", _output);
+            int loads = 0;
+            UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (scene, mode) => { if (scene.name == "island_east") loads++; };
+            SceneManager.sceneLoaded += loaded;
+
+            PlayerStats.instance.transform.position = new Vector3(150, 0, 0);   // a walk east: the new island's question, then the retry's
+            GameHost.Execute("frames 5", _output);
+            GameHost.Execute("press ErrorDialog/panel/ActionButton", _output);
+            GameHost.Execute("frames 5", _output);
+            int asked = _log.FindAll(l => l == "SetError").Count;
+            GameHost.Execute("frames 50", _output);
+            Assert.Equal(asked, _log.FindAll(l => l == "SetError").Count);
+
+            File.Move(manifest + ".away", manifest);
+            GameHost.Execute("press ErrorDialog/panel/ActionButton", _output);
+            RunUntil(() => SceneManager.GetSceneByName("island_east").isLoaded);
+            GameHost.Execute("frames 50", _output);
+            SceneManager.sceneLoaded -= loaded;
+            Assert.Equal(1, loads);
+            Assert.Empty(exceptions);
+        }
+    }
+
+    [Fact]
     public void WalkingAcrossASegmentBorderLoadsTheNextIslandAndUnloadsTheFarOnes()
     {
         using (StartServers(folder => File.WriteAllText(ContentFile(folder, "ContentManagerConfig.txt"),
