@@ -208,7 +208,21 @@ public class ServicesTests : IDisposable
         Do("push clr=1");
         RunUntil(() => DailyBonusData.CurrentDay == 0);
         Assert.Equal(DailyBonusData.GetBalance(0), Wallet.Instance.Gold);
+
+        Do("push gcm.notification.title=Gift, gcm.notification.body=Hello, friend, gold=1");   // a comma in the shown text
+        RunUntil(() => DailyBonusData.CurrentDay == 1);
         Assert.Empty(exceptions);
+    }
+
+    class Carried : GALMEZA.Patterns.Portable<Carried> { }
+
+    [Fact]
+    public void APortableDestroyedWithItsSceneIsMadeAgainWhenAskedFor()
+    {
+        Boot();
+        UnityEngine.Object.Destroy(Carried.Instance.gameObject);
+        Do("frames 1");
+        Assert.True(Carried.Instance != null);
     }
 
     [Fact]
@@ -288,6 +302,8 @@ public class ServicesTests : IDisposable
         var exceptions = Boot();
         Assert.Contains("text: Tap to start", Do("frames 2", "click Hint.CompleteImmediate", "state"));
         Assert.DoesNotContain("text: Tap to start", Do("click Hint.Hide", "frames 30", "state"));
+        Assert.DoesNotContain("text: Tap to start", Do("click Hint.Show", "frames 3", "click Hint.Hide true", "frames 60", "state"));   // the fade under way stops
+        Assert.Contains("text: Tap to start", Do("click Hint.Hide", "frames 3", "click Hint.Show true", "frames 60", "state"));
 
         Do("click LevelLoader.LoadLevelUnstatic GooglePlayTest", "frames 30");
         Assert.Contains("Connected!", _log);

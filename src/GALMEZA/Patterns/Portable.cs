@@ -59,7 +59,6 @@ namespace GALMEZA.Patterns
         protected virtual void OnDestroy()
         {
             _instance = null;
-            applicationIsQuitting = true;
         }
 
         protected virtual void OnApplicationQuit()

@@ -44,9 +44,10 @@ namespace GameUI.Misc
         {
             if (immediate)
             {
+                StopAllCoroutines();
                 foreach (var targetView in _targetViews)
                 {
-                    targetView.canvasRenderer.SetAlpha(_min_alpha);
+                    targetView.CrossFadeAlpha(_min_alpha, 0f, true);
                 }
             }
             else
@@ -80,9 +81,10 @@ namespace GameUI.Misc
         {
             if (immediate)
             {
+                StopAllCoroutines();
                 foreach (var targetView in _targetViews)
                 {
-                    targetView.canvasRenderer.SetAlpha(_max_alpha);
+                    targetView.CrossFadeAlpha(_max_alpha, 0f, true);
                 }
             }
             else

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using GALMEZA.Services.Push.Data;
 using SA.Common.Pattern;
 using UnityEngine;
@@ -90,7 +91,7 @@ namespace GALMEZA.Services.Push.Behaviors
 
         private RemoteData HandleMessage(string msg)
         {
-            string[] spl = msg.Split(new char[] { ',' });
+            string[] spl = Regex.Split(msg, ",(?=[^,]*=)");   // a comma inside a value (no key= after it) stays in the value
 
             Dictionary<string, string> toSend = new Dictionary<string, string>();
 
