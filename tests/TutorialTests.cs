@@ -128,6 +128,27 @@ public class TutorialTests
     }
 
     [Fact]
+    public void TheEquipHintWhoseTabClosesBeforeItsHighlightAndTheMovementHintWithNoCutsceneGoOn()
+    {
+        var exceptions = Boot();
+        PlayerPrefs.SetString("HelperCompletedMessages", PlayerWhoFinishedTheTutorial);
+        Play("frames 20", "click LevelLoader.LoadLevelUnstatic GameScene", "frames 100");
+        InventoryDB.inventoryDB.AddItem((int)GameItems.AllItems.MakeshiftStoneAxe, 1);
+        InterfaceController.Instance.InventroyTab.SetActive(true);
+        for (int i = 0; i < 80 && !HelperController.Instance.IsComplete(HelperMessageType.HasItemToEquip); i++) Play("frames 1");
+        InterfaceController.Instance.InventroyTab.SetActive(false);   // closed before the highlight finds its slot
+        Play("frames 20");
+        Assert.Empty(exceptions);
+
+        exceptions = Boot();   // the movement hint, reported in GameScene: no cutscene to measure the walk
+        Play("frames 20", "click LevelLoader.LoadLevelUnstatic GameScene", "frames 100", Report(HelperEventType.TutorialPhase1), "frames 80");
+        Assert.Equal("Slide the joystick to move.", Hint());
+        Play("mouse down 200 200", "frames 400", "mouse up 200 200");
+        Assert.True(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase1));
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
     public void AHintThatCompletesLinkedOnesShowsFirstAndTheLinkedOnesNever()
     {
         var exceptions = Boot();

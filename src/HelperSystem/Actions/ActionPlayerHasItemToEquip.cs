@@ -37,6 +37,7 @@ namespace HelperSystem.Actions {
 					}
 				}
 			}
+			if(_inventorySlot == null) return;
 
 			uiController.HighlightBG.position = _inventorySlot.transform.position;
 			uiController.GestureRoot.position = _inventorySlot.transform.position;

@@ -69,7 +69,7 @@ namespace HelperSystem.Actions {
 		}
 
 		private float GetDeltaDistance() {
-			return (_cutscene.GetPlayerPosition() - _initialPos).magnitude;
+			return _cutscene == null ? 0f : (_cutscene.GetPlayerPosition() - _initialPos).magnitude;
 		}
 
 		private void CompleteAction() {
