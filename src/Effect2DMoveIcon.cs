@@ -28,7 +28,8 @@ public class Effect2DMoveIcon : MonoBehaviour
 
     public void Init(GameObject go, Vector2 ViewportPosition, RectTransform destination, float scaleStart, float scaleFinish)
     {
-        var icon = go.GetComponent<ButtonDynamic>() ?? go.AddComponent<ButtonDynamic>();
+        var icon = go.GetComponent<ButtonDynamic>();
+        if (icon == null) icon = go.AddComponent<ButtonDynamic>();
         icon.Init(go, ViewportPosition, destination, speedButton, canvas, 3, scaleStart, scaleFinish);
     }
 }

@@ -22,11 +22,7 @@ namespace GALMEZA.StoreSale.UI
             }
             else
             {
-                InAppController.Instance.OnInitialized += () =>
-                {
-                    InAppController.Instance.OnInitialized -= OnInAppControllerInitialized;
-                    this.OnInAppControllerInitialized();
-                };
+                InAppController.Instance.OnInitialized += OnInAppControllerInitialized;
             }
         }
 
