@@ -218,6 +218,14 @@ public class PlayerWorldTests
         boar.transform.position = Player.transform.position + new Vector3(0f, 0f, -3f);
         Host("frames 200");
         Assert.Null(boar.TargetObject);
+
+        Player.IsInside = true;
+        boar.spawnSpot.Ai.Remove(boar);
+        boar.spawnSpot = null;   // a boar of no pack, its own leader, looks around itself
+        boar.leader = null;
+        boar.SetActiveCreep(true);
+        Host("frames 200");
+        Assert.Equal(Player, boar.TargetObject);
     }
 
     // ---- J24 fishing

@@ -466,7 +466,7 @@ namespace AI
                 }
                 else
                 {
-                    if (Vector3.Distance(spawnSpot.transform.position, leader.position) > spawnSpot.patrolDistance)
+                    if (spawnSpot != null && Vector3.Distance(spawnSpot.transform.position, leader.position) > spawnSpot.patrolDistance)
                     {
                         SetTarget(null);
                     }
@@ -474,10 +474,11 @@ namespace AI
                     {
                         if (leader == selfTransform)
                         {
-                            for (int i = 0; i < spawnSpot.Ai.Count; ++i)
+                            List<SmartAI> pack = spawnSpot != null ? spawnSpot.Ai : new List<SmartAI> { this };
+                            for (int i = 0; i < pack.Count; ++i)
                             {
-                                colliderList.AddRange(Physics.OverlapSphere(spawnSpot.Ai[i].selfTransform.position, reactionDistance, 1, QueryTriggerInteraction.Collide));
-                                Collider[] col = Physics.OverlapSphere(spawnSpot.Ai[i].selfTransform.position + spawnSpot.Ai[i].selfTransform.forward * (reactionDistance / 1.8f - navAgent.radius), reactionDistance / 1.5f, 8192, QueryTriggerInteraction.Collide);
+                                colliderList.AddRange(Physics.OverlapSphere(pack[i].selfTransform.position, reactionDistance, 1, QueryTriggerInteraction.Collide));
+                                Collider[] col = Physics.OverlapSphere(pack[i].selfTransform.position + pack[i].selfTransform.forward * (reactionDistance / 1.8f - navAgent.radius), reactionDistance / 1.5f, 8192, QueryTriggerInteraction.Collide);
                                 foreach (Collider c in col)
                                 {
                                     Debug.Log(c.gameObject.name);
