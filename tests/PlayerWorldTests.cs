@@ -164,11 +164,20 @@ public class PlayerWorldTests
     {
         NewGame();
         Assert.False(GameObject.Find("Bush").GetComponent<MeshRenderer>().enabled);
+        var creep = Object.FindObjectOfType<OLD.AnimatorCreeps>();
+        creep.animationsAttack = new[] { new AnimationClip { name = "bite" }, new AnimationClip { name = "claw" } };   // two attack clips, each next one picked at random
         Host("click AnimatorCreeps.SetActiveCreep True\nframes 100");
-        Assert.Equal(400f, Player.Health.CurrentValue);   // out of its reach at the spawn point
+        Assert.Equal(400f, Player.Health.CurrentValue);   // not yet in its reach at the spawn point
+        Assert.True(creep.transform.position.x > -6f);     // but on its way to him from its spot 10 m west
 
         Host("button Pickup down\naxis MouseTouchX -90\nframes 50\naxis MouseTouchX 0\nbutton Pickup up\naxis Vertical 1\nframes 150\naxis Vertical 0\nframes 150");   // 10 m west
         Assert.True(Player.Health.CurrentValue < 400f);
+        Host("button Pickup down\naxis MouseTouchX 90\nframes 50\naxis MouseTouchX 0\nbutton Pickup up\naxis Vertical 1\nframes 20\naxis Vertical 0\nframes 5");   // a step aside, still in its reach
+        Vector3 toPlayer = Player.transform.position - creep.transform.position;
+        Assert.True(Vector3.Distance(creep.transform.forward, toPlayer.normalized) < 0.1f);   // it turns to face him
+        float health = Player.Health.CurrentValue;
+        Host("frames 450");
+        Assert.InRange(health - Player.Health.CurrentValue, 10f, 110f);   // 9 s of its attack clips: a bite each 0.9 s at most
     }
 
     // ---- J23 animals

@@ -197,6 +197,7 @@ namespace OLD
                             {
                                 animRandomAttack = animationsAttack[Random.Range(0, animationsAttack.Length)].name;
                             }
+                            StopAllCoroutines();
                             StartCoroutine(Attack(0.9f));
                             _animation.Play(animRandomAttack);
                         }
@@ -283,7 +284,7 @@ namespace OLD
                     {
                         _nav.Stop();
                     }
-                    transform.rotation.SetLookRotation(target.position);
+                    transform.rotation = Quaternion.LookRotation(target.position - transform.position);
                     break;
 
                 case CreepState.Idle:
@@ -295,7 +296,7 @@ namespace OLD
 
                 case CreepState.WalkToPlayer:
                     _nav.Resume();
-                    _nav.SetDestination(spawnSpot.transform.position);
+                    _nav.SetDestination(target.position);
                     break;
 
                 case CreepState.RunAway:
