@@ -25,7 +25,9 @@ public class Trap : MonoBehaviour
 
     private void OnTriggerEnter(Collider _collider)
     {
-        EnvironmentObject eobj = _collider.GetComponent<EnvironmentObject>() ?? _collider.GetComponentInParent<EnvironmentObject>();
+        EnvironmentObject eobj = _collider.GetComponent<EnvironmentObject>();
+        if (eobj == null)
+            eobj = _collider.GetComponentInParent<EnvironmentObject>();
         if (eobj == null)
         {
             return;
