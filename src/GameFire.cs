@@ -62,8 +62,16 @@ public class GameFire : GameItems.InteractableBase, GameItems.PlaceAble
         IsFire = false;
     }
 
+    bool _started;
+    void OnEnable()
+    {
+        if (_started)
+            StartCoroutine(Start());
+    }
+
     IEnumerator Start()
     {
+        _started = true;
         while(true)
         {
             if(IsFire)

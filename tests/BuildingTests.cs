@@ -199,6 +199,14 @@ public class BuildingTests
         Run("click GameFire.Use\nframes 250");
         Assert.InRange(pot.Warm.CurrentValue, warmed, warmed + 4f);
         Assert.DoesNotContain(fire.transform, DayTime.Instance.SimplGameFires);
+
+        Give(AllItems.Campfire, 1);                      // a new campfire, its first placing cancelled
+        Camera.main.transform.LookAt(new Vector3(-4f, 11.5f, 3f));   // on the plateau beside him
+        Run("click PlacingItemSystem.Place 32\nframes 5\nclick PlacingItemSystem.CancelPlaceItem\nclick PlacingItemSystem.Place 32\nframes 5");
+        GameFire placed = PlacingItemSystem.Instance.placingItem.GetComponent<GameFire>();
+        Run("click PlacingItemSystem.AcceptPlaceItem\nframes 100");
+        Assert.True(placed.IsFire);
+        Assert.True((float)typeof(GameFire).GetField("lifePoints", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(placed) < 600f);   // it burns down
         Assert.Empty(exceptions);
     }
 
