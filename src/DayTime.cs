@@ -112,6 +112,8 @@ public class DayTime : Singleton<DayTime>
 			for (int i = 0; i != SimplGameFires.Count; i++)
 			{
 				var fire = SimplGameFires[i];
+				if (fire == null)
+					continue;
 				// Squared distance keeps the same ordering as true distance. On a tie, the later
 				// fire in the list wins.
 				float dist = Vector3.SqrMagnitude(fire.position - currentPos);
