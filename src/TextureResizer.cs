@@ -16,7 +16,7 @@ public class TextureResizer : MonoBehaviour {
 
 	void Resize() {
 		for(int i = 0; i < textures.Length; i++) {
-			textures[i].Resize(textures[i].width + textures[i].width%4, textures[i].height + textures[i].height%4, TextureFormat.ETC2_RGBA8, false);
+			textures[i].Resize(textures[i].width + (4 - textures[i].width%4)%4, textures[i].height + (4 - textures[i].height%4)%4, TextureFormat.ETC2_RGBA8, false);
 		}
 	}
 }

@@ -38,11 +38,11 @@ public class EditorToolsTests
     {
         var exceptions = StartTests.Boot();
         var resizer = new GameObject("TextureResizer").AddComponent<TextureResizer>();
-        resizer.textures = new[] { new Texture2D(10, 6), new Texture2D(8, 14) };
+        resizer.textures = new[] { new Texture2D(10, 6), new Texture2D(8, 14), new Texture2D(9, 7) };
 
         Click("click TextureResizer.resize");
 
-        Assert.Equal(new[] { 12, 8, 8, 16 }, resizer.textures.SelectMany(t => new[] { t.width, t.height }));
+        Assert.Equal(new[] { 12, 8, 8, 16, 12, 8 }, resizer.textures.SelectMany(t => new[] { t.width, t.height }));
         Assert.All(resizer.textures, t => Assert.Equal(TextureFormat.ETC2_RGBA8, t.format));
         Assert.False(resizer.resize);
         Assert.Empty(exceptions);
