@@ -1,6 +1,7 @@
 using UnityEngine;
 using GALMEZA.Patterns;
 using System.Collections.Generic;
+using System.Linq;
 
 public class TreeManager : Singleton<TreeManager>
 {
@@ -27,7 +28,7 @@ public class TreesToTerrain : MonoBehaviour
 
             foreach (Transform cell in transform)
             {
-                foreach( Transform tr in cell)
+                foreach( Transform tr in cell.Cast<Transform>().ToArray())
                 {
                     foreach (var hit in Physics.RaycastAll(tr.position + Vector3.up * 100, Vector3.down))
                     {
