@@ -51,6 +51,7 @@ public class ScreenShoter : MonoBehaviour {
 					"/"+objt.name+"side" + ".PNG", 3);
 				Debug.Log(Application.persistentDataPath+
 					"/"+objt.name+"side" + ".PNG");
+				yield return null;
 		}
 	}
 
