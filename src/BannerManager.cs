@@ -88,6 +88,7 @@ public class BannerManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log("Load Image Error .. " + www.error);
+            yield return new WaitForSeconds(5f);
             StartCoroutine(RealLoadImage(banner)); 
         }
         else

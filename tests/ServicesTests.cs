@@ -162,12 +162,13 @@ public class ServicesTests : IDisposable
     {
         using (StartServers(Config(1, 0)))
         {
-            Boot();
+            var exceptions = Boot();
             AgreeAndLoadPromo();
 
             Assert.DoesNotContain("CrossPromo/BannerView/_bannerCanvas", GameHost.State());
             Assert.Null(BannerControllerRuntime.Instance);
             Assert.DoesNotContain(_served, l => l.StartsWith("crosspromo show"));
+            Assert.Empty(exceptions);
         }
     }
 
@@ -176,9 +177,13 @@ public class ServicesTests : IDisposable
     {
         using (Servers servers = StartServers())
         {
-            Boot();
-            AgreeAndLoadPromo();
+            var exceptions = Boot();
+            PromoDirector director = AgreeAndLoadPromo();
             Assert.Equal(1, ImageFetches);
+            director.LoadAndShow();   // loaded again in the same run
+            RunUntil(() => _served.Count(l => l.StartsWith("crosspromo show")) == 2);
+            Assert.Equal(1, ImageFetches);
+            Assert.Empty(exceptions);
 
             Restart();
             AgreeAndLoadPromo();
@@ -269,6 +274,37 @@ public class ServicesTests : IDisposable
             Assert.Contains(_served, l => l.Contains("Banners/BannersConfig"));
             Assert.Contains(_served, l => l.Contains("config/com.DefaultCompany.Game.txt"));
             Assert.Contains("LegacyBanners/BannerLoader/closeButton", Do("state"));
+
+            Sprite fromController = null, fromLoader = null;   // the promo's loaders hand their callers the sprite
+            GALMEZA.Banners.BannerController.Instance.LoadBanner("http://203.0.113.8/?file=Banners/banner_1.png", s => fromController = s);
+            new GameObject("Loader").AddComponent<GALMEZA.Banners.BannerLoader>().LoadBanner("http://203.0.113.8/?file=Banners/banner_1.png", s => fromLoader = s);
+            RunUntil(() => fromController != null && fromLoader != null);
+            Assert.Equal(4, Texture2D.whiteTexture.width);   // the engine's white texture is left as it was
+            Assert.Empty(exceptions);
+        }
+    }
+
+    [Fact]
+    public void MissingLegacyBannerImagesAreAskedForEveryFewSecondsAndTheBannersGiveUpOrAnswerWithoutThem()
+    {
+        using (Servers servers = StartServers())
+        {
+            File.Delete(Path.Combine(servers.ContentFolder, "Banners", "banner_1.png"));
+            File.Delete(Path.Combine(servers.ContentFolder, "banners", "google", "Other.png"));
+            var exceptions = Boot();
+            RunUntil(() => _log.Contains("ShowBanner") && _served.Any(l => l.Contains("Other.png")));   // the promo's first request answers without its image
+            GALMEZA.Banners.Banner later = null;
+            GALMEZA.Banners.BannerController.Instance.GetRandomBanner(b => later = b);
+            RunUntil(() => later != null);   // and so does a later one
+
+            int fetches = _served.Count(l => l.Contains("Other.png"));
+            for (int i = 0; i < 200; i++)   // 12 s
+            {
+                Do("frames 3");
+                Thread.Sleep(10);
+            }
+            Assert.InRange(_served.Count(l => l.Contains("Other.png")) - fetches, 1, 3);
+            Assert.DoesNotContain("LegacyBanners/MenuBanner", GameHost.State());   // skipped after 5 s
             Assert.Empty(exceptions);
         }
     }

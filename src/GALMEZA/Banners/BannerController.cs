@@ -152,6 +152,7 @@ namespace GALMEZA.Banners
                         };
                         // load image
                         yield return Load(randomImageUrl, action);
+                        _banners[randomImageUrl].IsLoading = false;
                     }
 
                     callback.Invoke(_banners[randomImageUrl]);

@@ -21,7 +21,7 @@ namespace GALMEZA.Banners
             }
             else
             {
-                Texture2D webTexture = Texture2D.whiteTexture;
+                Texture2D webTexture = new Texture2D(2, 2);
 
                 webTexture.LoadImage(texLink.bytes);
                 Sprite sprite = Sprite.Create(webTexture, new Rect(0, 0, 350, 288), Vector2.zero);

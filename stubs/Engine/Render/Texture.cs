@@ -29,9 +29,14 @@ namespace UnityEngine
 
         public TextureFormat format { get; private set; }
 
-        public static Texture2D whiteTexture
+        static Texture2D s_WhiteTexture;
+        public static Texture2D whiteTexture   // one shared texture, as the engine's built-in one
         {
-            get { Texture2D t = new Texture2D(4, 4); t.m_Fill = new Color32(255, 255, 255, 255); t.name = "UnityWhite"; return t; }
+            get
+            {
+                if (s_WhiteTexture == null) { s_WhiteTexture = new Texture2D(4, 4); s_WhiteTexture.m_Fill = new Color32(255, 255, 255, 255); s_WhiteTexture.name = "UnityWhite"; }
+                return s_WhiteTexture;
+            }
         }
 
         // Reads the size from a PNG or JPEG header and keeps the bytes (no pixel decoding).
