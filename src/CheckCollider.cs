@@ -40,7 +40,7 @@ public class CheckCollider : MonoBehaviour
             Count = Physics.OverlapBoxNonAlloc(transform.position + _bounds / 2 + _offset,
                 _bounds / 2, _colliders, Quaternion.identity, -1, QueryTriggerInteraction.Ignore);
             // One hit is expected, or two when a Player is among the hits.
-            DefaultValue = _colliders.Any(x => x != null && x.CompareTag("Player")) ? 2 : 1;
+            DefaultValue = _colliders.Take(Count).Any(x => x != null && x.CompareTag("Player")) ? 2 : 1;
             _renderer.enabled = Count <= DefaultValue;
             _collider.enabled = Count <= DefaultValue;
             yield return _second;

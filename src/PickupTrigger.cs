@@ -244,7 +244,7 @@ public class PickupTrigger : MonoBehaviour {
 		float time = 0f;
 		IInteractable source = icons[0];
 		Debug.Log(source.icon);
-		Renderer icon = source.icon.GetComponent<Renderer>();
+		Renderer icon = source.render;
 		if(icons[0] as MonoBehaviour != null){
 			_pickupObjectName=((MonoBehaviour)icons[0]).gameObject.name;
 		}
@@ -261,11 +261,11 @@ public class PickupTrigger : MonoBehaviour {
 			time += Time.deltaTime;
 			// _Value is the fill ratio: with interactTime 2, half a second gives 0.25. It is reset
 			// to 1.05 when the hold ends.
-			icon.material.SetFloat("_Value", time / source.interactTime);
+			if (icon) icon.material.SetFloat("_Value", time / source.interactTime);
 			yield return null;
 		}
 
-		icon.material.SetFloat("_Value", 1.05f);
+		if (icon) icon.material.SetFloat("_Value", 1.05f);
 		if(icons.Count != 0)
 		{
 			if(icons[0] == source)

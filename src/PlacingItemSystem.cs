@@ -101,8 +101,8 @@ public class PlacingItemSystem : MonoBehaviour {
 			}
 			else
 			{
-				// Only the first camera hit is used, because of the break at the end.
-				foreach( var hit in hits )
+				// Only the nearest camera hit is used, because of the break at the end.
+				foreach( var hit in hits.OrderBy( h => h.distance ) )
 				{
 					float height = float.NegativeInfinity;
 					RaycastHit Hit = new RaycastHit();

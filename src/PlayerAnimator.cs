@@ -44,6 +44,10 @@ public class PlayerAnimator : Singleton<PlayerAnimator>
 
         EventManager.Instance.onStartFishing -= OnStartFishingHandler;
         EventManager.Instance.onFinishFishing -= OnFinishFishing;
+
+        // Disabling kills the swim and jump coroutines, so LateUpdate may start them again.
+        swimEnum = null;
+        charMain.jumpEnum = null;
     }
 
     private bool _canLook = true;

@@ -206,7 +206,8 @@ public class PlayerAttack : MonoBehaviour
             tmp = h.collider.GetComponentInParent<EnvironmentObject>() ?? h.collider.GetComponent<EnvironmentObject>();
             if (tmp == null) continue;
 
-            hit = h;
+            if (eo == null || tmp.objectType == DamageType.Animal)
+                hit = h;
 
             if (tmp.objectType == DamageType.Animal)
             {

@@ -230,7 +230,7 @@ public class PlayerController : MonoBehaviour
         {
             if(AnimatorUsed)
             movement = Vector3.forward * forwardSpeed + Vector3.up * _moveDir.y;
-            _moveDir += Physics.gravity * _gravityMultiplier;
+            _moveDir += Physics.gravity * _gravityMultiplier * Time.deltaTime;
         }
 
         if (!_previouslyGrounded && my_isGrounded)

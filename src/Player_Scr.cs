@@ -111,11 +111,11 @@ public class Player_Scr : MonoBehaviour
         newRot.x -= CnInputManager.GetAxis("MouseTouchY") * sens * Time.deltaTime;
         newRot.x = Mathf.Clamp(newRot.x, minLimit, maxLimit);
         newRot.y = camTrans.eulerAngles.y + CnInputManager.GetAxis("MouseTouchX") * sens * Time.deltaTime;
-        // eulerAngles.y is in 0..360. Values above 180 are folded, for example 350 becomes 10,
-        // before clamping to _minY.._maxY.
+        // eulerAngles.y is in 0..360. Values above 180 are taken as negative, for example 350
+        // becomes -10, before clamping to _minY.._maxY.
         if (newRot.y > 180)
         {
-            newRot.y = (360 - newRot.y);
+            newRot.y = (newRot.y - 360);
         }
         newRot.y = Mathf.Clamp(newRot.y, _minY, _maxY);
 

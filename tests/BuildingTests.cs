@@ -208,6 +208,10 @@ public class BuildingTests
         var exceptions = NewGame();
         Run("click SleepingPlace.Use");
         Assert.Contains("You can sleep only at night.", GameHost.State());
+        Run("press ErrorDialog/panel/CloseButton\nclick LevelLoader.LoadLevelUnstatic GameScene\nframes 30");   // continued: the player out of the cutscene
+        PlayerStats.instance.transform.position = new Vector3(0.5f, 11.5f, -6.8f);   // by the bed, with nothing else in reach
+        Run("frames 2\nclick UserControl.Use\nframes 60\npress ErrorDialog/panel/CloseButton\nclick UserControl.Use\nframes 60");
+        Assert.Contains("You can sleep only at night.", GameHost.State());   // the bed, its icon gone after the first use, is used again
 
         PlayerStats.instance.Health.CurrentValue = 10f;
         Run("press ErrorDialog/panel/CloseButton\nclick SunController.SetDayTime 2500\nclick SleepingPlace.Use\nframes 100");

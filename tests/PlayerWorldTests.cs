@@ -122,6 +122,17 @@ public class PlayerWorldTests
     }
 
     [Fact]
+    public void ASwingMarksTheTreeItHitsNotTheOneBehindIt()
+    {
+        NewGame();
+        var tree = Object.FindObjectsOfType<EnvironmentItemSource>().First(s => s.objectType == DamageType.Tree);
+        var behind = Object.Instantiate(tree.gameObject, tree.transform.position + new Vector3(0f, 0f, 0.8f), tree.transform.rotation);
+        Host("click EquipSystem.EquipItem 1\n" + Swing);
+        Assert.NotEmpty(tree.GetComponentsInChildren<SerifController>());
+        Assert.Empty(behind.GetComponentsInChildren<SerifController>());
+    }
+
+    [Fact]
     public void BowArrowsHitTheAnimalInSightAndDropItsLoot()
     {
         NewGame();
@@ -169,6 +180,25 @@ public class PlayerWorldTests
 
         Host("button Pickup down\naxis MouseTouchX -90\nframes 50\naxis MouseTouchX 0\nbutton Pickup up\naxis Vertical 1\nframes 150\naxis Vertical 0\nframes 150");   // 10 m west
         Assert.True(Player.Health.CurrentValue < 400f);
+    }
+
+    [Fact]
+    public void ABushStaysHiddenOnceAPlayerWhoPassedThroughItHasLeft()
+    {
+        NewGame();
+        foreach (string name in new[] { "StoneA", "StoneB" }) new GameObject(name).AddComponent<BoxCollider>().transform.position = new Vector3(30f, 30.5f, 0f);
+        var bush = new GameObject("Shrub").AddComponent<BoxCollider>().gameObject.AddComponent<MeshRenderer>().gameObject.AddComponent<CheckCollider>();
+        bush.transform.position = new Vector3(30f, 30f, 0f);
+        JsonUtility.FromJsonOverwrite("{\"_bounds\":{\"x\":1,\"y\":1,\"z\":1},\"_offset\":{\"x\":-0.5,\"y\":0,\"z\":-0.5}}", bush);
+        var visitor = new GameObject("Visitor") { tag = "Player" }.AddComponent<BoxCollider>();   // a player's body
+        visitor.transform.position = new Vector3(30f, 30.5f, 0f);
+        Host("frames 60");
+        visitor.transform.position = new Vector3(40f, 30.5f, 0f);
+        for (int i = 0; i < 100; i++)
+        {
+            Host("frames 1");
+            Assert.False(bush.GetComponent<MeshRenderer>().enabled);   // the two stones in it still hide it
+        }
     }
 
     // ---- J23 animals
@@ -251,9 +281,12 @@ public class PlayerWorldTests
     public void WithoutAPullTheFishIsLostAndAwayFromWaterThereIsNoCast()
     {
         Cast(false);
-        Host("frames 700");
+        for (int i = 0; i < 600 && !Showing("panelPull"); i++) Host("frames 1");
+        Host("click Fishing.FishingSystem.SkipFishing\nframes 700");   // an equip while the fish pulls
         Assert.Equal(0, Count(AllItems.Fish));
         Assert.False(Showing("panelPull"));
+        Host(Tap + "frames 100\nanim Player 1 FishingIdle\nframes 50");
+        Assert.NotNull(Field(Fishing.FishingSystem.Instance, "startFishing"));   // the next cast waits for its bite
 
         NewGame();
         InventoryDB.inventoryDB.AddItem((int)AllItems.Hook, 3, true);
@@ -302,8 +335,13 @@ public class PlayerWorldTests
         Host("frames 800");
         Assert.True(Player.Health.CurrentValue < 400f);
 
+        Player.gameObject.SetActive(false);   // hidden while he swims, then back
+        Host("frames 2");
+        Player.gameObject.SetActive(true);
+        Host("frames 2");
         Player.transform.position = new Vector3(0f, 11.5f, 0f);
         Host("frames 2");
+        Assert.Null(Field(Player.GetComponent<PlayerAnimator>(), "swimEnum"));   // the swim ran again and ended on land
         Assert.False(GameWater.IsUnderWater);
         Assert.False(water.oxygenPanel.activeSelf || water.oxygenFill.gameObject.activeInHierarchy || water.underwater.activeSelf);
         Assert.True(((Renderer)Field(Camera.main.GetComponent<AquaLens>(), "_render")).enabled);
@@ -341,10 +379,11 @@ public class PlayerWorldTests
         var first = new GameObject("First").AddComponent<ModifyFirstPersonController>();
         JsonUtility.FromJsonOverwrite("{\"walkSpeed\":5,\"jumpSpeed\":5,\"stickToGroundForce\":1,\"_gravityMultiplier\":2}", first);
         var second = new GameObject("Second").AddComponent<CharacterController>().gameObject.AddComponent<PlayerController>();
-        JsonUtility.FromJsonOverwrite("{\"_gravityMultiplier\":0.05}", second);
+        JsonUtility.FromJsonOverwrite("{\"_gravityMultiplier\":1}", second);
         first.transform.position = new Vector3(5f, 12.5f, 0f);
         second.transform.position = new Vector3(-5f, 14.5f, 0f);
         Host("frames 5");
+        Assert.InRange(((Vector3)Field(second, "_moveDir")).y, -1f, -0.7f);   // 9.81 m/s² for 0.08-0.1 s
         first.jump();
         Host("frames 100");
         Assert.False((bool)Field(first, "_jumping"));
@@ -364,6 +403,8 @@ public class PlayerWorldTests
         int completed = 0;
         ContiniousEffectsController.Instance.OnCompleteEffect += e => completed++;
         effect.ApplyTo(Player.gameObject);
+        Host("frames 25");
+        effect.ApplyTo(Player.gameObject);   // picked up again: the time starts over
         Host("frames 50");
         Assert.Equal(2f, Player.GetComponent<PlayerSpeed>().Speed.CurrentValue);
         Assert.Equal(2f, Player.GetComponent<ThirdPersonCharacter>().m_MoveSpeedMultiplier);
@@ -371,5 +412,6 @@ public class PlayerWorldTests
         Host("frames 60");
         Assert.Equal(1, completed);
         Assert.Empty(ContiniousEffectsController.Instance.GetEffects(effect.GetInstanceID()));
+        Assert.Equal(1f, Player.GetComponent<PlayerSpeed>().Speed.CurrentValue);
     }
 }

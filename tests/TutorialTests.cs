@@ -62,6 +62,10 @@ public class TutorialTests
         Assert.True(HelperController.Instance.IsComplete(HelperMessageType.TutorialPhase1));
         Play("frames 400");
         Assert.Equal("Slide on the right side of the screen to look around.", Hint());
+        var cutscenePlayer = Object.FindObjectOfType<Player_Scr>();
+        JsonUtility.FromJsonOverwrite("{\"_minY\":-60,\"_maxY\":60}", cutscenePlayer);
+        Play("axis MouseTouchX -90", "frames 20", "axis MouseTouchX 0");
+        Assert.InRange(cutscenePlayer.camTrans.eulerAngles.y, 290f, 359f);   // his head turned left past straight ahead
 
         Play("mouse down 900 300", "frames 50", "mouse up 900 300", "frames 300");
         Assert.Equal("Tap the action button to open the chest.", Hint());

@@ -147,6 +147,7 @@ namespace Fishing{
 			DevToDev.Analytics.CustomEvent ("Rod throwing");
 			pulled = false;
 			isDeep = false;
+			isSkiped = false;
 			Animator anim = player.GetComponent<Animator> (); // аниматор игрока
 			CorkCreating (); //Создаем поплавок
 			_flying = Flying ();
