@@ -229,7 +229,7 @@ public class PlayerController : MonoBehaviour
         else
         {
             if(AnimatorUsed)
-            movement = Vector3.forward * forwardSpeed + Vector3.up * _moveDir.y;
+            movement = Vector3.forward * forwardSpeed;
             _moveDir += Physics.gravity * _gravityMultiplier * Time.deltaTime;
         }
 

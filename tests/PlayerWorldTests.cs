@@ -401,6 +401,7 @@ public class PlayerWorldTests
         second.transform.position = new Vector3(-5f, 14.5f, 0f);
         Host("frames 5");
         Assert.InRange(((Vector3)Field(second, "_moveDir")).y, -1f, -0.7f);   // 9.81 m/s² for 0.08-0.1 s
+        Assert.InRange(second.transform.position.y, 14.42f, 14.5f);   // fallen at that speed, not twice it
         first.jump();
         Host("frames 100");
         Assert.False((bool)Field(first, "_jumping"));
