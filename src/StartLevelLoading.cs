@@ -28,17 +28,17 @@ public class StartLevelLoading : MonoBehaviour
 		StartCoroutine( LoadLevel(value) );
 	}
 
-	public IEnumerator LoadLevel(string indexLevel) {
-		Debug.Log($"[Start Level Loading: {indexLevel}]");
-		ContentManager.backGroundMode = indexLevel == "TutorialEvolve";
-		if(indexLevel == "MainMenu" || indexLevel == "TutorialEvolve" || indexLevel == "GameScene")
+	public IEnumerator LoadLevel(string levelName) {
+		Debug.Log($"[Start Level Loading: {levelName}]");
+		ContentManager.backGroundMode = levelName == "TutorialEvolve";
+		if(levelName == "MainMenu" || levelName == "TutorialEvolve" || levelName == "GameScene")
         {
             while (BalanceManager.ShopBalance == null || BalanceManager.SourceBalance == null)
             {
                 yield return null;   // the island's sources and shop read the balance as they start
             }
 
-            var async = SceneManager.LoadSceneAsync(indexLevel, LoadSceneMode.Additive);
+            var async = SceneManager.LoadSceneAsync(levelName, LoadSceneMode.Additive);
             
             while(!async.isDone)
             {
@@ -46,12 +46,11 @@ public class StartLevelLoading : MonoBehaviour
                 yield return null;
             }
 
-            SceneManager.SetActiveScene(SceneManager.GetSceneByName(indexLevel));
+            SceneManager.SetActiveScene(SceneManager.GetSceneByName(levelName));
         }
         else {
-			Scene scene = SceneManager.GetSceneByName (indexLevel);
-			SceneManager.LoadScene (indexLevel);
-			Debug.LogWarning (indexLevel + " isDone");
+			SceneManager.LoadScene (levelName);
+			Debug.LogWarning (levelName + " isDone");
 		}
         
         yield break;
