@@ -66,18 +66,18 @@ public class LocationManager : MonoBehaviour
     }
     public void SceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        bool a = (ToLoadScenes.Count == 0);
-        List<SceneStruct> k = new List<SceneStruct>();
+        bool firstTime = (ToLoadScenes.Count == 0);
+        List<SceneStruct> loaded = new List<SceneStruct>();
         foreach (SceneStruct sceneStruct in ToLoadScenes)
         {
             if (sceneStruct.sceneName == scene.name)
-                k.Add(sceneStruct);
+                loaded.Add(sceneStruct);
         }
-        foreach (SceneStruct item in k)
+        foreach (SceneStruct item in loaded)
         {
             ToLoadScenes.Remove(item);
         }
-        if (setKinematic && !a && ToLoadScenes.Count == 0)
+        if (setKinematic && !firstTime && ToLoadScenes.Count == 0)
         {
             setKinematic = false;
             PlayerStats.instance.transform.GetComponent<Rigidbody>().isKinematic = false;
@@ -87,17 +87,17 @@ public class LocationManager : MonoBehaviour
     {
         scenesStruct.Clear();
         List<WorldSegment> list = XmlSerial.ReadXml<List<WorldSegment>>(Application.persistentDataPath + "/globalMap.xml");
-        foreach (WorldSegment I in list)
+        foreach (WorldSegment segment in list)
         {
-            for (int x = 0; x < I.x; x++)
+            for (int x = 0; x < segment.x; x++)
             {
-                for (int z = 0; z < I.z; z++)
+                for (int z = 0; z < segment.z; z++)
                 {
                     scenesStruct.Add(new SceneStruct
                     {
-                        coords = new Vector3((I.root.x + x) * segmentScale, 0.0f, (I.root.z + z) * segmentScale),
-                        sceneName = I.root.x + x + "_" + (I.root.z + z),
-                        bundleName = I.bundleName.ToLower()
+                        coords = new Vector3((segment.root.x + x) * segmentScale, 0.0f, (segment.root.z + z) * segmentScale),
+                        sceneName = segment.root.x + x + "_" + (segment.root.z + z),
+                        bundleName = segment.bundleName.ToLower()
                     });
                 }
             }
@@ -172,8 +172,7 @@ public class LocationManager : MonoBehaviour
         {
             if (Vector3.Distance(oldPos, scenesStruct[i].coords) < visibility * segmentScale)
             {
-                SceneStruct ss = scenesStruct[i];
-                if (SceneManager.GetSceneByName(ss.sceneName).isLoaded)
+                if (SceneManager.GetSceneByName(scenesStruct[i].sceneName).isLoaded)
                     continue;
                 ToLoadScenes.Add(scenesStruct[i]);
             }
@@ -230,8 +229,7 @@ public class LocationManager : MonoBehaviour
                 yield return null;
 
 
-            bool t = SceneManager.GetSceneByName(sceneStruct.sceneName).isLoaded;
-            if (!t)
+            if (!SceneManager.GetSceneByName(sceneStruct.sceneName).isLoaded)
             {
                 Debug.Log("AddScene");
                 yield return (ContentManager.Instance.LoadSceneAnync(sceneStruct.bundleName, sceneStruct.sceneName, LoadSceneMode.Additive));
