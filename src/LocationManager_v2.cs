@@ -30,7 +30,7 @@ public class LocationManager_v2 : MonoBehaviour  {
 
     public  int         newCubes = 0;
     public    List<WorldSegment> ToLoadScenes = new List<WorldSegment>();
-    protected bool SetKinematic;
+    protected bool isKinematic;
     public List<string> notLoadBundles = new List<string>();
 
     private void OnEnable()
@@ -59,8 +59,8 @@ public class LocationManager_v2 : MonoBehaviour  {
         bool firstTime = ToLoadScenes.Count == 0;
         Debug.Log(scene.name);
         LoadObjectsToNetworkController(scene);
-        var rm = ToLoadScenes.Where(obj => obj.sceneName == scene.name).ToList();
-        foreach (var t in rm) ToLoadScenes.Remove(t);
+        var loaded = ToLoadScenes.Where(obj => obj.sceneName == scene.name).ToList();
+        foreach (var segment in loaded) ToLoadScenes.Remove(segment);
 
         if (IsKinematicPlayer && !firstTime && ToLoadScenes.Count == 0) {
             IsKinematicPlayer = false;
@@ -143,10 +143,10 @@ public class LocationManager_v2 : MonoBehaviour  {
 
     bool IsKinematicPlayer {
         get {
-            return SetKinematic;
+            return isKinematic;
         }
         set {
-            SetKinematic = value;
+            isKinematic = value;
             PlayerAnimator.Instance.charMain.charContr.enabled = !value;
             if (!value) {
                 SceneManager.UnloadScene("loadingScene");
@@ -210,7 +210,7 @@ public class LocationManager_v2 : MonoBehaviour  {
         return newVector;
     }
 
-    IEnumerator AddScene(WorldSegment[] scenesToLoad, bool isSave = false) {
+    IEnumerator AddScene(WorldSegment[] scenesToLoad, bool isFirst = false) {
         
         foreach (var newScene in scenesToLoad) 
         {
@@ -220,7 +220,7 @@ public class LocationManager_v2 : MonoBehaviour  {
                 !notLoadBundles.Contains(newScene.sceneName) &&
                 !AssetBundleManager.IsBundleCached(newScene.bundleName))
             {
-                if (Base.CheckInternetConnection() || !isSave)
+                if (Base.CheckInternetConnection() || !isFirst)
                 {
                     yield return ShowMessage(newScene.sceneName);
                 }
