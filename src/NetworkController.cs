@@ -415,7 +415,6 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     public void CreateNewAccount(string userName, string login, string password)
     {
         CmdCreateNewAccount cmd = new CmdCreateNewAccount();
-        System.Random random = new System.Random();
         _deviceId = DeviceIdentifier;
         MemoryStream data = cmd.MemoryData(userName, login, password, string.Empty, string.Empty, string.Empty, 0.0f, _deviceId);
         try {
@@ -428,8 +427,6 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     public bool GetLocationList(string personToken)
     {
         CmdGetLocationList cmd = new CmdGetLocationList();
-        DateTime dTime = System.DateTime.Now;
-        string dateString = string.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}.{6}", dTime.Year, dTime.Month, dTime.Day, dTime.Hour, dTime.Minute, dTime.Second, 0);
         cmd.Data(personToken, _deviceId);
         try {
             TcpServer.SendCommand(cmd);
@@ -848,9 +845,6 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     private GameObject FindSceneObjectByPos(Vector3 position) {
         foreach (GameObject obj in _sceneObjects) { // ищем в окружении
             Vector3 objPos = obj.transform.position;
-            float dx = objPos.x - position.x;
-            float dy = objPos.y - position.y;
-            float dz = objPos.z - position.z;
             if ((Math.Abs(objPos.x - position.x) < 0.001f) && (Math.Abs(objPos.z - position.z) < 0.001f)) { // нашли объект
                 return obj;
             }
