@@ -24,10 +24,8 @@ public class CmdChangeHP : CommandProcessor
       ChangeHPView view = JsonUtility.FromJson<ChangeHPView>(str);
       if (view != null)
       {
-        LocationListItem item = networkController.GetItemByObjectId(objectId);
         foreach (ObjectInfo info in view.data)
         {
-            item = networkController.GetItemByObjectId(info.objectId);
         }
         return true;
       }

@@ -37,7 +37,6 @@ public class CmdChangeItemData : CommandProcessor
       {
         foreach (ChangeItemInfo data in view.data)
         {
-          var inventoryItemId = data.itemDataId;
         }
         return true;
       }

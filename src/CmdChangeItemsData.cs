@@ -29,7 +29,6 @@ public class CmdChangeItemsData : CommandProcessor
       {
         foreach (ChangeItemsInfo data in view.data)
         {
-          var inventoryItemId = data.itemDataId;
         }
         return true;
       }

@@ -37,7 +37,6 @@ public class CmdChangeLocation : CommandProcessor
       {
         foreach (ObjectInfo data in view.data)
         {
-          var objectsId = data.objectId;
         }
         return true;
       }
