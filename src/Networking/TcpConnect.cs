@@ -117,33 +117,32 @@ namespace Networking
             int len = socket.EndReceive(iar);
             if (len <= 0)
                 return;
-            String s = String.Empty;
-            byte[] d = new byte[len];
+            byte[] received = new byte[len];
             if (_cryptKey.Length > 0)
             {
-                Buffer.BlockCopy(_recieveBuffer, 0, d, 0, len);
+                Buffer.BlockCopy(_recieveBuffer, 0, received, 0, len);
                 int startPos = 0;
                 for (int i = 0; i < len; i++)
                 {
-                    if (d[i] == 10 )
+                    if (received[i] == 10 )
                     {
                         int commandLength = i - startPos;
                         
                         if (_concatBufferUsed)
                         {
-                            Buffer.BlockCopy(d, startPos, _concatBuffer, _startPos, commandLength);
-                            int l = _startPos + commandLength;
-                            byte[] commandBytes = new byte[l];
-                            Buffer.BlockCopy(_concatBuffer, 0, commandBytes, 0, l);
+                            Buffer.BlockCopy(received, startPos, _concatBuffer, _concatLength, commandLength);
+                            int fullLength = _concatLength + commandLength;
+                            byte[] commandBytes = new byte[fullLength];
+                            Buffer.BlockCopy(_concatBuffer, 0, commandBytes, 0, fullLength);
                             _concatBufferUsed = false;
-                            _startPos = 0;
+                            _concatLength = 0;
                             commandBytes = DecryptCommandBytes(commandBytes);
                             ProcessCommand(commandBytes);
                         }
                         else
                         {
                             byte[] commandBytes = new byte[commandLength];
-                            Buffer.BlockCopy(d, startPos, commandBytes, 0, commandLength);
+                            Buffer.BlockCopy(received, startPos, commandBytes, 0, commandLength);
                             commandBytes = DecryptCommandBytes(commandBytes);
                             ProcessCommand(commandBytes);
                         }
@@ -154,15 +153,15 @@ namespace Networking
                 
                 if (startPos == 0)
                 {
-                    Buffer.BlockCopy(d, 0, _concatBuffer, _concatBufferUsed == false ? 0 : _startPos, len);
+                    Buffer.BlockCopy(received, 0, _concatBuffer, _concatBufferUsed == false ? 0 : _concatLength, len);
                     _concatBufferUsed = true;
-                    _startPos += len;
+                    _concatLength += len;
                 }
                 else if (startPos < len)
                 {
-                    Buffer.BlockCopy(d, startPos, _concatBuffer, 0, len - startPos);
+                    Buffer.BlockCopy(received, startPos, _concatBuffer, 0, len - startPos);
                     _concatBufferUsed = true;
-                    _startPos += len - startPos;
+                    _concatLength += len - startPos;
                 }
                 else
                 {
@@ -171,9 +170,8 @@ namespace Networking
             }
             else
             {
-                Buffer.BlockCopy(_recieveBuffer, 0, d, 0, len);
-                s = Encoding.ASCII.GetString(d);
-                ProcessCommands(s);    
+                Buffer.BlockCopy(_recieveBuffer, 0, received, 0, len);
+                ProcessCommands(Encoding.ASCII.GetString(received));    
             }
 
 
@@ -470,7 +468,7 @@ namespace Networking
         private byte[] _recieveBuffer = new byte[BUFFER_SIZE];
 
         private byte[] _concatBuffer = new byte[BUFFER_SIZE];
-        private int _startPos = 0;
+        private int _concatLength = 0;
         private bool _concatBufferUsed = false;
 
         private bool _isRatingServer = false;
