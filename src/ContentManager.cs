@@ -108,20 +108,20 @@ public class ContentManager : MonoBehaviour
     {
         var baseEncoding = System.Text.Encoding.Default;
 
-        Config _config = new Config();
-        _config.configs = new Pair[]
+        Config testConfig = new Config();
+        testConfig.configs = new Pair[]
         {
             new Pair(globalMapPath, globalMapSaveName),
         };
-        byte[] forEnc = baseEncoding.GetBytes(JsonUtility.ToJson(_config));
-        string sd = Application.persistentDataPath + "/ContentManagerConfigTEST.txt";
-        if (File.Exists(sd))
+        byte[] bytes = baseEncoding.GetBytes(JsonUtility.ToJson(testConfig));
+        string path = Application.persistentDataPath + "/ContentManagerConfigTEST.txt";
+        if (File.Exists(path))
         {
-            File.Delete(sd);
+            File.Delete(path);
         }
-        Debug.Log(sd);
-        FileStream file = File.Create(sd);
-        file.Write(forEnc, 0, forEnc.Length);
+        Debug.Log(path);
+        FileStream file = File.Create(path);
+        file.Write(bytes, 0, bytes.Length);
         file.Dispose();
     }
 
@@ -202,16 +202,16 @@ public class ContentManager : MonoBehaviour
             indicatior.SetCanvas(true);
         }
 
-        bool isFound = download != null;
-        if (isFound)
+        bool isDownloading = download != null;
+        if (isDownloading)
         {
-            BufferingDownloadHandler downloaded = download.downloadHandler as BufferingDownloadHandler;
-            if (downloaded != null && downloaded.FileSize > 0)
+            BufferingDownloadHandler handler = download.downloadHandler as BufferingDownloadHandler;
+            if (handler != null && handler.FileSize > 0)
             {
-                Progress = (float)downloaded.TotalDownloadedBytes / (float)bundleSize;
+                Progress = (float)handler.TotalDownloadedBytes / bundleSize;
             }
         }
-        indicatior.SetPlayable(AssetBundleManager.atleastOne && !isFound);
+        indicatior.SetPlayable(AssetBundleManager.atleastOne && !isDownloading);
     }
 
     private void SetError(string error)
