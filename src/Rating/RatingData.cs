@@ -8,7 +8,7 @@ namespace Rating
 		private const string PREFS_NAME = "rt_data";
 		private const char PREFS_SEPARATOR = ';';
 
-		private Dictionary<RatingType, int> _iterators =new Dictionary<RatingType, int>()
+		private Dictionary<RatingType, int> _counters =new Dictionary<RatingType, int>()
 		{
 			{RatingType.VIP, 0},
 			{RatingType.SURVIVAL, 0},
@@ -26,8 +26,8 @@ namespace Rating
                 int i = 0;
                 // The keys are copied because assigning through the indexer while enumerating Keys
                 // throws.
-                foreach (RatingType type in new List<RatingType>(_iterators.Keys)){
-					_iterators[type] = int.Parse( data[i]);
+                foreach (RatingType type in new List<RatingType>(_counters.Keys)){
+					_counters[type] = int.Parse( data[i]);
 					i++;
 				}
 				            
@@ -36,23 +36,23 @@ namespace Rating
 		
 		public int GetValue(RatingType type)
 		{
-			return _iterators[type];
+			return _counters[type];
 		}
 		
 		public void AddValue(RatingType type, int incrementValue )
 		{
-			_iterators[type] += incrementValue;
+			_counters[type] += incrementValue;
 		}
 		
 		public void AddValue(RatingType type)
 		{
-			_iterators[type] += 1;
+			_counters[type] += 1;
 		}
 
 		public void Cache()
 		{
 			string result = string.Empty;
-            foreach (int i in _iterators.Values)
+            foreach (int i in _counters.Values)
             {
                 result += i.ToString() + PREFS_SEPARATOR.ToString();
             }
@@ -62,8 +62,8 @@ namespace Rating
 
 		public void Drop()
 		{
-			foreach (RatingType type in new List<RatingType>(_iterators.Keys)){
-				_iterators[type] = 0;
+			foreach (RatingType type in new List<RatingType>(_counters.Keys)){
+				_counters[type] = 0;
 			}
 
 			// Zeroes all counters and persists the change at once.
