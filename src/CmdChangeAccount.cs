@@ -36,9 +36,9 @@ public class CmdChangeAccount : CommandProcessor
       ChangeAccountView view = JsonUtility.FromJson<ChangeAccountView>(str);
       if (view != null)
       {
-        foreach(ChangeAccountInfo i in view.data)
+        foreach(ChangeAccountInfo info in view.data)
         {
-          networkController.AccountInfo.accountId = i.accountId;
+          networkController.AccountInfo.accountId = info.accountId;
         }
       }
         locked = false;
