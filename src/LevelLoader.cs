@@ -27,7 +27,7 @@ public class LevelLoader : MonoBehaviour {
 	/// <summary>
 	/// Simple load of level
 	/// </summary>
-	/// <param name="param1">Name of scene</param>
+	/// <param name="name">Name of scene</param>
 	public void LoadLevelAdditive(string name) { 
 		//Load new scene
 		SceneManager.LoadScene(name,LoadSceneMode.Additive);
@@ -40,8 +40,8 @@ public class LevelLoader : MonoBehaviour {
     /// <summary>
     /// Load level, isNewGame parameter - to handle "Save this game"-feature, works with SaveController
     /// </summary>
-    /// <param name="param1">Level to load</param>
-    /// <param name="param2">Have we startred new game, or loaded saved?</param>
+    /// <param name="name">Level to load</param>
+    /// <param name="isNewGame">Have we startred new game, or loaded saved?</param>
     static public void LoadLevel(string name, bool isNewGame = false)
     {
         LevelToLoad = name;
