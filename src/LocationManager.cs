@@ -135,8 +135,8 @@ public class LocationManager : MonoBehaviour
         while (!ContentManager.Instance)
             yield return null;
 
-        Transform pl = PlayerStats.instance.transform;
-        oldPos = GetProectedPosition(pl.position);
+        Transform playerTransform = PlayerStats.instance.transform;
+        oldPos = GetProectedPosition(playerTransform.position);
 
         for (int i = 0; i < scenesStruct.Count; i++)
         {
@@ -158,7 +158,7 @@ public class LocationManager : MonoBehaviour
         Debug.Log("POST");
 
         button = false;
-        player = pl;
+        player = playerTransform;
     }
 
    
@@ -236,11 +236,11 @@ public class LocationManager : MonoBehaviour
             }
         }
     }
-    private void ReciveMessage(bool b)
+    private void ReciveMessage(bool load)
     {
-        Debug.LogWarning("ReciveMessage " + b);
+        Debug.LogWarning("ReciveMessage " + load);
         reciveMarker = true;
-        loadMessage = b;
+        loadMessage = load;
     }
 
     private IEnumerator ShowMessage(string bundleName, string sceneName, LoadSceneMode mode)

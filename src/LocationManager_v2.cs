@@ -266,8 +266,8 @@ public class LocationManager_v2 : MonoBehaviour  {
     }
 
     bool reciveMarker;
-    void ReciveMessage(bool b) {
-        Debug.LogWarning("ReciveMessage " + b);
+    void ReciveMessage(bool load) {
+        Debug.LogWarning("ReciveMessage " + load);
         reciveMarker = true;
     }
 
