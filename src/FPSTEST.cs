@@ -33,7 +33,7 @@ public class FPSTEST : MonoBehaviour {
 	[SerializeField]
 	private Shader[] shaders;
 
-	private int i;
+	private int shaderIndex;
 
 	[SerializeField]
 	private Material mat;
@@ -53,22 +53,22 @@ public class FPSTEST : MonoBehaviour {
 
 	public void SetNextShader(int step)
 	{
-		i += step;
+		shaderIndex += step;
 		// Stepping past either end stays on the first or last shader.
-		i = Mathf.Clamp(i, 0, shaders.Length - 1);
+		shaderIndex = Mathf.Clamp(shaderIndex, 0, shaders.Length - 1);
 
-		shadersText.text = i.ToString() + shaders[i].name;
-		mat.shader = shaders[i];
+		shadersText.text = shaderIndex.ToString() + shaders[shaderIndex].name;
+		mat.shader = shaders[shaderIndex];
 
-		string str = string.Empty;
+		string names = string.Empty;
 
-		int[] s = new int[]{ 2, 10, 11, 14, 18, 27, 34, 35, 37, 39 };
+		int[] loggedShaders = new int[]{ 2, 10, 11, 14, 18, 27, 34, 35, 37, 39 };
 
-		for (int j = 0; j < s.Length; j++)
+		for (int j = 0; j < loggedShaders.Length; j++)
 		{
-			str +=	shaders[s[j]].name + "\n";
+			names +=	shaders[loggedShaders[j]].name + "\n";
 		}
-		Debug.Log(str);
+		Debug.Log(names);
 	}
 
 
