@@ -42,8 +42,6 @@ public class FPSTEST : MonoBehaviour {
 
 	private bool attack_helper_state;
 
-	private GameObject locatio2n;
-
     private void Awake()
     {
 		// The admin panel is hidden until something toggles it on.
