@@ -8,7 +8,7 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class ScreenShoter : MonoBehaviour {
 	[SerializeField] bool ShotThis;
-	int i;
+	int shotCount;
 
 	[SerializeField] bool Capture;
 	public GameObject[]	objts;
@@ -20,8 +20,8 @@ public class ScreenShoter : MonoBehaviour {
 			ShotThis=false;
 
 			Application.CaptureScreenshot(Application.persistentDataPath+
-				"/ShotThis"+i+".PNG", 3);
-			i++;
+				"/ShotThis"+shotCount+".PNG", 3);
+			shotCount++;
 			Debug.Log(Application.persistentDataPath);
 		}
 		if (Capture){
