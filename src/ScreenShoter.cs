@@ -64,7 +64,7 @@ public class ScreenShoter : MonoBehaviour {
 
 	void SetActiveObject(GameObject go){
 		foreach (GameObject o in objts) {
-			o.SetActive(o==go?true:false);
+			o.SetActive(o==go);
 		}
 	
 	}
