@@ -39,8 +39,7 @@ public class GrassGenerator : MonoBehaviour {
             RaycastHit[] hitInfo = Physics.RaycastAll (randomPossition, -Vector3.up);
             foreach (RaycastHit h in hitInfo) {
                 if (h.transform.tag == Tag) {
-                    Vector3 pos = h.point;
-                    if (pos.y < range.y) {
+                    if (h.point.y < range.y) {
                         if (h.point.y > range.x) {
                             GameObject Obj = SmartPool.Instance.Spawn (prefabs [Random.Range (0, prefabs.Length)], h.point, Quaternion.identity);
                             Obj.transform.up = Vector3.Normalize (h.normal + Vector3.up);
