@@ -51,7 +51,7 @@ public class GrassGenerator : MonoBehaviour {
                             } else {
 
 
-                                Obj.transform.SetParent (go.transform); 
+                                Obj.transform.SetParent (grassRoot.transform); 
                             }
                         }
                     }
@@ -59,5 +59,5 @@ public class GrassGenerator : MonoBehaviour {
             }
         }
     }
-    GameObject go;
+    GameObject grassRoot;
 }
