@@ -12,7 +12,7 @@ public class SimpleInstantiateScript : MonoBehaviour {
 	{
 		if (this.spawned == null)
 		{
-			this.spawned = Instantiate(prefab,transform.position,Quaternion.identity) as GameObject;
+			this.spawned = Instantiate(prefab,transform.position,Quaternion.identity);
             GameItems.DB_Core db = this.spawned.GetComponent<GameItems.DB_Core>();
             if (db)
             {
