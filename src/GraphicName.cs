@@ -5,9 +5,9 @@ public class GraphicName : MonoBehaviour {
 	[ContextMenu("CreateNames")]
 	void CreateNames()
 	{
-		var goName = new GameObject();
-		var tm = goName.AddComponent<TextMesh>();
-		goName.transform.position = transform.position - Vector3.up;
+		var label = new GameObject();
+		var tm = label.AddComponent<TextMesh>();
+		label.transform.position = transform.position - Vector3.up;
 		tm.text = gameObject.name;
 	}
 }
