@@ -36,11 +36,11 @@ public class CrossHairIndicator : MonoBehaviour
     public void AddState(CrossHairStates state, bool isAdd = true)
     {
         
-        CrossHairStates mystate = !isAdd ? CrossHairStates.Empty : state;
+        CrossHairStates newState = !isAdd ? CrossHairStates.Empty : state;
         
-        if (mystate != _state)
+        if (newState != _state)
         {
-            _state = mystate;
+            _state = newState;
             
             switch (_state)
             {

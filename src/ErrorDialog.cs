@@ -143,10 +143,10 @@ public class ErrorDialog : MonoBehaviour
     }
     public void Btn_visitStore() {
         if (_currentType == ErrorType.CraftSkip || _currentType == ErrorType.CraftFail) {
-            CustomEventParams BuyCrystal = new CustomEventParams();
-            BuyCrystal.AddParam("choice", "coins purchase");
-            BuyCrystal.AddParam("level", PlayerStats.CurrentLevel);
-            DevToDev.Analytics.CustomEvent("Insufficient resources", BuyCrystal);
+            CustomEventParams eventParams = new CustomEventParams();
+            eventParams.AddParam("choice", "coins purchase");
+            eventParams.AddParam("level", PlayerStats.CurrentLevel);
+            DevToDev.Analytics.CustomEvent("Insufficient resources", eventParams);
         }
         InterfaceController.Instance.SetActivePanel(InterfaceController.Instance.PlayerCanvas);
         GameObject shopButton = GameObject.Find("Button Gold");

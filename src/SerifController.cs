@@ -37,9 +37,9 @@ public class SerifController : MonoBehaviour {
 		serif.transform.forward = hit.normal;
 		serif.transform.parent = hit.transform;
 
-		SerifController ps = serif.GetComponent<SerifController> ();
-		ps.Randomize ();
-		ps.Invoke ("Despawn", DESPAWN_TIME);
+		SerifController serifController = serif.GetComponent<SerifController> ();
+		serifController.Randomize ();
+		serifController.Invoke ("Despawn", DESPAWN_TIME);
 	}
 
 	public void Randomize ()

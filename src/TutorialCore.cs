@@ -147,7 +147,7 @@ public class TutorialCore : MonoBehaviour
     private void OnEnable()
     {
         PlayerStats.playerStart += PlayerStart;
-        EventManager.Instance.onItemAdded += EventSharpStoneCrafted;
+        EventManager.Instance.onItemAdded += OnItemAdded;
         CraftManager.setInfo += CheckCraftItemChoose;
         GameItems.ContextMenu.onChooseItem += OnInvetoryItemChoose;
         EventManager.Instance.onEquip += LisenItemOnEqiup;
@@ -173,7 +173,7 @@ public class TutorialCore : MonoBehaviour
         GameBoat.OnBoatSeat -= IsOnBort;
         PlayerStats.playerStart -= PlayerStart;
         TriggerScript.crouch -= EnableCrouch;
-        EventManager.Instance.onItemAdded -= EventSharpStoneCrafted;
+        EventManager.Instance.onItemAdded -= OnItemAdded;
         CraftManager.setInfo -= CheckCraftItemChoose;
         GameItems.ContextMenu.onChooseItem -= OnInvetoryItemChoose;
         EventManager.Instance.onEquip -= LisenItemOnEqiup;
@@ -309,7 +309,7 @@ public class TutorialCore : MonoBehaviour
             prStickChoosed = true;
     }
 
-    private void EventSharpStoneCrafted(int id)
+    private void OnItemAdded(int id)
     {
         switch (id)
         {

@@ -112,8 +112,8 @@ namespace Cutscenes
 
         bool IsMovementTutorComplete()
         {
-            float h = CnControls.CnInputManager.GetAxis("Vertical");
-            _cutscenePlayer.Move(Mathf.Clamp(h, 0, 1));
+            float vertical = CnControls.CnInputManager.GetAxis("Vertical");
+            _cutscenePlayer.Move(Mathf.Clamp(vertical, 0, 1));
 
             return !_waitForTutorComplete;
         }
