@@ -154,8 +154,7 @@ public class ErrorDialog : MonoBehaviour
             SetActive(false);
             return;
         }
-        var button = shopButton.GetComponent<Button>();
-        button.onClick.Invoke();
+        shopButton.GetComponent<Button>().onClick.Invoke();
         GameShopUIController ui = FindObjectOfType<GameShopUIController>();
         ui.SetTab(GameShopUIController.ShopTabType.Coins);
         ui.ScrollToHeader(ui.CoinsContentView);

@@ -8,8 +8,7 @@ namespace GameUI.Helper
     {
         public void ReportEvent(int eventID)
         {
-            HelperEventType type = (HelperEventType)eventID; 
-            ReportEvent(type);
+            ReportEvent((HelperEventType)eventID);
         }
 
         public void ReportEvent(HelperEventType eventType)
@@ -22,9 +21,7 @@ namespace GameUI.Helper
 
         public void ReportEvent(string eventName)
         {
-            HelperEventType eventType;
-            eventType = (HelperEventType) System.Enum.Parse(typeof (HelperEventType), eventName);
-            ReportEvent(eventType);
+            ReportEvent((HelperEventType) System.Enum.Parse(typeof (HelperEventType), eventName));
         }
     }
 }

@@ -127,8 +127,7 @@ namespace GameUI.Misc
         [ContextMenu("Pick all graphic objects")]
         private void PickAllGraphicObjects()
         {
-            Graphic[] graphics = GetComponentsInChildren<Graphic>();
-            _targetViews = graphics;
+            _targetViews = GetComponentsInChildren<Graphic>();
         }
     }
 }

@@ -37,8 +37,7 @@ namespace HelperSystem.Actions {
 		}
 
 		private IEnumerator WaitCoroutine() {
-			var data = GetData();
-			HelperController.Instance.UIController.ShowMessage(data, false);
+			HelperController.Instance.UIController.ShowMessage(this.GetData(), false);
 			InterfaceController.Instance.gameCanvas.SetActive(true);
 			yield return this.WaitForInput();
 			this.CompleteAction();

@@ -26,8 +26,7 @@ namespace HelperSystem.Actions {
 		}
 
 		private IEnumerator WaitCoroutine() {
-			var data = GetData();
-			HelperController.Instance.UIController.ShowMessage(data, false);
+			HelperController.Instance.UIController.ShowMessage(this.GetData(), false);
 			yield return this.WaitForInput();
 			this.CompleteAction();
 		}

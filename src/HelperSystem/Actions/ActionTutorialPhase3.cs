@@ -23,8 +23,7 @@ namespace HelperSystem.Actions {
 
 		private IEnumerator WaitCoroutine() {
 			UserControl.onUse += OnUseCallback;
-			var data = GetData();
-			HelperController.Instance.UIController.ShowMessage(data, false);
+			HelperController.Instance.UIController.ShowMessage(this.GetData(), false);
 			yield return new WaitUntil(() => _isUseClicked);
 			this.RaiseOnCompleteAction();
 			HelperController.Instance.UIController.HideMessage();

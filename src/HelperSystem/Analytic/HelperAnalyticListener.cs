@@ -41,7 +41,6 @@ namespace HelperSystem.Analytic {
 
 		private void OnHelperViewStateChangedHandler(bool state, GameObject view) {
 			if(!state) {
-				var timeSpan = (DateTime.Now - this._startTrackTime);
 				var category = this.GetCategoryName(this._lastMessage);
 				var action = string.Format("{0} {1}", this.GetCompleteActionPrefix(this._lastMessage), this._lastMessage.ToString());
 				if(this._ignoredCompletePhases.Contains((int)this._lastMessage)) {
