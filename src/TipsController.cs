@@ -99,7 +99,7 @@ public class TipsController : MonoBehaviour
 
         background.enabled = true;
         border.enabled = true;
-        tipText.text = Localization.GetTip(msg) != string.Empty ? Localization.GetTip(msg) : msg; ;
+        tipText.text = Localization.GetTip(msg) != string.Empty ? Localization.GetTip(msg) : msg;
         tipText.color = Color.white;
     }
 

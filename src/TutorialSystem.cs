@@ -64,7 +64,7 @@ public class TutorialSystem : MonoBehaviour {
         else step += i;
 
         foreach (GameObject go in panels) {
-            go.SetActive((step >= panels.Length ? false : (go == panels[step] ? true : false)));
+            go.SetActive(step < panels.Length && go == panels[step]);
         }
     }
 
