@@ -32,8 +32,8 @@ namespace Core
 
             if (_loadFromResources)
             {
-                TextAsset ydosSettingsAsset = Resources.Load<TextAsset>(DEFAULT_PATH + _configName);
-                txt = ydosSettingsAsset != null ? ydosSettingsAsset.text : null;
+                TextAsset asset = Resources.Load<TextAsset>(DEFAULT_PATH + _configName);
+                txt = asset != null ? asset.text : null;
             }
             else
             {
@@ -56,7 +56,6 @@ namespace Core
 		/// <returns>The data.</returns>
 		public T GetData()
 		{
-            string path = DEFAULT_PATH + _configName;
             string txt = GetAsset();
 
 			if (string.IsNullOrEmpty (txt)) {
