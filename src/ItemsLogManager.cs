@@ -19,10 +19,10 @@ public class ItemsLogManager : MonoBehaviour {
 	/// <param name="id">item's ID</param>
 	/// <param name="count">amount</param>
 	public void AddLog(int id,int count){
-		GameObject kek = SmartPool.Instance.Spawn (prefab);
-		kek.transform.SetParent (root == null ? transform : root);
-		kek.transform.localScale = Vector3.one;
-		kek.GetComponent<LoggingSlot> ().InitializeSlot (id, count);
+		GameObject logSlot = SmartPool.Instance.Spawn (prefab);
+		logSlot.transform.SetParent (root == null ? transform : root);
+		logSlot.transform.localScale = Vector3.one;
+		logSlot.GetComponent<LoggingSlot> ().InitializeSlot (id, count);
 	}
 	/// <summary>
 	/// Handle instance
