@@ -86,9 +86,9 @@ public class DataService
     public void AddItems<T>(InventoryDB_Record[] items) where T:InventoryDB_Record
     {
         
-        var testTable = GetTableLocal<InventoryDB_Record>();
+        var inventory = GetTableLocal<InventoryDB_Record>();
 
-        if (testTable == null)
+        if (inventory == null)
         {
             Debug.LogError("(table == null)");
             return;
@@ -112,11 +112,11 @@ public class DataService
                 continue;
             }
 
-            var nowItem = testTable.FirstOrDefault(x => x.id == i.id);
+            var nowItem = inventory.FirstOrDefault(x => x.id == i.id);
 
             if (nowItem == null)
             {
-                testTable.Add(i); // New item
+                inventory.Add(i); // New item
             }
             else
             {
@@ -125,7 +125,7 @@ public class DataService
             }
         }
         
-        InsertOrReplaceCache(testTable);
+        InsertOrReplaceCache(inventory);
         OnAddItems(); // Event
 
         foreach (var t in items)
@@ -163,11 +163,11 @@ public class DataService
 
     public bool AddItem(int id, int count, bool dropIfFull = true)
     {
-        System.Collections.Generic.List<InventoryDB_Record> testTable = GetTableLocal<InventoryDB_Record>();
-        System.Collections.Generic.List<InventoryDB_Record> TestTable2 = testTable.Where(x => x.count != 0).ToList();
-        var existing = TestTable2.FirstOrDefault(x => x.id == id);
+        System.Collections.Generic.List<InventoryDB_Record> inventory = GetTableLocal<InventoryDB_Record>();
+        System.Collections.Generic.List<InventoryDB_Record> nonEmptyRecords = inventory.Where(x => x.count != 0).ToList();
+        var existing = nonEmptyRecords.FirstOrDefault(x => x.id == id);
 
-        if (TestTable2.Count < inventoryCapacity || count < 0 || (existing != null && existing.count != 0))
+        if (nonEmptyRecords.Count < inventoryCapacity || count < 0 || (existing != null && existing.count != 0))
         {
             if (count <= 0 && MySingleton.isCreative)
             {
@@ -225,22 +225,22 @@ public class DataService
         tempRecord.handlerId = handlerId;
         tempRecord.keyString = (id + "_" + handlerId).ToString();
 
-        List<ChestDB_Record> testTable1 = GetTableLocal<ChestDB_Record>();
+        List<ChestDB_Record> chestTable = GetTableLocal<ChestDB_Record>();
 
-        foreach (var item in testTable1)
+        foreach (var item in chestTable)
         {
             Debug.Log("item name = " + item.name +  "   table item count = " + item.count);
         }
 
-        if (testTable1.Exists(record => record.keyString == tempRecord.keyString)) // One and the same items
+        if (chestTable.Exists(record => record.keyString == tempRecord.keyString)) // One and the same items
         {
-            testTable1.FirstOrDefault(record => record.keyString == tempRecord.keyString).count = tempRecord.count; // Replace current item count
+            chestTable.FirstOrDefault(record => record.keyString == tempRecord.keyString).count = tempRecord.count; // Replace current item count
         }
         else
         {
-            testTable1.Add(tempRecord); // Create new item
+            chestTable.Add(tempRecord); // Create new item
         }
-        InsertOrReplaceCache(testTable1);
+        InsertOrReplaceCache(chestTable);
     }
 
     public void AddChestDB(int chestID, int capacity)
