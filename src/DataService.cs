@@ -289,7 +289,6 @@ public class DataService
         }
         else
         {
-            KeyValuePair<Type, object> fcache = chachedTables.FirstOrDefault(x => x.Value == cache.Value);
             chachedTables[typeof(T)] = newTable;
         }
     }
