@@ -193,7 +193,7 @@ public class ChestController : MonoBehaviour{
 
 		countSlider.gameObject.SetActive(true); // включаем слайдер
 
-		countSlider.maxValue = (float)slot.items[0].count; // устанавливаем максимальное значение слайдера в количество предметов выбраного слота   
+		countSlider.maxValue = slot.items[0].count; // устанавливаем максимальное значение слайдера в количество предметов выбраного слота   
 
 
 

@@ -223,7 +223,7 @@ public class DataService
 
         tempRecord.count += count; // add count
         tempRecord.handlerId = handlerId;
-        tempRecord.keyString = (id + "_" + handlerId).ToString();
+        tempRecord.keyString = id + "_" + handlerId;
 
         List<ChestDB_Record> chestTable = GetTableLocal<ChestDB_Record>();
 
@@ -350,7 +350,7 @@ public class DataService
         InventoryDB_Record[] items = InventoryDB.itemsDB.GetTable<ItemDataDB>().Select(t => new InventoryDB_Record {id = t.id, name = t._typeItem, count = startCount}).ToArray();
 
 
-        _connection.InsertAll(items as System.Collections.IEnumerable);
+        _connection.InsertAll(items);
 
     }
 
