@@ -96,8 +96,7 @@ namespace GameItems
         {
             get
             {
-                var bitArray = new BitArray( BitConverter.GetBytes( (short)targetLock ).ToArray() );
-                return bitArray;
+                return new BitArray( BitConverter.GetBytes( (short)targetLock ) );
             }
         }
         #endregion
