@@ -239,10 +239,10 @@ public class SaveController : MonoBehaviour
     }
 
     /*Сохранить ключи*/
-    public static void WriteKey(Dictionary<string, float> allKeysTioWrite, int saveID)
+    public static void WriteKey(Dictionary<string, float> allKeysToWrite, int saveID)
     {
         Hashtable table = BinSaveToFile.Load(loadPath + keysFileName + saveID.ToString()) as Hashtable ?? new Hashtable();
-        foreach (KeyValuePair<string, float> item in allKeysTioWrite)
+        foreach (KeyValuePair<string, float> item in allKeysToWrite)
         {
             if (table.ContainsKey(item.Key)) table.Remove(item.Key);
             table.Add(item.Key, item.Value);
@@ -299,7 +299,7 @@ public class SaveController : MonoBehaviour
         {
             if (obj != null && obj.activeSelf)
             {
-                DB_Core id = obj.GetComponent<DB_Core>();
+                DB_Core item = obj.GetComponent<DB_Core>();
                 if (objectsTable.ContainsKey(obj.name)) obj.name = obj.name + obj.GetInstanceID();
                 EnvironmentObject envObj = obj.GetComponent<EnvironmentObject>();
                 RangedFloatValue healthTmp = null;
@@ -307,7 +307,7 @@ public class SaveController : MonoBehaviour
                     healthTmp = envObj.Health;
                 DB_Chest chest = obj.GetComponent<DB_Chest>();
                 var json = healthTmp == null ? (chest ? chest.chestId.ToString() : string.Empty) : JsonUtility.ToJson(healthTmp);
-                objectsTable.Add(obj.name, new SerialObject(obj, DB_Core.IdToName(id.items[0].id), json));
+                objectsTable.Add(obj.name, new SerialObject(obj, DB_Core.IdToName(item.items[0].id), json));
             }
         }
         if (isDestroyOnSave)

@@ -38,11 +38,11 @@ internal static class SaveLoadSetting
         get { return Application.persistentDataPath + Path.DirectorySeparatorChar + filename; }
     }
 
-    public static void Save(SettingsSerializable seriatlSettings)
+    public static void Save(SettingsSerializable settings)
     {
         var       serializer = new XmlSerializer(typeof(SettingsSerializable));
         var       fs         = new FileStream(fullPath, FileMode.Create);
-        serializer.Serialize(fs, seriatlSettings);
+        serializer.Serialize(fs, settings);
         fs.Close();
         Debug.Log("Serialization...");
         Debug.Log("fullPath = " + fullPath);
