@@ -120,11 +120,11 @@ public class EquipSystem : MonoBehaviour
         }
         _weaponEquiped.transform.SetParent(hand.transform);
 
-        _weaponEquiped.layer = 12; // Equipment layer
+        _weaponEquiped.layer = Layers.NEARPLANE; // Equipment layer
 
         foreach (Transform child in _weaponEquiped.transform)
         {
-            child.gameObject.layer = 12;
+            child.gameObject.layer = Layers.NEARPLANE;
         }
 
         db_item = _weaponEquiped.GetComponent<DB_Core>();
