@@ -93,7 +93,6 @@ namespace GameItems
                         count = t.count
                     };
                     itemsListChest.Add(newItem);
-                    newItem = null;
 
                 }
             }

@@ -112,8 +112,6 @@ namespace Survival.Minions
 
             if (!string.IsNullOrEmpty(time))
             {
-                System.DateTime saved = System.DateTime.Parse(time);
-
                 System.TimeSpan span = System.DateTime.Now - System.DateTime.Parse(SaveController.GetKey<string>(saveKey + "time", SaveController.GlobalSaveId));
 
                 float deltaTime = (float)span.TotalSeconds;
