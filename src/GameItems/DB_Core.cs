@@ -153,36 +153,36 @@ namespace GameItems
         /// <param name="pos">Если позиция (0,0,0) - эффект подбора не отображается, иначе - отобразят эффект подбора</param>
         public void GetDrop( Vector3 pos )
         {
-            var items = new List<Item>();
+            var drop = new List<Item>();
             foreach( var item in this.items )
             {
                 var chance = UnityEngine.Random.value;
                 if( chance > item.rate ) continue;
 
-                Item item1 = items.FirstOrDefault( x => x.id == item.id );
-                if( item1 == null )
+                Item existing = drop.FirstOrDefault( x => x.id == item.id );
+                if( existing == null )
                 {
-                    items.Add( item.CreateCopy() );
+                    drop.Add( item.CreateCopy() );
                 }
                 else
                 {
-                    item1.count += item.count;
+                    existing.count += item.count;
                 }
             }
             //Analytics logic
-            foreach (var item in items) {
+            foreach (var item in drop) {
                 ItemsLogManager.instance.AddLog (item.id, item.count);
             }
 
-            int count = items.Sum(it => it.count);
+            int count = drop.Sum(it => it.count);
             SingletonMonoBehaviour<Rating.RatingController>.Instance.ApplyValue( Rating.RatingType.RESOURCE, count );
 
-            InventoryDB.inventoryDB.AddItems<InventoryDB_Record>( items.ToArray() );
+            InventoryDB.inventoryDB.AddItems<InventoryDB_Record>( drop.ToArray() );
 
-            if( items.Count > 0 && gotDrop != null ) gotDrop();
+            if( drop.Count > 0 && gotDrop != null ) gotDrop();
 
-            if( pos != Vector3.zero && items.Count > 0 )
-                PickupEffect( items[0].id, pos );
+            if( pos != Vector3.zero && drop.Count > 0 )
+                PickupEffect( drop[0].id, pos );
 
             
         }
@@ -204,13 +204,13 @@ namespace GameItems
             RootMotion.Singleton<EffectController>.instance.CreateEffect( Effect2DType.MoveIcon, args );
         }
 
-        private static Sprite[] _items;
+        private static Sprite[] _itemsSprites;
         private const string spriteSheetPath = "ItemsSheet";
         public static Sprite[] itemsSprites
         {
             get
             {
-                return _items ?? ( _items = Resources.LoadAll<Sprite>( spriteSheetPath ) );
+                return _itemsSprites ?? ( _itemsSprites = Resources.LoadAll<Sprite>( spriteSheetPath ) );
             }
         }
 
