@@ -236,8 +236,7 @@ namespace GameItems
         private const string itemsPath = "Items/";
         public static GameObject GetItem( string name )
         {
-            var go = (GameObject)GameObject.Instantiate( Resources.Load( itemsPath + name ) );
-            return go;
+            return (GameObject)GameObject.Instantiate( Resources.Load( itemsPath + name ) );
         }
         public static GameObject GetItem( int id )
         {
@@ -246,8 +245,7 @@ namespace GameItems
 
         public static string IdToName( int id )
         {
-            var name = Enum.GetName( typeof( AllItems ), id );
-            return name;
+            return Enum.GetName( typeof( AllItems ), id );
         }
 
         public static int NameToId( string name )
