@@ -250,7 +250,7 @@ namespace GameItems
 
         public static int NameToId( string name )
         {
-            for( int i = -10; i < 125; i++ )
+            for( int i = -10; i < (int)AllItems.Last; i++ )
             {
                 if( name == ( (AllItems)i ).ToString() )
                     return i;
@@ -261,7 +261,7 @@ namespace GameItems
 
         public static int ItemToId( AllItems item )
         {
-            for( int i = -10; i < 125; i++ )
+            for( int i = -10; i < (int)AllItems.Last; i++ )
             {
                 if( (int)item == i ) return i;
             }
