@@ -49,9 +49,9 @@ namespace GameItems
 
         public void AddWorkBench()
         {
-            var gameWorbenck = GetComponent<GameWorkbench>();
-            if( gameWorbenck != null )
-                CraftManager.instance.AddWorkBench( gameWorbenck.WbStates );
+            var workbench = GetComponent<GameWorkbench>();
+            if( workbench != null )
+                CraftManager.instance.AddWorkBench( workbench.WbStates );
         }
 
         public void AddMeshCollider( bool state = true )
