@@ -21,7 +21,7 @@ namespace Survival.Minions
 
         private void Start()
         {
-            items.Clear();
+            slots.Clear();
 
             Debug.Log("Minions start");
 
@@ -41,17 +41,17 @@ namespace Survival.Minions
             SingletonMonoBehaviour<CloudServicesManager>.Instance.LoadData(keyName, OnGetData);
         }
 
-        private List<GameObject> items = new List<GameObject>();
+        private List<GameObject> slots = new List<GameObject>();
         
         private void DespawnSlots()
         {
             Debug.Log("DespawnSlots");
-            foreach (var item in items)
+            foreach (var slot in slots)
             {
-                SmartPool.Instance.Despawn(item);
+                SmartPool.Instance.Despawn(slot);
             }
 
-            items.Clear();
+            slots.Clear();
         }
 
         private void SpawnCreeps()
@@ -72,7 +72,7 @@ namespace Survival.Minions
 
                 Debug.Log(slot);
 
-                items.Add(slot);
+                slots.Add(slot);
             }
         }
 
