@@ -6,7 +6,7 @@ using System;
 public static class BalanceManager
 {
     private static List<BeastRecord> _animalsDb;
-    private static System.Collections.IEnumerator sourceBalanceEnuml;
+    private static System.Collections.IEnumerator _sourceBalanceLoading;
     public static GameItems.ItemData GetItemData(int id)
     {
         var table = InventoryDB.itemsDB.GetTable<GameItems.ItemDataDB>().ToList();
@@ -232,16 +232,16 @@ public static class BalanceManager
             }
             else
             {
-                if (sourceBalanceEnuml == null)
+                if (_sourceBalanceLoading == null)
                 {
 
                     Debug.Log("sourceBalanceEnuml");
-                    sourceBalanceEnuml = GALMEZA.Patterns.Base.GetFileInStreamingAssets(Application.streamingAssetsPath + "/_ItemSources", (data) =>
+                    _sourceBalanceLoading = GALMEZA.Patterns.Base.GetFileInStreamingAssets(Application.streamingAssetsPath + "/_ItemSources", (data) =>
                     {
                         Debug.Log("_sourceBalance");
                         _sourceBalance = GALMEZA.Patterns.Base.XmlSerial.GetObjectFromXML<List<Resource>>(data);
                     });
-                    ContentManager.Instance.StartCoroutine(sourceBalanceEnuml);
+                    ContentManager.Instance.StartCoroutine(_sourceBalanceLoading);
                 }
                 if (sources != null && sources.Count == 0)
                 {
