@@ -33,7 +33,7 @@ public class ItemDescription : MonoBehaviour {
 	/// <summary>
 	/// All of items's description
 	/// </summary>
-	private Dictionary<int,string> discription = new Dictionary<int, string>(){
+	private Dictionary<int,string> descriptions = new Dictionary<int, string>(){
 		{76,"Часть транспортного портала! Собери портал и отсылай ресурсы домой за вознаграждение"},
 		{24,"Конечно можно пить, но лучше вскипятить!"}
 	};
@@ -64,12 +64,12 @@ public class ItemDescription : MonoBehaviour {
 	/// </summary>
 	/// <param name="id">item ID</param>
 	public void SetDescription(int id){
-		string desctiprion;
-		if (discription.TryGetValue(id,out desctiprion)) {
+		string descriptionKey;
+		if (descriptions.TryGetValue(id,out descriptionKey)) {
 			panel.SetActive (true);
 			item.sprite = GameItems.DB_Core.GetItemSprite (id);
 			name.text = Localization.GetItemName (GameItems.DB_Core.IdToName (id));
-			description.text = Localization.GetDescriptionLane(desctiprion);
+			description.text = Localization.GetDescriptionLane(descriptionKey);
         }
     }
 	public static void SetDescriptionm(int id){
