@@ -82,13 +82,13 @@ public class FSManager : MonoBehaviour
 		}
 	}
 
-    public void AddSlotToPanel(ItemData slot)
+    public void AddSlotToPanel(ItemData item)
     {
 	    Debug.Log("[AddSlotToPanel] ");
 	    // Each item id appears in the bar at most once, so repeats are ignored.
-	    if (IsContains(slot.id))
+	    if (IsContains(item.id))
 		    return;
-		GoogleAnalyticsService.SendEvent("Interface", "FastUsagePanel AddSlot " + GameItems.DB_Core.IdToName(slot.id), "FSP", 1);
+		GoogleAnalyticsService.SendEvent("Interface", "FastUsagePanel AddSlot " + GameItems.DB_Core.IdToName(item.id), "FSP", 1);
 
         // Only the first empty slot is filled; when none is empty, the item is not added.
         for (int i = 0; i < AllFastSlots.Count; i++)
@@ -97,9 +97,9 @@ public class FSManager : MonoBehaviour
                 continue;
             
 			fastUsageSlots[AllFastSlots.IndexOf(AllFastSlots[i])].SetEmpty(false);
-            fastUsageSlots[AllFastSlots.IndexOf(AllFastSlots[i])].InitializeSlot(slot.id, slot.count);
-			fastUsageSlots[AllFastSlots.IndexOf(AllFastSlots[i])].SetInteractive(slot.count > 0);
-			AllFastSlots[i].InitializeSlot(slot.id, slot.count);
+            fastUsageSlots[AllFastSlots.IndexOf(AllFastSlots[i])].InitializeSlot(item.id, item.count);
+			fastUsageSlots[AllFastSlots.IndexOf(AllFastSlots[i])].SetInteractive(item.count > 0);
+			AllFastSlots[i].InitializeSlot(item.id, item.count);
 			  break;
 			
         }
@@ -131,13 +131,13 @@ public class FSManager : MonoBehaviour
     private void OnLoadHandler()
     {
 	    // Loading always reads the global save id, whatever id was passed when saving.
-	    var temp = SaveController.GetKey<string>(SAVE_DATA_KEY, SaveController.GlobalSaveId);
-	    if (string.IsNullOrEmpty(temp))
+	    var xml = SaveController.GetKey<string>(SAVE_DATA_KEY, SaveController.GlobalSaveId);
+	    if (string.IsNullOrEmpty(xml))
 	    {
 		    Debug.Log("empty str");
 		    return;
 	    }
-	    var loadedData = GALMEZA.Patterns.Base.XmlSerial.GetObjectFromXML<SavedData>(temp);
+	    var loadedData = GALMEZA.Patterns.Base.XmlSerial.GetObjectFromXML<SavedData>(xml);
 	    if (loadedData == null) 
 	    {
 		    Debug.LogError("loadedData == null");
