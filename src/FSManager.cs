@@ -147,7 +147,7 @@ public class FSManager : MonoBehaviour
 	    foreach (var saveData in loadedData.slotData)
 	    {
 		    // Ids of 0 or below mark empty slots and are skipped.
-		    if(saveData.item_id == 0)
+		    if(saveData.item_id == SavedData.EMPTY_ID)
 			    continue;
 		    if(saveData.item_id < 0)
 			    continue;
