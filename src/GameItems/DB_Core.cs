@@ -153,36 +153,36 @@ namespace GameItems
         /// <param name="pos">Если позиция (0,0,0) - эффект подбора не отображается, иначе - отобразят эффект подбора</param>
         public void GetDrop( Vector3 pos )
         {
-            var items = new List<Item>();
+            var drop = new List<Item>();
             foreach( var item in this.items )
             {
                 var chance = UnityEngine.Random.value;
                 if( chance > item.rate ) continue;
 
-                Item item1 = items.FirstOrDefault( x => x.id == item.id );
-                if( item1 == null )
+                Item existing = drop.FirstOrDefault( x => x.id == item.id );
+                if( existing == null )
                 {
-                    items.Add( item.CreateCopy() );
+                    drop.Add( item.CreateCopy() );
                 }
                 else
                 {
-                    item1.count += item.count;
+                    existing.count += item.count;
                 }
             }
             //Analytics logic
-            foreach (var item in items) {
+            foreach (var item in drop) {
                 ItemsLogManager.instance.AddLog (item.id, item.count);
             }
 
-            int count = items.Sum(it => it.count);
+            int count = drop.Sum(it => it.count);
             SingletonMonoBehaviour<Rating.RatingController>.Instance.ApplyValue( Rating.RatingType.RESOURCE, count );
 
-            InventoryDB.inventoryDB.AddItems<InventoryDB_Record>( items.ToArray() );
+            InventoryDB.inventoryDB.AddItems<InventoryDB_Record>( drop.ToArray() );
 
-            if( items.Count > 0 && gotDrop != null ) gotDrop();
+            if( drop.Count > 0 && gotDrop != null ) gotDrop();
 
-            if( pos != Vector3.zero && items.Count > 0 )
-                PickupEffect( items[0].id, pos );
+            if( pos != Vector3.zero && drop.Count > 0 )
+                PickupEffect( drop[0].id, pos );
 
             
         }
@@ -204,13 +204,13 @@ namespace GameItems
             RootMotion.Singleton<EffectController>.instance.CreateEffect( Effect2DType.MoveIcon, args );
         }
 
-        private static Sprite[] _items;
+        private static Sprite[] _itemsSprites;
         private const string spriteSheetPath = "ItemsSheet";
         public static Sprite[] itemsSprites
         {
             get
             {
-                return _items ?? ( _items = Resources.LoadAll<Sprite>( spriteSheetPath ) );
+                return _itemsSprites ?? ( _itemsSprites = Resources.LoadAll<Sprite>( spriteSheetPath ) );
             }
         }
 
@@ -236,8 +236,7 @@ namespace GameItems
         private const string itemsPath = "Items/";
         public static GameObject GetItem( string name )
         {
-            var go = (GameObject)GameObject.Instantiate( Resources.Load( itemsPath + name ) );
-            return go;
+            return (GameObject)GameObject.Instantiate( Resources.Load( itemsPath + name ) );
         }
         public static GameObject GetItem( int id )
         {
@@ -246,13 +245,12 @@ namespace GameItems
 
         public static string IdToName( int id )
         {
-            var name = Enum.GetName( typeof( AllItems ), id );
-            return name;
+            return Enum.GetName( typeof( AllItems ), id );
         }
 
         public static int NameToId( string name )
         {
-            for( int i = -10; i < 125; i++ )
+            for( int i = -10; i < (int)AllItems.Last; i++ )
             {
                 if( name == ( (AllItems)i ).ToString() )
                     return i;
@@ -263,7 +261,7 @@ namespace GameItems
 
         public static int ItemToId( AllItems item )
         {
-            for( int i = -10; i < 125; i++ )
+            for( int i = -10; i < (int)AllItems.Last; i++ )
             {
                 if( (int)item == i ) return i;
             }
