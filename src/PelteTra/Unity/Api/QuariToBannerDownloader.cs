@@ -87,9 +87,9 @@ namespace PelteTra.Unity.Api
                 yield break;
             }
 
-            Texture2D sprite = QuariToImageCache.LoadCachedImage( bannerData.unique );
+            Texture2D texture = QuariToImageCache.LoadCachedImage( bannerData.unique );
 
-            if (sprite == null)
+            if (texture == null)
             {
                 WWW imageWWW = new WWW(bannerData.url);
                 yield return imageWWW;
@@ -100,13 +100,13 @@ namespace PelteTra.Unity.Api
                     yield break;
                 }
 
-                sprite = imageWWW.texture;
+                texture = imageWWW.texture;
 
                 QuariToImageCache.SaveCachedImage( bannerData.unique, imageWWW.texture );
             }
 
 			BannerObject returnModel = new BannerObject(bannerData);
-			returnModel.sprite = Sprite.Create(sprite, new Rect(0, 0, sprite.width, sprite.height), new Vector2(.5f, .5f));
+			returnModel.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
 
             callback(returnModel);
         }

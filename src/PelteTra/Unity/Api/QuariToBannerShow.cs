@@ -16,18 +16,18 @@ namespace PelteTra.Unity.Api
 
 		public static void Show(BannerObject data, Action<QuariToBannerShowRequestData> request)
 		{
-			Dictionary<string, string> json = new Dictionary<string, string> { };
+			Dictionary<string, string> dict = new Dictionary<string, string> { };
 
-			json.Add("ip", QuariToUtils.LocalIPAddress());
-			json.Add("userId", QuariToSettings.userId);
-			json.Add("apiKey", QuariToSettings.apiKey);
-			json.Add("appId", QuariToSettings.appId);
+			dict.Add("ip", QuariToUtils.LocalIPAddress());
+			dict.Add("userId", QuariToSettings.userId);
+			dict.Add("apiKey", QuariToSettings.apiKey);
+			dict.Add("appId", QuariToSettings.appId);
 
-			json.Add("cid", data.cid.ToString());
-			json.Add("bid", data.bid.ToString());
+			dict.Add("cid", data.cid.ToString());
+			dict.Add("bid", data.bid.ToString());
 
 
-			string sign = String.Join("/",QuariToUtils.DictToSortArray(json));
+			string sign = String.Join("/",QuariToUtils.DictToSortArray(dict));
 
 			sign = SALT1+sign+SALT2;
 
@@ -35,15 +35,15 @@ namespace PelteTra.Unity.Api
 
 			sign = QuariToUtils.ToBase64(sign);
 
-			json.Add("data[appV]", QuariToSettings.appVersion);
-			json.Add("isDebug", QuariToSettings.isDebug.ToString());
-			json.Add("sign", sign);
-			json.Add("v", QuariToSettings.versionServer);
+			dict.Add("data[appV]", QuariToSettings.appVersion);
+			dict.Add("isDebug", QuariToSettings.isDebug.ToString());
+			dict.Add("sign", sign);
+			dict.Add("v", QuariToSettings.versionServer);
 
 			 
 			string url = URL
 					 + "?"
-					 + String.Join("&",(from n in json select n.Key + "=" + WWW.EscapeURL(n.Value)).ToArray());
+					 + String.Join("&",(from n in dict select n.Key + "=" + WWW.EscapeURL(n.Value)).ToArray());
 
 		    Debug.Log("Show: "+URL);
 
@@ -91,9 +91,9 @@ namespace PelteTra.Unity.Api
 				}
 
 
-				JSONNode root2 = JSON.Parse(www.text);
+				JSONNode node = JSON.Parse(www.text);
 
-				string token = (string)root2["result"]["token"];
+				string token = (string)node["result"]["token"];
 
 				QuariToBannerShowRequestData data = new QuariToBannerShowRequestData();
 				data.success = true;

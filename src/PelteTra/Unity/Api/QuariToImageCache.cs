@@ -113,13 +113,13 @@ namespace PelteTra.Unity.Api
 
         public static Texture2D LoadCachedImage(string key)
         {
-            string p = GetPathJPG(key);
-            if (!IsInBannersFolder(p))
+            string path = GetPathJPG(key);
+            if (!IsInBannersFolder(path))
             {
                 return null;
             }
 
-            byte[] data = QuariToIO.LoadByte(p);
+            byte[] data = QuariToIO.LoadByte(path);
 
             if (data == null)
             {
@@ -133,8 +133,8 @@ namespace PelteTra.Unity.Api
         }
 
         public static void SaveCachedImage(string key, Texture2D img) {
-			string p = GetPathJPG (key);
-            if (!IsInBannersFolder(p))
+			string path = GetPathJPG (key);
+            if (!IsInBannersFolder(path))
             {
                 return;
             }
@@ -147,11 +147,11 @@ namespace PelteTra.Unity.Api
                 dir.Create();
             }
 
-            QuariToIO.SaveByte (data, p);
+            QuariToIO.SaveByte (data, path);
 
 			//save the cache
 			ImageCacheCollection collection = ImageCacheCollection.LoadFromPersistentData();
-			collection.CachedBanners.Add(new ImageCacheDataModel (key, p));
+			collection.CachedBanners.Add(new ImageCacheDataModel (key, path));
 
 			ImageCacheCollection.SaveToPersistentData ( collection );
 		}

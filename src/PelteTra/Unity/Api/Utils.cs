@@ -135,11 +135,11 @@ namespace PelteTra.Unity.Api
 					var hashBytes = md5.ComputeHash(bytes);
 
 					// convert byte array to hex string
-					var sb = "";
+					var hex = "";
 					for (var i = 0; i < hashBytes.Length; i++) {
-						sb += Convert.ToString(hashBytes[i], 16).PadLeft(2, '0');
+						hex += Convert.ToString(hashBytes[i], 16).PadLeft(2, '0');
 					}
-					return sb.PadLeft(32, '0');
+					return hex.PadLeft(32, '0');
 				}
 
 				public static string ToBase64(string inputText)
@@ -150,16 +150,16 @@ namespace PelteTra.Unity.Api
 				}
 
 				public static string[] DictToSortArray(Dictionary<string,string> dict){
-					string[] ar = new string[dict.Keys.Count];
-					List<string> l = dict.Keys.ToList();
-					l.Sort();
+					string[] values = new string[dict.Keys.Count];
+					List<string> keys = dict.Keys.ToList();
+					keys.Sort();
 
 
-					for (int i = 0; i < l.Count; i++) {
-						ar[i] = dict[l[i]];
+					for (int i = 0; i < keys.Count; i++) {
+						values[i] = dict[keys[i]];
 					}
 
-					return ar;
+					return values;
 				}
 
 	public static string ConvertURLToGoogle(string url){
@@ -177,8 +177,8 @@ namespace PelteTra.Unity.Api
 
 	string publicIp = string.Empty;
 
-	string localIP = Dns.GetHostName();
-	if(localIP == null){return "127.0.0.1";}
+	string hostName = Dns.GetHostName();
+	if(hostName == null){return "127.0.0.1";}
 
 	IPHostEntry host;
 	host = Dns.GetHostEntry(Dns.GetHostName());
