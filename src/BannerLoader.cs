@@ -5,14 +5,14 @@ using UnityEngine.UI;
 
 public class BannerLoader : MonoBehaviour
 {
-    private BannerManager BM;
+    private BannerManager bannerManager;
     [SerializeField]
     private GameObject closeButton;
     public bool ShowBanner = false;
     private String BannerURL;
     public bool isShow; 
 
-    void eventHandler (System.Object sender, EventArgs e)
+    void ParseConfigHandler (System.Object sender, EventArgs e)
     {
         Debug.Log("eventHandler");
         CloseBanner();
@@ -29,8 +29,8 @@ public class BannerLoader : MonoBehaviour
 		GameObject Go = GameObject.Find("BannerManager");
 		if(Go)
 		{
-			BM = Go.GetComponent<BannerManager>();
-            BM.eventParseConfig += eventHandler;
+			bannerManager = Go.GetComponent<BannerManager>();
+            bannerManager.eventParseConfig += ParseConfigHandler;
 		}
 		if(closeButton)
 		{
@@ -51,11 +51,11 @@ public class BannerLoader : MonoBehaviour
    
     private IEnumerator Show()
     {
-        if (BM)
+        if (bannerManager)
         {
-            while (!BM.isInit)
+            while (!bannerManager.isInit)
                 yield return null;
-            MyBanner Banner = BM.MyBannerGet();
+            MyBanner Banner = bannerManager.MyBannerGet();
             while (!Banner.IsLoading)
                 yield return null;
             
@@ -83,8 +83,8 @@ public class BannerLoader : MonoBehaviour
 	}
     void OnDestroy()
     {
-        if (BM)
-            BM.eventParseConfig -= eventHandler;
+        if (bannerManager)
+            bannerManager.eventParseConfig -= ParseConfigHandler;
     }
 
 

@@ -64,14 +64,14 @@ public class BannerManager : MonoBehaviour
                 int Count = resultNode[MarketID.ToString()].Count;
                 for (int i = 0; i < Count; i++)
                 {
-                    MyBanner mb = new MyBanner();
+                    MyBanner banner = new MyBanner();
                     JSONNode app = resultNode[MarketID.ToString()][i];
                     string AppName = (string)app["AppName"];
                     string AppURL = (string)app["AppURl"];
-                    mb.imageURL = "http://banners.example/banners/" + MarketID + "/" + AppName + ".png";
-                    mb.bannerURL = marketPrefix + AppURL;
-                    StartCoroutine(RealLoadImage(mb));
-                    Banners.Add(mb);
+                    banner.imageURL = "http://banners.example/banners/" + MarketID + "/" + AppName + ".png";
+                    banner.bannerURL = marketPrefix + AppURL;
+                    StartCoroutine(RealLoadImage(banner));
+                    Banners.Add(banner);
 
 
                 }

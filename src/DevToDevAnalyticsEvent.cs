@@ -17,11 +17,11 @@ public class DevToDevAnalyticsEvent : SendAnalyticsEvent
         if (_params.IsNullOrEmpty()) {
             DevToDev.Analytics.CustomEvent(category);
         } else {
-            var prms = new CustomEventParams();
+            var eventParams = new CustomEventParams();
             foreach (var pair in _params) {
-                prms.AddParam(pair.Key, pair.Value);
+                eventParams.AddParam(pair.Key, pair.Value);
             }
-            DevToDev.Analytics.CustomEvent(category, prms);
+            DevToDev.Analytics.CustomEvent(category, eventParams);
         }
     }
 

@@ -10,7 +10,7 @@ public class GoogleAnalyticsService
     {
     }
     
-    public static void SendEvent(string category, string action, string label, int p3)
+    public static void SendEvent(string category, string action, string label, int value)
     {
     }
     

@@ -33,7 +33,7 @@ namespace GALMEZA.Banners
 
         public const string CONFIG_NAME = "BannerConfig";
 
-        private string CONFIG_URL;
+        private string _configUrl;
 
         private bool _isInited = false;
         private BannerConfig _config = new BannerConfig();
@@ -61,12 +61,12 @@ namespace GALMEZA.Banners
         }
         private IEnumerator Init()
         {
-            CONFIG_URL = ContentManager.SERVER_IP + "/?file=Banners/BannersConfig";
+            _configUrl = ContentManager.SERVER_IP + "/?file=Banners/BannersConfig";
             MarketPrefix = MarketPrefixs[0];
 
-            if (!string.IsNullOrEmpty(CONFIG_URL))
+            if (!string.IsNullOrEmpty(_configUrl))
             {
-                yield return Base.WWWLoad(CONFIG_URL, null, null, ParseConfig);
+                yield return Base.WWWLoad(_configUrl, null, null, ParseConfig);
             }
             else
             {
