@@ -14,8 +14,7 @@ struct CrossPromoRequestStruct
 
     public byte[] CreateData()
     {
-        MemoryStream stream = CreateMemoryStream();
-        return stream.GetBuffer();        // don't call .ToArray() because it will return copy of the buffer
+        return CreateMemoryStream().GetBuffer();        // don't call .ToArray() because it will return copy of the buffer
     }
 
     public MemoryStream CreateMemoryStream()

@@ -43,9 +43,7 @@ public class QuariTo : MonoBehaviour
 
     public static BannerObject LoadAndShowAds()
     {
-        BannerObject at = Load();
-
-        return at.OnLoad(isLoad =>
+        return Load().OnLoad(isLoad =>
         {
             if (isLoad) Show();
         });

@@ -9,8 +9,7 @@ namespace Analytics
         public void TrackEvent(string category, string action, string label = "", int value=1)
         {
             GoogleAnalyticsService.SendEvent(category, action, label, value);
-            var s = string.Format("category:{0},action:{1}, label:{2}, value{3}", category, action, label, value);
-            Log (s);
+            Log (string.Format("category:{0},action:{1}, label:{2}, value{3}", category, action, label, value));
         }
 
 

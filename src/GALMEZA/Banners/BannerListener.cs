@@ -23,13 +23,11 @@ namespace GALMEZA.Banners
         private GameObject _closeButton;
         [SerializeField]
         private Image _image;
-        private Action<Banner> banner;
         private bool IsActive { get { return _panel.activeInHierarchy; } }
 
         private void Awake()
         {
-            Action<Banner> banner = ShowBanner;
-            BannerController.Instance.GetRandomBanner(banner);
+            BannerController.Instance.GetRandomBanner(ShowBanner);
         }
 
         [ContextMenu("Show Banner")]

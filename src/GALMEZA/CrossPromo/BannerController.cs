@@ -92,8 +92,7 @@ namespace GALMEZA.CrossPromo
                 OnBannerShow(isSuccess);
             }
             Sprite sprite = GetComponentInChildren<BannerView>().GetBannerImage().sprite;
-            string URL = _promoDirector.URL;
-            FindObjectOfType<BannerControllerRuntime>().Init(sprite, URL);
+            FindObjectOfType<BannerControllerRuntime>().Init(sprite, _promoDirector.URL);
         }
 
         private void OnLoadHandler(bool isLoad)
@@ -103,8 +102,7 @@ namespace GALMEZA.CrossPromo
                 OnBannerLoad(isLoad);
             }
             Sprite sprite = GetComponentInChildren<BannerView>().GetBannerImage().sprite;
-            string URL = _promoDirector.URL;
-            FindObjectOfType<BannerControllerRuntime>().Init(sprite, URL);
+            FindObjectOfType<BannerControllerRuntime>().Init(sprite, _promoDirector.URL);
         }
 
         private void OnCloseHandler()

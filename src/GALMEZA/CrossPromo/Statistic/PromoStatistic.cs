@@ -71,15 +71,14 @@ namespace GALMEZA.CrossPromo.Statistic
                 return;
             }
 
-            CrossPromoRequestStruct CrossPromo = new CrossPromoRequestStruct
+            CrossPromoRequestStruct request = new CrossPromoRequestStruct
             {
                 VersionNum = versionNum,
                 CmdType = cmdType,
                 ApplicationID = applicationID,
                 BannerID = bannerID,
             };
-            byte[] Msg = CrossPromo.CreateData();
-            SendData(Msg);
+            SendData(request.CreateData());
             
         }
 

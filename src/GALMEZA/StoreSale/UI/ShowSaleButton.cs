@@ -55,9 +55,7 @@ namespace GALMEZA.StoreSale.UI
                 gameObject.SetActive(true);
             }
 
-            var timeToEnd = _discountData.GetTimeToEnd();
-            var formattedTimer = DiscountData.GetFormattedTimer(timeToEnd);
-            _timer.text = formattedTimer;
+            _timer.text = DiscountData.GetFormattedTimer(_discountData.GetTimeToEnd());
         }
 
         public virtual void BtnShow()

@@ -32,9 +32,7 @@ namespace PelteTra.Unity.Api
         public static BannerObject Show()
         {
             if (loadingAds.isInit) { //hasCache
-                BannerObject bannerObject = loadingAds;
-
-                QuariToBannerShow.Show(bannerObject, ShowCallback);
+                QuariToBannerShow.Show(loadingAds, ShowCallback);
             }
             else { //no cache
                 loadingAds.Show(false);
@@ -58,10 +56,7 @@ namespace PelteTra.Unity.Api
 
         public static void Click(QuariToBannerClickInfo clickInfo)
         {
-            BannerObject bannerObject = loadingAds;
-            QuariToBannerClickInfo info = clickInfo;
-
-            QuariToBannerClick.ClickBanner(bannerObject, info, ClickCallback);
+            QuariToBannerClick.ClickBanner(loadingAds, clickInfo, ClickCallback);
         }
 
         static void ClickCallback(QuariToBannerClickRequestData result)

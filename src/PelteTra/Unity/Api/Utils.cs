@@ -120,8 +120,7 @@ namespace PelteTra.Unity.Api
 				public static long getTime(){
 					TimeSpan span = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 					// msec
-					Int64 currentTimestamp = (Int64) span.TotalMilliseconds ;
-					return currentTimestamp;
+					return (Int64) span.TotalMilliseconds ;
 				}
 
 				public static string Md5Sum(string strToEncrypt)
@@ -206,9 +205,7 @@ namespace PelteTra.Unity.Api
 			rotatedTx.SetPixels32(newColor);
 			rotatedTx.Apply();
 
-			 Sprite destSprite = Sprite.Create(rotatedTx, new Rect(0, 0, rotatedTx.width, rotatedTx.height), new Vector2(0.5f,0.5f));
-
-			return destSprite;
+			return Sprite.Create(rotatedTx, new Rect(0, 0, rotatedTx.width, rotatedTx.height), new Vector2(0.5f,0.5f));
 	}
 	
 	private static Color32[] RotateTextureGrid(Color32[] tex, int wid, int hi,bool toLeft)
