@@ -66,8 +66,8 @@ public class BannerManager : MonoBehaviour
                 {
                     MyBanner banner = new MyBanner();
                     JSONNode app = resultNode[MarketID.ToString()][i];
-                    string AppName = (string)app["AppName"];
-                    string AppURL = (string)app["AppURl"];
+                    string AppName = app["AppName"];
+                    string AppURL = app["AppURl"];
                     banner.imageURL = "http://banners.example/banners/" + MarketID + "/" + AppName + ".png";
                     banner.bannerURL = marketPrefix + AppURL;
                     StartCoroutine(RealLoadImage(banner));

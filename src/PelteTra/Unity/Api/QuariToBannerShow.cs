@@ -93,7 +93,7 @@ namespace PelteTra.Unity.Api
 
 				JSONNode node = JSON.Parse(www.text);
 
-				string token = (string)node["result"]["token"];
+				string token = node["result"]["token"];
 
 				QuariToBannerShowRequestData data = new QuariToBannerShowRequestData();
 				data.success = true;
