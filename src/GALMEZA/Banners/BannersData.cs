@@ -15,7 +15,7 @@ namespace GALMEZA.Banners
     {
         public string bundle = string.Empty;
         public string imageUrl = string.Empty;
-        public int ShowType = 1;
+        public int ShowType = BannerConfig.TEST_ONLY;
         public float ShowRate = 1f;
     }
 }
