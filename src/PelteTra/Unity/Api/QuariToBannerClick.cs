@@ -100,10 +100,10 @@ namespace PelteTra.Unity.Api
             }
 
 
-            QuariToBannerClickRequestData r = new QuariToBannerClickRequestData();
-            r.success = true;
+            QuariToBannerClickRequestData data = new QuariToBannerClickRequestData();
+            data.success = true;
 
-            request(r);
+            request(data);
         }
     }
 }

@@ -200,9 +200,9 @@ namespace PelteTra.Unity.Api
 			Texture2D scrTex = sprite.texture;
 
 			 Texture2D rotatedTx = new Texture2D(scrTex.height, scrTex.width, scrTex.format, false);
-			 Color32[] newColor = scrTex.GetPixels32(0);
-			newColor = RotateTextureGrid(newColor, scrTex.width, scrTex.height, toLeft);
-			rotatedTx.SetPixels32(newColor);
+			 Color32[] pixels = scrTex.GetPixels32(0);
+			pixels = RotateTextureGrid(pixels, scrTex.width, scrTex.height, toLeft);
+			rotatedTx.SetPixels32(pixels);
 			rotatedTx.Apply();
 
 			return Sprite.Create(rotatedTx, new Rect(0, 0, rotatedTx.width, rotatedTx.height), new Vector2(0.5f,0.5f));
