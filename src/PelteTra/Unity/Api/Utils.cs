@@ -120,8 +120,7 @@ namespace PelteTra.Unity.Api
 				public static long getTime(){
 					TimeSpan span = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 					// msec
-					Int64 currentTimestamp = (Int64) span.TotalMilliseconds ;
-					return currentTimestamp;
+					return (Int64) span.TotalMilliseconds ;
 				}
 
 				public static string Md5Sum(string strToEncrypt)
@@ -135,11 +134,11 @@ namespace PelteTra.Unity.Api
 					var hashBytes = md5.ComputeHash(bytes);
 
 					// convert byte array to hex string
-					var sb = "";
+					var hex = "";
 					for (var i = 0; i < hashBytes.Length; i++) {
-						sb += Convert.ToString(hashBytes[i], 16).PadLeft(2, '0');
+						hex += Convert.ToString(hashBytes[i], 16).PadLeft(2, '0');
 					}
-					return sb.PadLeft(32, '0');
+					return hex.PadLeft(32, '0');
 				}
 
 				public static string ToBase64(string inputText)
@@ -150,16 +149,16 @@ namespace PelteTra.Unity.Api
 				}
 
 				public static string[] DictToSortArray(Dictionary<string,string> dict){
-					string[] ar = new string[dict.Keys.Count];
-					List<string> l = dict.Keys.ToList();
-					l.Sort();
+					string[] values = new string[dict.Keys.Count];
+					List<string> keys = dict.Keys.ToList();
+					keys.Sort();
 
 
-					for (int i = 0; i < l.Count; i++) {
-						ar[i] = dict[l[i]];
+					for (int i = 0; i < keys.Count; i++) {
+						values[i] = dict[keys[i]];
 					}
 
-					return ar;
+					return values;
 				}
 
 	public static string ConvertURLToGoogle(string url){
@@ -177,8 +176,8 @@ namespace PelteTra.Unity.Api
 
 	string publicIp = string.Empty;
 
-	string localIP = Dns.GetHostName();
-	if(localIP == null){return "127.0.0.1";}
+	string hostName = Dns.GetHostName();
+	if(hostName == null){return "127.0.0.1";}
 
 	IPHostEntry host;
 	host = Dns.GetHostEntry(Dns.GetHostName());
@@ -201,14 +200,12 @@ namespace PelteTra.Unity.Api
 			Texture2D scrTex = sprite.texture;
 
 			 Texture2D rotatedTx = new Texture2D(scrTex.height, scrTex.width, scrTex.format, false);
-			 Color32[] newColor = scrTex.GetPixels32(0);
-			newColor = RotateTextureGrid(newColor, scrTex.width, scrTex.height, toLeft);
-			rotatedTx.SetPixels32(newColor);
+			 Color32[] pixels = scrTex.GetPixels32(0);
+			pixels = RotateTextureGrid(pixels, scrTex.width, scrTex.height, toLeft);
+			rotatedTx.SetPixels32(pixels);
 			rotatedTx.Apply();
 
-			 Sprite destSprite = Sprite.Create(rotatedTx, new Rect(0, 0, rotatedTx.width, rotatedTx.height), new Vector2(0.5f,0.5f));
-
-			return destSprite;
+			return Sprite.Create(rotatedTx, new Rect(0, 0, rotatedTx.width, rotatedTx.height), new Vector2(0.5f,0.5f));
 	}
 	
 	private static Color32[] RotateTextureGrid(Color32[] tex, int wid, int hi,bool toLeft)
