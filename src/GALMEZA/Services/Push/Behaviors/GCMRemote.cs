@@ -42,10 +42,10 @@ namespace GALMEZA.Services.Push.Behaviors
             Singleton<GoogleCloudMessageService>.Instance.LoadLastMessage();
         }
 
-        private void OnPushRecieved(string arg1, Dictionary<string, object> arg2)
+        private void OnPushRecieved(string message, Dictionary<string, object> data)
         {
-            Debug.Log(GCM_DEBUG_TITLE + arg1);
-            foreach (KeyValuePair<string, object> pair in arg2)
+            Debug.Log(GCM_DEBUG_TITLE + message);
+            foreach (KeyValuePair<string, object> pair in data)
             {
                 Debug.Log("GCM_REMOTE::key:" + pair.Key + " value:" + pair.Value.ToString());
             }
@@ -131,9 +131,9 @@ namespace GALMEZA.Services.Push.Behaviors
             return rmtData;
         }
 
-        private KeyValuePair<string, string> GetFromMessage(string pattern)
+        private KeyValuePair<string, string> GetFromMessage(string pair)
         {
-            string[] spl = pattern.Split(new char[] { '=' });
+            string[] spl = pair.Split(new char[] { '=' });
 
             for (int i = 0; i < spl.Length; i++)
             {
