@@ -15,11 +15,11 @@ namespace GALMEZA.Services.Push.Additional.NotificationHandlers
 
         public bool HandleNotification(RemoteData data)
         {
-            bool tmpRes = false;
-            tmpRes |= HandleClear(data);
-            tmpRes |= HandleGold(data);
+            bool handled = false;
+            handled |= HandleClear(data);
+            handled |= HandleGold(data);
 
-            return tmpRes;
+            return handled;
         }
 
         private bool HandleGold(RemoteData data)
@@ -62,10 +62,10 @@ namespace GALMEZA.Services.Push.Additional.NotificationHandlers
 
         private string GetValueFromData(RemoteData data, string key)
         {
-            string tmp = string.Empty;
-            data.recievedData.TryGetValue(key, out tmp);
+            string value = string.Empty;
+            data.recievedData.TryGetValue(key, out value);
 
-            return tmp;
+            return value;
         }
     }
 }
