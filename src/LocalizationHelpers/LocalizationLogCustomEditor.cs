@@ -12,22 +12,22 @@ namespace LocalizationHelpers
         private const string EMPTY_FILE_NAME = "/emptyLocalizationKeys.txt";
         private const string MISSED_FILE_NAME = "/missedLocalizationKeys.txt";
 
-        private LocalizationLogger t;
+        private LocalizationLogger logger;
 
         void OnEnable()
         {
-            t = (LocalizationLogger)target;
+            logger = (LocalizationLogger)target;
         }
 
         public override void OnInspectorGUI()
         {
             EditorGUILayout.Space();
 
-            DrawKeyArray("Missed localization keys", t._missedKeys, MISSED_FILE_NAME);
+            DrawKeyArray("Missed localization keys", logger._missedKeys, MISSED_FILE_NAME);
 
             EditorGUILayout.Space();
 
-            DrawKeyArray("Empty localization data keys", t._emptyKeys, EMPTY_FILE_NAME);
+            DrawKeyArray("Empty localization data keys", logger._emptyKeys, EMPTY_FILE_NAME);
         }
 
         private void DrawKeyArray(string title, List<LocalizationLogUnit> list, string path)
@@ -44,7 +44,7 @@ namespace LocalizationHelpers
             }
             else
             {
-                List<LocalizationLogUnit> keys = list.FindAll(keyName => !string.IsNullOrEmpty(keyName.LanguageKey));
+                List<LocalizationLogUnit> keys = list.FindAll(unit => !string.IsNullOrEmpty(unit.LanguageKey));
                 for (int i = 0; i < keys.Count; ++i)
                 {
                     EditorGUILayout.BeginHorizontal();
@@ -52,7 +52,7 @@ namespace LocalizationHelpers
                     EditorGUILayout.LabelField(keys[i].LanguageKey);
                     if (GUILayout.Button("UNDO", GUILayout.ExpandWidth(false)))
                     {
-                        t.StartCoroutine(RemoveUnit(list, path, keys[i]));
+                        logger.StartCoroutine(RemoveUnit(list, path, keys[i]));
                     }
                     EditorGUILayout.EndHorizontal();
                 }

@@ -54,8 +54,8 @@ namespace LocalizationHelpers{
 		}
 
 		private void WriteLog(List<LocalizationLogUnit> keysList,string fileName ,string languageCode, string key,string sceneName){
-			var log = keysList.Find (delegate(LocalizationLogUnit log1) {
-				return log1.LanguageKey == key && log1.LanguageCode == languageCode;
+			var log = keysList.Find (delegate(LocalizationLogUnit logged) {
+				return logged.LanguageKey == key && logged.LanguageCode == languageCode;
 			});
 			if (log == null) {
 				var unit = new LocalizationLogUnit ();
