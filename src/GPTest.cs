@@ -40,8 +40,8 @@ public class GPTest : MonoBehaviour {
 	void ActionAvaliableDeviceAccountsLoaded(List<string> accounts) {
 
 		string message = "Device contains following google accounts:\n";
-		foreach(string a in  Singleton<GooglePlayManager>.Instance.deviceGoogleAccountList) {
-			message += a + "\n";
+		foreach(string account in  Singleton<GooglePlayManager>.Instance.deviceGoogleAccountList) {
+			message += account + "\n";
 		}
 		AndroidMessage.Create("Accounts Loaded", message);
 	}

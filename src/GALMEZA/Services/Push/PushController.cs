@@ -10,7 +10,7 @@ namespace GALMEZA.Services.Push
         public event OnMessageRecievedDelegate OnRemoteMessageRecievedEvent = (obj) => { };
 
         private IRemotePushService remoteBehavior;
-        private IRemotePushService _remoteBehavior
+        private IRemotePushService RemoteBehavior
         {
             get
             {
@@ -48,7 +48,7 @@ namespace GALMEZA.Services.Push
 
         private void UpdateRemoteMessages()
         {
-            _remoteBehavior.LoadMessage();
+            RemoteBehavior.LoadMessage();
         }
 
         private void OnRemoteMsgRecieved(List<RemoteData> data)
