@@ -38,8 +38,7 @@ namespace GALMEZA
         /// <returns>Returns input string without (BLAH).</returns>
         public static string RemoveBracketsInText(this string txt)
         {
-            txt = Regex.Replace(txt, @"\(.*?\)", string.Empty).TrimEnd(' ');
-            return txt;
+            return Regex.Replace(txt, @"\(.*?\)", string.Empty).TrimEnd(' ');
         }
 
         /// <summary>

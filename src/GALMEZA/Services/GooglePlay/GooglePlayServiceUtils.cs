@@ -14,8 +14,7 @@ namespace GALMEZA.Services.GooglePlay
 				var curActivity = unityPlayer.GetStatic<AndroidJavaObject> ("currentActivity"); 
     			var apiInstanceClass = new AndroidJavaClass ("com.google.android.gms.common.GoogleApiAvailability");
           		var apiInstanceObj = apiInstanceClass.CallStatic<AndroidJavaObject>("getInstance"); 
-          		var serviceState = apiInstanceObj.Call<int> ("isGooglePlayServicesAvailable", curActivity);
-          		var result = (GP_ConnectionResultCode)serviceState;
+          		var result = (GP_ConnectionResultCode)apiInstanceObj.Call<int> ("isGooglePlayServicesAvailable", curActivity);
  
           		Debug.Log ("PLAY_SERVICE_AVAILABLE_STATE::"+result.ToString());
  

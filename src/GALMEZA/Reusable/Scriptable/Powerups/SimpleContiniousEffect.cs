@@ -17,7 +17,7 @@ namespace GALMEZA.Reusable.Scriptable.Powerups
             _timer = _executionTime;
             ContiniousEffectsController.Instance.AddEffect(this);
         }
-        public override bool IsComplete { get { return _timer <= 0f ? true : false; } }
+        public override bool IsComplete { get { return _timer <= 0f; } }
         public float ExecutionTime
         {
             get { return _executionTime; }

@@ -14,8 +14,6 @@ namespace GALMEZA.Services.Push.Behaviors
             }
 
             PushUtility.SetSilent(ref fireTime);
-
-            var delay = (int)(fireTime - DateTime.Now).TotalSeconds;
         }
 
         public void CancelAllNotifications()

@@ -127,8 +127,7 @@ namespace GALMEZA.Services.Push.Behaviors
                     toSend.Add(kvp.Key, kvp.Value);
                 }
             }
-            RemoteData rmtData = new RemoteData(string.Empty, title, body, toSend);
-            return rmtData;
+            return new RemoteData(string.Empty, title, body, toSend);
         }
 
         private KeyValuePair<string, string> GetFromMessage(string pair)
@@ -139,8 +138,7 @@ namespace GALMEZA.Services.Push.Behaviors
             {
                 spl[i] = spl[i].Trim();
             }
-            var kvp = new KeyValuePair<string, string>(spl[0], spl[1]);
-            return kvp;
+            return new KeyValuePair<string, string>(spl[0], spl[1]);
         }
 
         private DateTime UnixToDateTime(double timestamp)
