@@ -42,10 +42,10 @@ namespace GALMEZA.Services.Push.Behaviors
             Singleton<GoogleCloudMessageService>.Instance.LoadLastMessage();
         }
 
-        private void OnPushRecieved(string arg1, Dictionary<string, object> arg2)
+        private void OnPushRecieved(string message, Dictionary<string, object> data)
         {
-            Debug.Log(GCM_DEBUG_TITLE + arg1);
-            foreach (KeyValuePair<string, object> pair in arg2)
+            Debug.Log(GCM_DEBUG_TITLE + message);
+            foreach (KeyValuePair<string, object> pair in data)
             {
                 Debug.Log("GCM_REMOTE::key:" + pair.Key + " value:" + pair.Value.ToString());
             }
@@ -127,20 +127,18 @@ namespace GALMEZA.Services.Push.Behaviors
                     toSend.Add(kvp.Key, kvp.Value);
                 }
             }
-            RemoteData rmtData = new RemoteData(string.Empty, title, body, toSend);
-            return rmtData;
+            return new RemoteData(string.Empty, title, body, toSend);
         }
 
-        private KeyValuePair<string, string> GetFromMessage(string pattern)
+        private KeyValuePair<string, string> GetFromMessage(string pair)
         {
-            string[] spl = pattern.Split(new char[] { '=' });
+            string[] spl = pair.Split(new char[] { '=' });
 
             for (int i = 0; i < spl.Length; i++)
             {
                 spl[i] = spl[i].Trim();
             }
-            var kvp = new KeyValuePair<string, string>(spl[0], spl[1]);
-            return kvp;
+            return new KeyValuePair<string, string>(spl[0], spl[1]);
         }
 
         private DateTime UnixToDateTime(double timestamp)
