@@ -57,8 +57,6 @@ public class AquaLens : MonoBehaviour
         var frames = sprayFrames;
         for (int i = 0; i < frames.Length; i++)
         {
-            var tex = frames[i];
-
             yield return new WaitForSeconds(dryingTime/sprayFrames.Length);
             NextFrame();
         }

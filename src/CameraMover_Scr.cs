@@ -8,12 +8,9 @@ public class CameraMover_Scr : MonoBehaviour {
 			float minDist = 0.1f;
 			GameObject FPCamera = GameObject.Find ("FPCamera");
 			Transform FPCameraTrans = FPCamera.transform;
-			Camera FPCam = FPCamera.GetComponent<Camera> ();
 
 			GameObject TPCameraRoot = GameObject.Find ("TPCameraRoot");
-			GameObject TPCamera = GameObject.Find ("TPCamera");
 			Transform root = TPCameraRoot.transform;
-			Camera TPCam = TPCamera.GetComponent<Camera> ();
 			Animator anim = TPCameraRoot.GetComponent<Animator>();
 
 			Transform oldRoot = root.parent;

@@ -9,7 +9,7 @@ public class GoCreat : MonoBehaviour {
 		if(creat)
 		{
 			creat = false;
-			GameObject go2 = new GameObject();
+			new GameObject();
 		}
 	}
 }

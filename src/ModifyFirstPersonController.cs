@@ -171,7 +171,6 @@ public class ModifyFirstPersonController : MonoBehaviour
             forwardSpeed = CnControls.CnInputManager.GetAxis("Vertical") * walkSpeed;
             sideSpeed = CnControls.CnInputManager.GetAxis("Horizontal") * walkSpeed;
             Vector3 velocity = Vector3.right * sideSpeed + Vector3.up * _moveDir.y + Vector3.forward * forwardSpeed;
-            Rigidbody rigidbody = this.GetComponent<Rigidbody>();
             // Rotates local movement into world space and scales it by deltaTime, because Move
             // takes a displacement. For example, at speed 5 and 50 fps the player moves 0.1 per
             // frame.

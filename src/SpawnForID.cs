@@ -38,7 +38,6 @@ public class SpawnForID : MonoBehaviour {
 	void Save() {
 
 		List<SpawnRecord> list = new List<SpawnRecord>();
-		SpawnRecord record= new SpawnRecord();
 
 		list.AddRange(SpawnRecords);
 

@@ -679,7 +679,7 @@ namespace AI
             eventBattleOutcomeAnimals.AddParam( "used weapon", usedWeapon);
             eventBattleOutcomeAnimals.AddParam( "level", PlayerStats.CurrentLevel);
             eventBattleOutcomeAnimals.AddParam( "battle outcome", battleOutcome);
-            DevToDev.DevToDevOneTimeEvent firstFight = new DevToDev.DevToDevOneTimeEvent("first_fight", "First fight", eventBattleOutcomeAnimals).Send();
+            new DevToDev.DevToDevOneTimeEvent("first_fight", "First fight", eventBattleOutcomeAnimals).Send();
             DevToDev.Analytics.CustomEvent( "Fight", eventBattleOutcomeAnimals);
         }
     }
