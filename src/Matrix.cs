@@ -9,7 +9,6 @@ public class Matrix : Object
 
     public Matrix()
     {
-        id = id;
         placeItemMatrix = new PlaceItem[1][];
         placeItemMatrix[0] = new PlaceItem[1];
     }

@@ -47,7 +47,6 @@ public class MinionPlacing : Singleton<MinionPlacing>
 					tr.position = hit.position;
 					tr.localScale = Vector3.one;
                     AI.SmartAI ai = minion.GetComponent<AI.SmartAI>();
-					randomPose = PlayerStats.instance.transform.position + (PlayerStats.instance.transform.forward * 15 + Vector3.up * 2);
 					ai.SetActiveCreep(true);
 					ai.isCanAttack = true;
 					ai.spawnSpot = null;
