@@ -56,14 +56,14 @@ public class MinionPlacing : Singleton<MinionPlacing>
 
 					if (Physics.Raycast(new Ray(tr.transform.position + tr.transform.up * MaxLegth, -tr.transform.up), out raycastHit, 20))
 					{
-						GameObject friendlyArrowObj = (GameObject)Instantiate(friendlyArrow, tr, false);
+						GameObject friendlyArrowObj = Instantiate(friendlyArrow, tr, false);
 						friendlyArrowObj.transform.SetParent(tr);
 						friendlyArrowObj.transform.position = raycastHit.point;
 						Destroy(friendlyArrowObj, 15);
 					}
 					else
 					{
-						GameObject friendlyArrowObj = (GameObject)Instantiate(friendlyArrow, tr, false);
+						GameObject friendlyArrowObj = Instantiate(friendlyArrow, tr, false);
 						friendlyArrowObj.transform.SetParent(tr);
 						friendlyArrowObj.transform.position = tr.position;
 						Destroy(friendlyArrowObj, 15);

@@ -148,7 +148,7 @@ public class PlayerAttack : MonoBehaviour
         newArrow =
             Instantiate(
                 Resources.Load(string.Concat("Items/", GameItems.AllItems.MakeshiftWoodenArrows)) as GameObject,
-                arrowDot) as GameObject;
+                arrowDot);
         newArrow.transform.localPosition = arrowOffSetPos;
         newArrow.transform.localEulerAngles = arrowOffSetRot;
         newArrow.layer = 12;
