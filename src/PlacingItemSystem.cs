@@ -352,8 +352,8 @@ public class PlacingItemSystem : MonoBehaviour {
 		Vector3 res = Vector3.one;
 		res.x = vector.x;
 		// Rotates about X by the euler x angle, converted from degrees to radians.
-		res.y = vector.y * Mathf.Cos(rotation.eulerAngles.x * 3.1415927f / 180) + vector.z * Mathf.Sin(rotation.eulerAngles.x * 3.1415927f / 180);
-		res.z = -vector.y * Mathf.Sin(rotation.eulerAngles.x * 3.1415927f / 180) + vector.z * Mathf.Cos(rotation.eulerAngles.x * 3.1415927f / 180);
+		res.y = vector.y * Mathf.Cos(rotation.eulerAngles.x * Mathf.PI / 180) + vector.z * Mathf.Sin(rotation.eulerAngles.x * Mathf.PI / 180);
+		res.z = -vector.y * Mathf.Sin(rotation.eulerAngles.x * Mathf.PI / 180) + vector.z * Mathf.Cos(rotation.eulerAngles.x * Mathf.PI / 180);
 		return res;
 	}
 
