@@ -44,12 +44,12 @@ public class PlacingItemSystem : MonoBehaviour {
 
 		rootPlaceItem = null;
 		deltaMatrix = Vector2.zero;
-		foreach( var i in Physics.RaycastAll( Camera.main.transform.position, Camera.main.transform.forward, MaxLegth ) )
+		foreach( var hit in Physics.RaycastAll( Camera.main.transform.position, Camera.main.transform.forward, MaxLegth ) )
 		{
-			var pi = i.collider.GetComponent<GameItems.PlaceItem>();
+			var pi = hit.collider.GetComponent<GameItems.PlaceItem>();
 			if( ! pi )
 			{
-				pi = i.collider.GetComponentInParent<GameItems.PlaceItem>();
+				pi = hit.collider.GetComponentInParent<GameItems.PlaceItem>();
 				if( ! pi )
 					continue;
 			}
@@ -64,7 +64,7 @@ public class PlacingItemSystem : MonoBehaviour {
 
 			// The matrix id comes from the first PlaceItem under the hit's root, which need not be
 			// pi.
-			rootPlaceItem = i.transform.root.GetComponentInChildren<GameItems.PlaceItem>();
+			rootPlaceItem = hit.transform.root.GetComponentInChildren<GameItems.PlaceItem>();
 			hitedMatrixId = rootPlaceItem.matrixId;
 
 			return true;
@@ -90,7 +90,7 @@ public class PlacingItemSystem : MonoBehaviour {
 	IEnumerator Placing(GameItems.PlaceItem placeData)
 	{
 		Vector3 size = placeData.ItemSize;
-		Transform camTr = PlayerStats.instance.transform;
+		Transform playerTr = PlayerStats.instance.transform;
 		while(placingItem != null)
 		{
 			var hits = Physics.RaycastAll( Camera.main.transform.position, Camera.main.transform.forward, MaxLegth );
@@ -105,7 +105,7 @@ public class PlacingItemSystem : MonoBehaviour {
 				foreach( var hit in hits.OrderBy( h => h.distance ) )
 				{
 					float height = float.NegativeInfinity;
-					RaycastHit Hit = new RaycastHit();
+					RaycastHit highestHit = new RaycastHit();
 				
 					// Casts down from 3 units above the hit point. With normalize, a thin ray
 					// supplies the surface normal; otherwise a box of the item's size finds the
@@ -124,7 +124,7 @@ public class PlacingItemSystem : MonoBehaviour {
 						    continue;
 
 						if( boxHit.point.y > height )
-							Hit = boxHit;
+							highestHit = boxHit;
 
 						height = boxHit.point.y > height ? boxHit.point.y : height;
 					}
@@ -134,12 +134,12 @@ public class PlacingItemSystem : MonoBehaviour {
 					if( placeData.normalize )
 					{
 						// Aligns the item to the surface, then adds the player's heading on top.
-						placingItem.transform.up = Hit.normal;
-						placingItem.transform.rotation *= camTr.rotation;
+						placingItem.transform.up = highestHit.normal;
+						placingItem.transform.rotation *= playerTr.rotation;
 					}
 					else
 					{
-						placingItem.transform.rotation = camTr.rotation;
+						placingItem.transform.rotation = playerTr.rotation;
 					}
 
 					break;
@@ -151,7 +151,7 @@ public class PlacingItemSystem : MonoBehaviour {
 				if( hits.Length == 0 )
 				{
 					RaycastHit hit;
-					Physics.Raycast( camTr.position + camTr.forward * 10 + Vector3.up * 100, -Vector3.up, out hit, 1000, -1, QueryTriggerInteraction.Ignore);
+					Physics.Raycast( playerTr.position + playerTr.forward * 10 + Vector3.up * 100, -Vector3.up, out hit, 1000, -1, QueryTriggerInteraction.Ignore);
 				
 					placingItem.transform.position = hit.point;
 				}
