@@ -213,9 +213,9 @@ public class EnvironmentItemSource : EnvironmentObject
         {
             if (sender)
             {
-                var player = sender.GetComponent<SmartAI>();
+                var senderAI = sender.GetComponent<SmartAI>();
 
-                if (sender.gameObject.CompareTag("Player") || (player && player.leader.gameObject.CompareTag("Player")))
+                if (sender.gameObject.CompareTag("Player") || (senderAI && senderAI.leader.gameObject.CompareTag("Player")))
                 {
                     if (_core == null)
                         core.Init(Health.MaxValue == 0);
@@ -272,9 +272,9 @@ public class EnvironmentItemSource : EnvironmentObject
                             this.transform.position, this.transform.rotation * Quaternion.Euler(5, 0, 0));
                         if (go != null)
                         {
-                            var localScrp = go.GetComponent<EnvironmentItemSource>();
-                            localScrp.Health.CurrentValue = 0;
-                            localScrp.StartCoroutine(localScrp.CheckCollision());
+                            var fallingTree = go.GetComponent<EnvironmentItemSource>();
+                            fallingTree.Health.CurrentValue = 0;
+                            fallingTree.StartCoroutine(fallingTree.CheckCollision());
                         }
                         Destroy();
                     }

@@ -68,10 +68,10 @@ public class EnvironmentObject : MonoBehaviour, IEnviromentObject, IHealth
     private static Action<float> _getDamage;
     public virtual bool Destroy()
     {
-        var b = this.GetComponent<GameWorkbench>();
-        if (b != null)
+        var workbench = this.GetComponent<GameWorkbench>();
+        if (workbench != null)
         {
-            CraftManager.instance.RemoveWorkBench(b.WbStates);
+            CraftManager.instance.RemoveWorkBench(workbench.WbStates);
         }
         if (destroy != null)
             destroy();

@@ -103,10 +103,10 @@ public class GameBoat : InteractableBase, PlaceAble
             translation = translate * multiply;
         }
 
-        var localliVector3 = _rb.velocity;
-        localliVector3 = transform.InverseTransformDirection(localliVector3);
-        localliVector3.z = 0f;
-        _rb.velocity = transform.TransformDirection(localliVector3);
+        var localVelocity = _rb.velocity;
+        localVelocity = transform.InverseTransformDirection(localVelocity);
+        localVelocity.z = 0f;
+        _rb.velocity = transform.TransformDirection(localVelocity);
 
         transform.Rotate(0f, translation.x / (3f * multiply), 0f);
         _rb.AddForce(-translation.z * transform.forward, ForceMode.VelocityChange);

@@ -145,9 +145,9 @@ public class PlayerStats : EnvironmentObject, IWarm, IWater, IEat
 			{
 				GoogleAnalyticsService.SendEvent("System", "levelUp" + currentLvl, "Player",1);
 				onPlayerLevelUp();
-				Dictionary <string, int> fakeParams = new  Dictionary <string, int>();
-				fakeParams.Add("coins", Wallet.Instance.Gold);
-				DevToDev.Analytics.LevelUp(currentLvl, fakeParams);
+				Dictionary <string, int> levelUpParams = new  Dictionary <string, int>();
+				levelUpParams.Add("coins", Wallet.Instance.Gold);
+				DevToDev.Analytics.LevelUp(currentLvl, levelUpParams);
 			}
 			
 			if (InterfaceController.Instance)
@@ -430,14 +430,14 @@ public class PlayerStats : EnvironmentObject, IWarm, IWater, IEat
 			// Limits the Death report to once per component. The flag is not cleared in this
 			// class.
 			_IsDeathEventSended = true;
-			DevToDev.CustomEventParams fakeParams = new DevToDev.CustomEventParams ();
+			DevToDev.CustomEventParams deathParams = new DevToDev.CustomEventParams ();
 			string deathReason = "unknown";
 			if (sender != null) {
 				deathReason = sender.name.RemoveBracketsInText ();
 			}
-			fakeParams.AddParam ("reason", deathReason);
-			fakeParams.AddParam ("level", PlayerStats.CurrentLevel);
-			DevToDev.Analytics.CustomEvent ("Death", fakeParams);
+			deathParams.AddParam ("reason", deathReason);
+			deathParams.AddParam ("level", PlayerStats.CurrentLevel);
+			DevToDev.Analytics.CustomEvent ("Death", deathParams);
             if (BannerControllerRuntime.Instance != null)
             {
                 BannerControllerRuntime.Instance.Show();
