@@ -671,8 +671,7 @@ namespace AI
             DB_Core gameWeapon = EquipSystem.Instance.db_item;
             if(gameWeapon != null && gameWeapon.items != null)
             {
-                AllItems w = (AllItems)gameWeapon.items[0].id;
-                usedWeapon = w.ToString();
+                usedWeapon = ((AllItems)gameWeapon.items[0].id).ToString();
             }                
             DevToDev.CustomEventParams eventBattleOutcomeAnimals = new DevToDev.CustomEventParams();
             eventBattleOutcomeAnimals.AddParam( "animal", GALMEZA.Utils.RemoveBracketsInText(name));
