@@ -36,14 +36,14 @@ public class DamageAplier : EnvironmentObject
     void InitializeDamageColliders()
     {
         string[] names = System.Enum.GetNames(typeof(HumanoidParts));
-        HumanoidParts[] partses = System.Enum.GetValues(typeof(HumanoidParts)).Cast<HumanoidParts>().ToArray();
+        HumanoidParts[] parts = System.Enum.GetValues(typeof(HumanoidParts)).Cast<HumanoidParts>().ToArray();
 
         damageColliders = new DamageGetter[names.Length];
-        Debug.Log(partses.Length);
+        Debug.Log(parts.Length);
         Debug.Log(damageColliders.Length);
         for (int i = 0; i < damageColliders.Length; i++)
         {
-            damageColliders[i] = new DamageGetter(partses[i]);
+            damageColliders[i] = new DamageGetter(parts[i]);
         }
     }
 

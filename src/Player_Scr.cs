@@ -224,14 +224,14 @@ public class Player_Scr : MonoBehaviour
 
     public IEnumerator OpenChestFull()
     {
-        var tempAng1 = 0f;
+        var tempAng = 0f;
         float speed = 25f;
-        while (tempAng1 > -180f)
+        while (tempAng > -180f)
         {
-            tempAng1 -= Time.deltaTime * speed;
+            tempAng -= Time.deltaTime * speed;
             // Past -25° (about 1 s at 25°/s) the lid speeds up to 150°/s, so the remaining 155°
             // takes about 1 s.
-            if (tempAng1 < -25f)
+            if (tempAng < -25f)
             {
                 // The handoff runs only once, and only if both hands are still IK-driven. Manual
                 // weights start at 1 and then ease toward 0.
@@ -246,7 +246,7 @@ public class Player_Scr : MonoBehaviour
                 _RHWeight = Mathf.Lerp(_RHWeight, 0, Time.deltaTime * 10);
                 speed = 150;
             }
-            boxTrans.localEulerAngles = Vector3.right * tempAng1;
+            boxTrans.localEulerAngles = Vector3.right * tempAng;
             yield return null;
         }
     }

@@ -71,9 +71,9 @@ public class SunController : MonoBehaviour
         }
     }
 
-    public void SetDayTime(float dt)
+    public void SetDayTime(float dayTime)
     {
-        Singleton<DayTime>.Instance.DayCycle.CurrentValue = dt;
+        Singleton<DayTime>.Instance.DayCycle.CurrentValue = dayTime;
     }
 
     public static float GetDayTime()

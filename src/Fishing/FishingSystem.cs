@@ -178,7 +178,7 @@ namespace Fishing{
 				yield break;
 			}
 			float timer = 0; // таймер начала рыбалки
-			float timer2 = 0; // таймер нудиния поплавка
+			float hookTimer = 0; // таймер нудиния поплавка
 			int rFish = UnityEngine.Random.Range (0, fishTypes.Length); // рандомная рыба которая клюнет
 			float counter = 0f; // таймер смены координат Y
 			float deltaTime;
@@ -220,19 +220,19 @@ namespace Fishing{
 					panelIndicator.localScale = new Vector3 (1, (timer + 15) / 30, 1); //корректирование позиции индикатора
 				} else { //если не было подсечки
 				
-					timer2 += deltaTime;
+					hookTimer += deltaTime;
 					corkTrans.position += Vector3.up * Mathf.Cos (Time.time * 20f) * 1.5f * deltaTime; //колющиеся движения поплавка по воде
 					BendFunc (bendForce * 1.2f + Mathf.Sin (Time.time * 5f) * 2.5f); //колющиеся движения удочки
 
 					if (isEdu) {
-						timer2 -= deltaTime; // подталкиваем таймер подсечки
+						hookTimer -= deltaTime; // подталкиваем таймер подсечки
 
 						if (OnTutorialWaitTap != null) {
 							OnTutorialWaitTap ();
 						}
 					}
 
-					if (timer2 > 1) { //если рыбы не было слишком долго - потеря рыбы
+					if (hookTimer > 1) { //если рыбы не было слишком долго - потеря рыбы
 						isDeep = EndOfFishingBad();
 					}
 
@@ -295,11 +295,11 @@ namespace Fishing{
 			StopCoroutine (_flying);
 		}
 
-		void BendFunc (float bendForce)
+		void BendFunc (float angle)
 		{
 			Transform target = trailCork.transform.parent;
 			for (int i = 0; i < bendNum; i++) {
-				target.localEulerAngles = Vector3.forward * bendForce;
+				target.localEulerAngles = Vector3.forward * angle;
 				target = target.parent;
 			}
 		}
