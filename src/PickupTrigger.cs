@@ -19,7 +19,7 @@ public class PickupTrigger : MonoBehaviour {
 
 
 	[SerializeField]
-	private float interactRange = 2.5f;
+	private float interactRange = defaultRange;
 	[SerializeField]
 	private const float defaultRange = 2.5f;
 	private static readonly Color normalColor = Color.white;

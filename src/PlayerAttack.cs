@@ -116,7 +116,7 @@ public class PlayerAttack : MonoBehaviour
 
     private void RefreshArrows()
     {
-        int arrows = InventoryDB.inventoryDB.GetRecord(22).count;
+        int arrows = InventoryDB.inventoryDB.GetRecord((int)AllItems.MakeshiftWoodenArrows).count;
         InterfaceController.Instance.arrowText.text = arrows.ToString();
         InterfaceController.Instance.arrowText.color = arrows == 0 ? Color.red : Color.green;
     }
@@ -125,7 +125,7 @@ public class PlayerAttack : MonoBehaviour
     private IEnumerator BowAttack()
     {
         //Кол-во стрел в сумке
-        if (InventoryDB.inventoryDB.GetRecord(22).count <= 0)
+        if (InventoryDB.inventoryDB.GetRecord((int)AllItems.MakeshiftWoodenArrows).count <= 0)
         {
             ShowTip(Localization.GetValueWithinCategory("Tips.", "Not enough arrows."));
             Debug.Log("Недостаточно стрел");
@@ -320,7 +320,7 @@ public class PlayerAttack : MonoBehaviour
             yield break;
         }
 
-        if (InventoryDB.inventoryDB.GetRecord(16).count <= 0)
+        if (InventoryDB.inventoryDB.GetRecord((int)AllItems.Hook).count <= 0)
         {
             ShowTip(Localization.GetValueWithinCategory("Error.", "Not enough hooks"));
             StartCoroutine(FishingDelay());

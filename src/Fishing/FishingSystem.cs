@@ -327,8 +327,8 @@ namespace Fishing{
 			GoogleAnalyticsService.SendEvent ("System", "Fishing Fail", "Fishing", 1);
 			EventManager.Instance.OnFinishFishing (false);
 			if (chanseToLoseHook > UnityEngine.Random.Range (0f, 1f)) {
-				InventoryDB.inventoryDB.RemoveItem (16, 1);
-				ItemsLogManager.instance.AddLog (16, 0);
+				InventoryDB.inventoryDB.RemoveItem ((int)GameItems.AllItems.Hook, 1);
+				ItemsLogManager.instance.AddLog ((int)GameItems.AllItems.Hook, 0);
 			}
 			StartCoroutine (PlayerAttack.instance.FishingDelay ());
 			return true;
@@ -338,8 +338,8 @@ namespace Fishing{
 		{
 			GoogleAnalyticsService.SendEvent ("System", "Fishing Complete", "Fishing", 1);
 			EventManager.Instance.OnFinishFishing (true);
-			InventoryDB.inventoryDB.AddItem(11, fishNum, true); // добавляем рыбу
-			ItemsLogManager.instance.AddLog (11, fishNum);
+			InventoryDB.inventoryDB.AddItem((int)GameItems.AllItems.Fish, fishNum, true); // добавляем рыбу
+			ItemsLogManager.instance.AddLog ((int)GameItems.AllItems.Fish, fishNum);
 			StartCoroutine (PlayerAttack.instance.FishingDelay ());
 			DevToDev.Analytics.CustomEvent ("Fish hooking");
 			return true;
