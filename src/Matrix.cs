@@ -110,23 +110,23 @@ public class Matrix : Object
 
     }
 
-    public static PlaceItem GetElementFromArray(int i, int j, PlaceItem[][] mas)
+    public static PlaceItem GetElementFromArray(int i, int j, PlaceItem[][] matrix)
     {
-        if ((mas.Length - 1) < i)
+        if ((matrix.Length - 1) < i)
             return null;
-        if ((mas[0].Length - 1) < j)
+        if ((matrix[0].Length - 1) < j)
             return null;
 
-        return mas[i][j];
+        return matrix[i][j];
     }
 
-    public bool CheckOutOfRange(int i, int j, PlaceItem[][] mas)
+    public bool CheckOutOfRange(int i, int j, PlaceItem[][] matrix)
     {
         if (i < 0 || j < 0)
             return true;
-        if ((mas.Length - 1) < i)
+        if ((matrix.Length - 1) < i)
             return true;
-        if ((mas[0].Length - 1) < j)
+        if ((matrix[0].Length - 1) < j)
             return true;
 
         return false;

@@ -198,25 +198,25 @@ public class PlayerAttack : MonoBehaviour
     public EnvironmentObject GetHitted(out RaycastHit hit, float raduis = .2f)
     {
         EnvironmentObject eo = null;
-        EnvironmentObject tmp;
+        EnvironmentObject candidate;
         hit = new RaycastHit();
         foreach (var h in Physics.SphereCastAll(CrossHairIndicator.Instance.attackRay, raduis, attackRange,~0,QueryTriggerInteraction.Ignore))
         {
             if (h.transform.root == transform.root) continue;
-            tmp = h.collider.GetComponentInParent<EnvironmentObject>() ?? h.collider.GetComponent<EnvironmentObject>();
-            if (tmp == null) continue;
+            candidate = h.collider.GetComponentInParent<EnvironmentObject>() ?? h.collider.GetComponent<EnvironmentObject>();
+            if (candidate == null) continue;
 
-            if (eo == null || tmp.objectType == DamageType.Animal)
+            if (eo == null || candidate.objectType == DamageType.Animal)
                 hit = h;
 
-            if (tmp.objectType == DamageType.Animal)
+            if (candidate.objectType == DamageType.Animal)
             {
-                eo = tmp;
+                eo = candidate;
                 break;
             }
 
             if (eo == null)
-                eo = tmp;
+                eo = candidate;
         }
 
         return eo;
