@@ -47,7 +47,6 @@ public class MinionPlacing : Singleton<MinionPlacing>
 					tr.position = hit.position;
 					tr.localScale = Vector3.one;
                     AI.SmartAI ai = minion.GetComponent<AI.SmartAI>();
-					randomPose = PlayerStats.instance.transform.position + (PlayerStats.instance.transform.forward * 15 + Vector3.up * 2);
 					ai.SetActiveCreep(true);
 					ai.isCanAttack = true;
 					ai.spawnSpot = null;
@@ -57,14 +56,14 @@ public class MinionPlacing : Singleton<MinionPlacing>
 
 					if (Physics.Raycast(new Ray(tr.transform.position + tr.transform.up * MaxLegth, -tr.transform.up), out raycastHit, 20))
 					{
-						GameObject friendlyArrowObj = (GameObject)Instantiate(friendlyArrow, tr, false);
+						GameObject friendlyArrowObj = Instantiate(friendlyArrow, tr, false);
 						friendlyArrowObj.transform.SetParent(tr);
 						friendlyArrowObj.transform.position = raycastHit.point;
 						Destroy(friendlyArrowObj, 15);
 					}
 					else
 					{
-						GameObject friendlyArrowObj = (GameObject)Instantiate(friendlyArrow, tr, false);
+						GameObject friendlyArrowObj = Instantiate(friendlyArrow, tr, false);
 						friendlyArrowObj.transform.SetParent(tr);
 						friendlyArrowObj.transform.position = tr.position;
 						Destroy(friendlyArrowObj, 15);

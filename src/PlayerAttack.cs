@@ -116,7 +116,7 @@ public class PlayerAttack : MonoBehaviour
 
     private void RefreshArrows()
     {
-        int arrows = InventoryDB.inventoryDB.GetRecord(22).count;
+        int arrows = InventoryDB.inventoryDB.GetRecord((int)AllItems.MakeshiftWoodenArrows).count;
         InterfaceController.Instance.arrowText.text = arrows.ToString();
         InterfaceController.Instance.arrowText.color = arrows == 0 ? Color.red : Color.green;
     }
@@ -125,7 +125,7 @@ public class PlayerAttack : MonoBehaviour
     private IEnumerator BowAttack()
     {
         //Кол-во стрел в сумке
-        if (InventoryDB.inventoryDB.GetRecord(22).count <= 0)
+        if (InventoryDB.inventoryDB.GetRecord((int)AllItems.MakeshiftWoodenArrows).count <= 0)
         {
             ShowTip(Localization.GetValueWithinCategory("Tips.", "Not enough arrows."));
             Debug.Log("Недостаточно стрел");
@@ -148,7 +148,7 @@ public class PlayerAttack : MonoBehaviour
         newArrow =
             Instantiate(
                 Resources.Load(string.Concat("Items/", GameItems.AllItems.MakeshiftWoodenArrows)) as GameObject,
-                arrowDot) as GameObject;
+                arrowDot);
         newArrow.transform.localPosition = arrowOffSetPos;
         newArrow.transform.localEulerAngles = arrowOffSetRot;
         newArrow.layer = 12;
@@ -198,25 +198,25 @@ public class PlayerAttack : MonoBehaviour
     public EnvironmentObject GetHitted(out RaycastHit hit, float raduis = .2f)
     {
         EnvironmentObject eo = null;
-        EnvironmentObject tmp;
+        EnvironmentObject candidate;
         hit = new RaycastHit();
         foreach (var h in Physics.SphereCastAll(CrossHairIndicator.Instance.attackRay, raduis, attackRange,~0,QueryTriggerInteraction.Ignore))
         {
             if (h.transform.root == transform.root) continue;
-            tmp = h.collider.GetComponentInParent<EnvironmentObject>() ?? h.collider.GetComponent<EnvironmentObject>();
-            if (tmp == null) continue;
+            candidate = h.collider.GetComponentInParent<EnvironmentObject>() ?? h.collider.GetComponent<EnvironmentObject>();
+            if (candidate == null) continue;
 
-            if (eo == null || tmp.objectType == DamageType.Animal)
+            if (eo == null || candidate.objectType == DamageType.Animal)
                 hit = h;
 
-            if (tmp.objectType == DamageType.Animal)
+            if (candidate.objectType == DamageType.Animal)
             {
-                eo = tmp;
+                eo = candidate;
                 break;
             }
 
             if (eo == null)
-                eo = tmp;
+                eo = candidate;
         }
 
         return eo;
@@ -320,7 +320,7 @@ public class PlayerAttack : MonoBehaviour
             yield break;
         }
 
-        if (InventoryDB.inventoryDB.GetRecord(16).count <= 0)
+        if (InventoryDB.inventoryDB.GetRecord((int)AllItems.Hook).count <= 0)
         {
             ShowTip(Localization.GetValueWithinCategory("Error.", "Not enough hooks"));
             StartCoroutine(FishingDelay());

@@ -671,15 +671,14 @@ namespace AI
             DB_Core gameWeapon = EquipSystem.Instance.db_item;
             if(gameWeapon != null && gameWeapon.items != null)
             {
-                AllItems w = (AllItems)gameWeapon.items[0].id;
-                usedWeapon = w.ToString();
+                usedWeapon = ((AllItems)gameWeapon.items[0].id).ToString();
             }                
             DevToDev.CustomEventParams eventBattleOutcomeAnimals = new DevToDev.CustomEventParams();
             eventBattleOutcomeAnimals.AddParam( "animal", GALMEZA.Utils.RemoveBracketsInText(name));
             eventBattleOutcomeAnimals.AddParam( "used weapon", usedWeapon);
             eventBattleOutcomeAnimals.AddParam( "level", PlayerStats.CurrentLevel);
             eventBattleOutcomeAnimals.AddParam( "battle outcome", battleOutcome);
-            DevToDev.DevToDevOneTimeEvent firstFight = new DevToDev.DevToDevOneTimeEvent("first_fight", "First fight", eventBattleOutcomeAnimals).Send();
+            new DevToDev.DevToDevOneTimeEvent("first_fight", "First fight", eventBattleOutcomeAnimals).Send();
             DevToDev.Analytics.CustomEvent( "Fight", eventBattleOutcomeAnimals);
         }
     }

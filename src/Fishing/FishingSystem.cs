@@ -18,11 +18,11 @@ namespace Fishing{
 			[Header("Скорость рыбы:")]
 			public float fishSpeed;
 
-			public FishType (string v1, int v2, float v3) : this()
+			public FishType (string name, int mass, float speed) : this()
 			{
-				fishName = v1;
-				fishMass = v2;
-				fishSpeed = v3;
+				fishName = name;
+				fishMass = mass;
+				fishSpeed = speed;
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace Fishing{
 				yield break;
 			}
 			float timer = 0; // таймер начала рыбалки
-			float timer2 = 0; // таймер нудиния поплавка
+			float hookTimer = 0; // таймер нудиния поплавка
 			int rFish = UnityEngine.Random.Range (0, fishTypes.Length); // рандомная рыба которая клюнет
 			float counter = 0f; // таймер смены координат Y
 			float deltaTime;
@@ -220,19 +220,19 @@ namespace Fishing{
 					panelIndicator.localScale = new Vector3 (1, (timer + 15) / 30, 1); //корректирование позиции индикатора
 				} else { //если не было подсечки
 				
-					timer2 += deltaTime;
+					hookTimer += deltaTime;
 					corkTrans.position += Vector3.up * Mathf.Cos (Time.time * 20f) * 1.5f * deltaTime; //колющиеся движения поплавка по воде
 					BendFunc (bendForce * 1.2f + Mathf.Sin (Time.time * 5f) * 2.5f); //колющиеся движения удочки
 
 					if (isEdu) {
-						timer2 -= deltaTime; // подталкиваем таймер подсечки
+						hookTimer -= deltaTime; // подталкиваем таймер подсечки
 
 						if (OnTutorialWaitTap != null) {
 							OnTutorialWaitTap ();
 						}
 					}
 
-					if (timer2 > 1) { //если рыбы не было слишком долго - потеря рыбы
+					if (hookTimer > 1) { //если рыбы не было слишком долго - потеря рыбы
 						isDeep = EndOfFishingBad();
 					}
 
@@ -295,11 +295,11 @@ namespace Fishing{
 			StopCoroutine (_flying);
 		}
 
-		void BendFunc (float bendForce)
+		void BendFunc (float angle)
 		{
 			Transform target = trailCork.transform.parent;
 			for (int i = 0; i < bendNum; i++) {
-				target.localEulerAngles = Vector3.forward * bendForce;
+				target.localEulerAngles = Vector3.forward * angle;
 				target = target.parent;
 			}
 		}
@@ -327,8 +327,8 @@ namespace Fishing{
 			GoogleAnalyticsService.SendEvent ("System", "Fishing Fail", "Fishing", 1);
 			EventManager.Instance.OnFinishFishing (false);
 			if (chanseToLoseHook > UnityEngine.Random.Range (0f, 1f)) {
-				InventoryDB.inventoryDB.RemoveItem (16, 1);
-				ItemsLogManager.instance.AddLog (16, 0);
+				InventoryDB.inventoryDB.RemoveItem ((int)GameItems.AllItems.Hook, 1);
+				ItemsLogManager.instance.AddLog ((int)GameItems.AllItems.Hook, 0);
 			}
 			StartCoroutine (PlayerAttack.instance.FishingDelay ());
 			return true;
@@ -338,8 +338,8 @@ namespace Fishing{
 		{
 			GoogleAnalyticsService.SendEvent ("System", "Fishing Complete", "Fishing", 1);
 			EventManager.Instance.OnFinishFishing (true);
-			InventoryDB.inventoryDB.AddItem(11, fishNum, true); // добавляем рыбу
-			ItemsLogManager.instance.AddLog (11, fishNum);
+			InventoryDB.inventoryDB.AddItem((int)GameItems.AllItems.Fish, fishNum, true); // добавляем рыбу
+			ItemsLogManager.instance.AddLog ((int)GameItems.AllItems.Fish, fishNum);
 			StartCoroutine (PlayerAttack.instance.FishingDelay ());
 			DevToDev.Analytics.CustomEvent ("Fish hooking");
 			return true;
