@@ -10,7 +10,9 @@ public class CameraMover_Scr : MonoBehaviour {
 			Transform FPCameraTrans = FPCamera.transform;
 
 			GameObject TPCameraRoot = GameObject.Find ("TPCameraRoot");
+			GameObject TPCamera = GameObject.Find ("TPCamera");
 			Transform root = TPCameraRoot.transform;
+			Camera TPCam = TPCamera.GetComponent<Camera> ();
 			Animator anim = TPCameraRoot.GetComponent<Animator>();
 
 			Transform oldRoot = root.parent;
